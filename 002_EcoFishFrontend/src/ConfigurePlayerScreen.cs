@@ -61,35 +61,35 @@ namespace EcoFishFrontend
             var fontColors = new Color[] { Color.White, new Color(255, 150, 64), new Color(255, 150, 64) };
             var tbl = new ShadowTextLabel(this, "Fonts/FrontendBigFont",
                 LocalizationManager.Instance["ID_CONFIG_PLAYER"],
-                Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.UPPER_CENTER);
+                Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Center);
             base.AddControl(tbl);
             var charLabel = new ShadowTextLabel(this, fontName,
                 LocalizationManager.Instance["ID_CHARACTER"] + ":",
-                Color.White, Color.Black, 2, new Vector2(0.4f, 0.25f), GUILocation.UPPER_RIGHT);
+                Color.White, Color.Black, 2, new Vector2(0.4f, 0.25f), GUILocation.TopRight);
             base.AddControl(charLabel);
             characterButton = new BackgroundShadowTextButton(this, fontName, LocalizationManager.Instance["ID_DEFAULT"],
-                backgroundColors, fontColors, new Vector2(0.775f, 0.275f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.UPPER_CENTER);
+                backgroundColors, fontColors, new Vector2(0.775f, 0.275f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
             base.AddControl(characterButton);
             var hatLabel = new ShadowTextLabel(this, fontName,
                 LocalizationManager.Instance["ID_HAT"] + ":",
-                Color.White, Color.Black, 2, new Vector2(0.4f, 0.40f), GUILocation.UPPER_RIGHT);
+                Color.White, Color.Black, 2, new Vector2(0.4f, 0.40f), GUILocation.TopRight);
             base.AddControl(hatLabel);
             hatButton = new BackgroundShadowTextButton(this, fontName, LocalizationManager.Instance["ID_NONE"],
-                backgroundColors, fontColors, new Vector2(0.775f, 0.425f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.UPPER_CENTER);
+                backgroundColors, fontColors, new Vector2(0.775f, 0.425f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
             base.AddControl(hatButton);
             var faceItemLabel = new ShadowTextLabel(this, fontName,
                 LocalizationManager.Instance["ID_FACE_ITEM"] + ":",
-                Color.White, Color.Black, 2, new Vector2(0.4f, 0.55f), GUILocation.UPPER_RIGHT);
+                Color.White, Color.Black, 2, new Vector2(0.4f, 0.55f), GUILocation.TopRight);
             base.AddControl(faceItemLabel);
             faceButton = new BackgroundShadowTextButton(this, fontName, LocalizationManager.Instance["ID_NONE"],
-                backgroundColors, fontColors, new Vector2(0.775f, 0.575f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.UPPER_CENTER);
+                backgroundColors, fontColors, new Vector2(0.775f, 0.575f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
             base.AddControl(faceButton);
 
             string[] names = { "Frontend/Buttons/MainMenu/IconoStore", 
                     "Frontend/Buttons/MainMenu/IconoStorePressed",
                     "Frontend/Buttons/MainMenu/IconoStorePressed" };
             storeButton = new ButtonWithText(this, names, new Vector2(0.75f, 0.85f), LocalizationManager.Instance["ID_SHOP"],
-                new Vector2(0.50f, 1.025f), "Fonts/FrontendMediumFont", GUILocation.UPPER_CENTER);
+                new Vector2(0.50f, 1.025f), "Fonts/FrontendMediumFont", GUILocation.Center);
             storeButton.Scale = ButtonsScale;
             storeButton.TextScale = 0.8f;
             storeButton.ShadowTextDisplacement = 1;
@@ -98,7 +98,7 @@ namespace EcoFishFrontend
             string[] names2 = { "Frontend/Buttons/iconoAtras", 
                     "Frontend/Buttons/iconoAtrasPressed",
                     "Frontend/Buttons/iconoAtrasPressed" };
-            backButton = new Button(this, names2, new Vector2(0.25f, 0.85f), GUILocation.UPPER_CENTER);
+            backButton = new Button(this, names2, new Vector2(0.25f, 0.85f), GUILocation.Center);
             backButton.Scale = 0.7f;
             base.AddControl(backButton);
 
@@ -432,7 +432,7 @@ namespace EcoFishFrontend
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
             // Escape only works while the screen is being driven by the keyboard.
-            if (activeInputType != InputType.INPUT_KEYBOARD) return;
+            if (activeInputType != InputType.Keyboard) return;
             // <ESC> goes back to the menu.
             if (args.key == Keys.Escape)
             {

@@ -101,12 +101,12 @@ namespace EcoFishFrontend
             // Both buttons share this one list instance. Any player's keyboard or gamepad can
             // answer, not just the player who opened the screen.
             List<InputType> validInputTypes = new List<InputType>();
-            validInputTypes.Add(InputType.GamePadPlayerOne);
-            validInputTypes.Add(InputType.GamePadPlayerTwo);
-            validInputTypes.Add(InputType.GamePadPlayerThree);
-            validInputTypes.Add(InputType.GamePadPlayerFour);
-            validInputTypes.Add(InputType.KeyboardPlayerOne);
-            validInputTypes.Add(InputType.KeyboardPlayerTwo);
+            validInputTypes.Add(InputType.Gamepad1);
+            validInputTypes.Add(InputType.Gamepad2);
+            validInputTypes.Add(InputType.Gamepad3);
+            validInputTypes.Add(InputType.Gamepad4);
+            validInputTypes.Add(InputType.Keyboard);
+            validInputTypes.Add(InputType.Touch);
             yesButton.ValidInputTypes = validInputTypes;
             noButton.ValidInputTypes = validInputTypes;
         }

@@ -48,10 +48,10 @@ namespace EcoFishFrontend
         {
             // Create and add the controls
             ShadowTextLabel root = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_ARE_YOU_SURE_YOU_WANT_TO_RESET_PROGRESS"],
-                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.3f), GUILocation.CenterCenter);
+                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.3f), GUILocation.Center);
 
             ShadowTextLabel description = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_RESET_EXPLANATION"],
-                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.4f), GUILocation.CenterCenter);
+                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.4f), GUILocation.Center);
             
             
             // These arrays are indexed per button state, three entries each, and the same arrays
@@ -59,9 +59,9 @@ namespace EcoFishFrontend
             float[] buttonsScale = new[] { 1f, 1.25f, 1.25f };
             Color[] buttonsColor = new[] { Color.LightGray, new Color(255, 150, 64), new Color(255, 150, 64) };
             yesButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_YES"], 
-                buttonsScale, buttonsColor, new Vector2(0.3f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.1f, 0.06f), GUILocation.CenterCenter);
+                buttonsScale, buttonsColor, new Vector2(0.3f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.1f, 0.06f), GUILocation.Center);
             noButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_NO"], 
-                buttonsScale, buttonsColor, new Vector2(0.7f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.1f, 0.06f), GUILocation.CenterCenter);
+                buttonsScale, buttonsColor, new Vector2(0.7f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.1f, 0.06f), GUILocation.Center);
 
             AddControl(root);
             AddControl(description);

@@ -46,13 +46,13 @@ namespace EcoFishFrontend
         {
             // Create and add the controls
             ShadowTextLabel root = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_CREDITS"],
-                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.075f), GUILocation.CenterCenter);
+                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.075f), GUILocation.Center);
             AddControl(root);
             root.HidingOffset = new Vector2(0, -0.8f);
             
 
             credits = new RollingText(this, new Vector2(0.5f, 0.45f), new Vector2(0.75f, 0.6f), 
-                "Fonts/FrontendBigFont", GUILocation.CenterCenter, 1f, Color.White, Color.Black, 1);
+                "Fonts/FrontendBigFont", GUILocation.Center, 1f, Color.White, Color.Black, 1);
             // The speed is passed straight to RollingText; its units are defined there.
             credits.RollUpSpeed = 0.1f;
             AddCreditsText(credits);
@@ -69,7 +69,7 @@ namespace EcoFishFrontend
             };
             // The three images give the button's states; the pressed image is used twice, so the
             // last two states look the same.
-            backButton = new Button(this, backButtonCycle, new Vector2(0.5f, 0.9f), GUILocation.CenterCenter);
+            backButton = new Button(this, backButtonCycle, new Vector2(0.5f, 0.9f), GUILocation.Center);
             backButton.Scale = 0.7f;
             AddControl(backButton);
             backButton.HidingOffset = new Vector2(0, 1.2f);

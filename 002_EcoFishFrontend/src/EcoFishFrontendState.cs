@@ -478,7 +478,7 @@ namespace EcoFishFrontend
             if (activeScreen != null)
             {
                 //Get the user input type, or if it's null then just default to player 1
-                InputType defaultType = InputType.Player1;
+                InputType defaultType = InputType.Gamepad1;
                 // When no user exists yet, such as during the logo screen before SetUpUser, input
                 // goes to player one.
                 InputType usersInputType = (User != null) ? User.InputType : defaultType;
@@ -730,7 +730,7 @@ namespace EcoFishFrontend
             if (setupInfo.User == null)
             {
                 //Get the user name
-                setupInfo.User = new UserInfo(InputType.Player1);
+                setupInfo.User = new UserInfo(InputType.Gamepad1);
                 // With no signed-in gamer, the fixed name "User" is used. Otherwise the name of
                 // the gamer at PlayerIndex.One is used, even though the user is always created
                 // with Player1 input.

@@ -83,8 +83,8 @@ namespace EcoFishFrontend
             // The label and the icon share a left edge region: the text is anchored middle-left at
             // x 0.14 while the icon sits top-left at x 0.15, so the number starts just left of the
             // coin.
-            creditsLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", "0", Color.White, Color.Black, 2, new Vector2(0.14f, 0.04f), GUILocation.MIDDLE_LEFT);
-            doubloonIconLabel = new Label(this, CoinIconFilename, new Vector2(0.15f, 0.05f), GUILocation.TOP_LEFT);
+            creditsLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", "0", Color.White, Color.Black, 2, new Vector2(0.14f, 0.04f), GUILocation.TopLeft);
+            doubloonIconLabel = new Label(this, CoinIconFilename, new Vector2(0.15f, 0.05f), GUILocation.TopLeft);
             AddControl(creditsLabel);
             AddControl(doubloonIconLabel);
             // They slide in from the left

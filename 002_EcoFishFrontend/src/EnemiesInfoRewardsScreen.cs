@@ -150,7 +150,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesErizo_blocked",
                                           new Vector2(0.4f, 0.1f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             // Every enemy button uses the shared ButtonsScale, so their sizes can be changed in
             // one place.
             enemyInfo1Button.Scale = ButtonsScale;
@@ -167,7 +167,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesJelly_blocked",
                                           new Vector2(0.3f, 0.3f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo2Button.Scale = ButtonsScale;
             AddControl(enemyInfo2Button);
 
@@ -180,7 +180,7 @@ namespace EcoFishFrontend
 								            },
                                           "Frontend/Buttons/Enemies/IconoEnemiesCrab_blocked",
                                           new Vector2(0.3f, 0.5f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo3Button.Scale = ButtonsScale;
             AddControl(enemyInfo3Button);
 
@@ -193,7 +193,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesOctopuss_blocked",
                                           new Vector2(0.4f, 0.7f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo4Button.Scale = ButtonsScale;
             AddControl(enemyInfo4Button);
 
@@ -206,7 +206,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesKamikaze_blocked",
                                           new Vector2(0.6f, 0.7f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo5Button.Scale = ButtonsScale;
             AddControl(enemyInfo5Button);
 
@@ -219,7 +219,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesBomber_blocked",
                                           new Vector2(0.7f, 0.5f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo6Button.Scale = ButtonsScale;
             AddControl(enemyInfo6Button);
 
@@ -232,7 +232,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesHunter_blocked",
                                           new Vector2(0.7f, 0.3f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo7Button.Scale = ButtonsScale;
             AddControl(enemyInfo7Button);
 
@@ -245,7 +245,7 @@ namespace EcoFishFrontend
 								            },
                                             "Frontend/Buttons/Enemies/IconoEnemiesProta_blocked",
                                           new Vector2(0.6f, 0.1f),
-                                          GUILocation.LowerMiddle);
+                                          GUILocation.Center);
             enemyInfo8Button.Scale = ButtonsScale;
             AddControl(enemyInfo8Button);
 
@@ -258,7 +258,7 @@ namespace EcoFishFrontend
                 Color.Black,
                 1,
                 new Vector2(0.5f, 0.5f),
-                GUILocation.LowerMiddle);
+                GUILocation.Center);
             needToUnlockLabel.Visible = false;
             AddControl(needToUnlockLabel);
 
@@ -294,7 +294,7 @@ namespace EcoFishFrontend
                     "Frontend/Buttons/iconoAtrasPressed"
                 },
                 new Vector2(0.5f, 0.9f),
-                GUILocation.LowerMiddle);
+                GUILocation.Center);
             backButton.Scale = 0.7f;
             AddControl(backButton);
 

@@ -80,7 +80,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.5f, 0.075f),
-				GUILocation.Up);
+				GUILocation.Center);
 			// The text set here is only a placeholder; Activate replaces it with the name for the
 			// current level set.
 			AddControl(characterName);
@@ -90,7 +90,7 @@ namespace EcoFishFrontend
             Label bg = new Label(this,
                 "Frontend/Rewards/CharacterInfo/enemiesBackground",
                 new Vector2(0.5f,0.55f),
-                GUILocation.Up);
+                GUILocation.Center);
 
             bg.Scale = BgLabelScale;
 
@@ -107,7 +107,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.5f, currPosY),
-				GUILocation.Up);  
+				GUILocation.Center);  
             // TextScale shrinks the medium font to 60% so six lines fit below the image.
             line1.Scale = TextScale;
 			AddControl(line1);
@@ -121,7 +121,7 @@ namespace EcoFishFrontend
                 Color.Black,
                 2,
                 new Vector2(0.5f, currPosY),
-                GUILocation.Up);
+                GUILocation.Center);
             line2.Scale = TextScale;
             AddControl(line2);
 
@@ -134,7 +134,7 @@ namespace EcoFishFrontend
                 Color.Black,
                 2,
                 new Vector2(0.5f, currPosY),
-                GUILocation.Up);
+                GUILocation.Center);
             line3.Scale = TextScale;
             AddControl(line3);
 
@@ -147,7 +147,7 @@ namespace EcoFishFrontend
                 Color.Black,
                 2,
                 new Vector2(0.5f, currPosY),
-                GUILocation.Up);
+                GUILocation.Center);
             line4.Scale = TextScale;
             AddControl(line4);
 
@@ -160,7 +160,7 @@ namespace EcoFishFrontend
                 Color.Black,
                 2,
                 new Vector2(0.5f, currPosY),
-                GUILocation.Up);
+                GUILocation.Center);
             line5.Scale = TextScale;
             AddControl(line5);
 
@@ -173,7 +173,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.5f, currPosY),
-				GUILocation.Up);
+				GUILocation.Center);
             line6.Scale = TextScale;
             AddControl(line6);
 		}
@@ -325,7 +325,7 @@ namespace EcoFishFrontend
 		
 		public void OnKeyReleased(object sender, KeyEventArgs args)
 		{
-			if (activeInputType != InputType.KEYBOARD)
+			if (activeInputType != InputType.Keyboard)
 				return;
 			
 			// Escape, Enter and Space all close this screen; no key steps through the text.
@@ -340,7 +340,7 @@ namespace EcoFishFrontend
 		{
 			// This handler returns unless the active input is KEYBOARD, so it only leaves the
 			// screen while keyboard input is active.
-			if (activeInputType != InputType.KEYBOARD)
+			if (activeInputType != InputType.Keyboard)
 				return;
 			
 			if (LeaveScreen != null)

@@ -39,7 +39,7 @@ namespace EcoFishFrontend
 			: base(content, graphics, spriteBatch, inputManager, windowRect, setupInfo, "Game Mode Screen", backgroundScene)
 		{
 			// Create the title label and add it to the screen
-			ShadowTextLabel storyTitleLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_EXTRAS"], Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Relative);
+			ShadowTextLabel storyTitleLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_EXTRAS"], Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Center);
 			// The title slides upward when hidden, through the negative y offset set below.
 			AddControl(storyTitleLabel);
 			storyTitleLabel.HidingOffset = new Vector2(0, -1.2f);
@@ -51,35 +51,35 @@ namespace EcoFishFrontend
 			Vector2 normalizedLabelPos = new Vector2(0.5f, 1.025f);
 			// Story
 			string[] buttonStoryTextureNames = { "Frontend/Buttons/Extras/IconoHistoria", "Frontend/Buttons/Extras/IconoHistoriaPressed", "Frontend/Buttons/Extras/IconoHistoriaPressed" };
-			this.storyButton = new ButtonWithText(this, buttonStoryTextureNames, new Vector2(0.2f, 0.525f), LocalizationManager.Instance["ID_STORY"], normalizedLabelPos, fontName, GUILocation.Relative);
+			this.storyButton = new ButtonWithText(this, buttonStoryTextureNames, new Vector2(0.2f, 0.525f), LocalizationManager.Instance["ID_STORY"], normalizedLabelPos, fontName, GUILocation.Center);
 			this.storyButton.Scale = ButtonsScale;
 			this.storyButton.TextScale = 0.8f;
 			this.storyButton.ShadowTextDisplacement = 1;
 			this.AddControl(this.storyButton);
 			// Enemies
 			string[] buttonEnemiesTextureNames = { "Frontend/Buttons/Extras/IconoEnemies", "Frontend/Buttons/Extras/IconoEnemiesPressed", "Frontend/Buttons/Extras/IconoEnemiesPressed" };
-			this.enemiesInfoButton = new ButtonWithText(this, buttonEnemiesTextureNames, new Vector2(0.4f, 0.425f), LocalizationManager.Instance["ID_ENEMIES_STORY"], normalizedLabelPos, fontName, GUILocation.Relative);
+			this.enemiesInfoButton = new ButtonWithText(this, buttonEnemiesTextureNames, new Vector2(0.4f, 0.425f), LocalizationManager.Instance["ID_ENEMIES_STORY"], normalizedLabelPos, fontName, GUILocation.Center);
 			this.enemiesInfoButton.Scale = ButtonsScale;
 			this.enemiesInfoButton.TextScale = 0.8f;
 			this.enemiesInfoButton.ShadowTextDisplacement = 1;
 			this.AddControl(this.enemiesInfoButton);
 			// Postcards
 			string[] buttonPostcardsTextureNames = { "Frontend/Buttons/Extras/IconoPostcards", "Frontend/Buttons/Extras/IconoPostcardsPressed", "Frontend/Buttons/Extras/IconoPostcardsPressed" };
-			this.postcardsButton = new ButtonWithText(this, buttonPostcardsTextureNames, new Vector2(0.6f, 0.425f), LocalizationManager.Instance["ID_POSTCARDS"], normalizedLabelPos, fontName, GUILocation.Relative);
+			this.postcardsButton = new ButtonWithText(this, buttonPostcardsTextureNames, new Vector2(0.6f, 0.425f), LocalizationManager.Instance["ID_POSTCARDS"], normalizedLabelPos, fontName, GUILocation.Center);
 			this.postcardsButton.Scale = ButtonsScale;
 			this.postcardsButton.TextScale = 0.8f;
 			this.postcardsButton.ShadowTextDisplacement = 1;
 			this.AddControl(this.postcardsButton);
 			// Credits
 			string[] buttonCreditsTextureNames = { "Frontend/Buttons/Extras/IconoCredits", "Frontend/Buttons/Extras/IconoCreditsPressed", "Frontend/Buttons/Extras/IconoCreditsPressed" };
-			this.creditsButton = new ButtonWithText(this, buttonCreditsTextureNames, new Vector2(0.8f, 0.525f), LocalizationManager.Instance["ID_CREDITS"], normalizedLabelPos, fontName, GUILocation.Relative);
+			this.creditsButton = new ButtonWithText(this, buttonCreditsTextureNames, new Vector2(0.8f, 0.525f), LocalizationManager.Instance["ID_CREDITS"], normalizedLabelPos, fontName, GUILocation.Center);
 			this.creditsButton.Scale = ButtonsScale;
 			this.creditsButton.TextScale = 0.8f;
 			this.creditsButton.ShadowTextDisplacement = 1;
 			this.AddControl(this.creditsButton);
 			// Back
 			string[] buttonBackTextureNames = { "Frontend/Buttons/iconoAtras", "Frontend/Buttons/iconoAtrasPressed", "Frontend/Buttons/iconoAtrasPressed" };
-			this.backButton = new Button(this, buttonBackTextureNames, new Vector2(0.5f, 0.9f), GUILocation.Relative);
+			this.backButton = new Button(this, buttonBackTextureNames, new Vector2(0.5f, 0.9f), GUILocation.Center);
 			this.backButton.Scale = 0.7f;
 			this.AddControl(this.backButton);
 

@@ -52,7 +52,7 @@ namespace EcoFishFrontend
             : base(content, graphics, spriteBatch, inputManager,
                     windowRect, setupInfo, "Game Mode Screen", backgroundScene)
         {
-            ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_SELECT_GAME_MODE"], Color.White, Color.Black, 2, new Vector2(.5f, .1f), GUILocation.ProportioalWindowCenter);
+            ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_SELECT_GAME_MODE"], Color.White, Color.Black, 2, new Vector2(.5f, .1f), GUILocation.Center);
             this.AddControl(title);
             title.HidingOffset = new Vector2(0, -1.0f);
 
@@ -60,7 +60,7 @@ namespace EcoFishFrontend
 
             normalGameButton = new ButtonWithText(this, new string[] { "Frontend/Buttons/GameModes/IconoAdventure", "Frontend/Buttons/GameModes/IconoAdventurePressed", "Frontend/Buttons/GameModes/IconoAdventurePressed" },
                 new Vector2(.5f, .375f), LocalizationManager.Instance["ID_ADVENTURE_GAME"], new Vector2(.5f, 1.025f),
-                fontKey, GUILocation.ProportioalWindowCenter);
+                fontKey, GUILocation.Center);
             normalGameButton.Scale = 1.5f;
             normalGameButton.TextScale = 0.8f;
             normalGameButton.ShadowTextDisplacement = 1;
@@ -68,7 +68,7 @@ namespace EcoFishFrontend
 
             timeTrialButton = new ButtonWithText(this, new string[] { "Frontend/Buttons/GameModes/IconoTimeTrial", "Frontend/Buttons/GameModes/IconoTimeTrialPressed", "Frontend/Buttons/GameModes/IconoTimeTrialPressed" },
                 new Vector2(.25f, .475f), LocalizationManager.Instance["ID_TIME_TRIAL"], new Vector2(.5f, 1.025f),
-                fontKey, GUILocation.ProportioalWindowCenter);
+                fontKey, GUILocation.Center);
             timeTrialButton.Scale = ButtonsScale;
             timeTrialButton.TextScale = 0.8f;
             timeTrialButton.ShadowTextDisplacement = 1;
@@ -76,7 +76,7 @@ namespace EcoFishFrontend
 
             coinsButton = new ButtonWithText(this, new string[] { "Frontend/Buttons/GameModes/IconoTreasureHunt", "Frontend/Buttons/GameModes/IconoTreasureHuntPressed", "Frontend/Buttons/GameModes/IconoTreasureHuntPressed" },
                 new Vector2(.75f, .475f), LocalizationManager.Instance["ID_COINS_GAME"], new Vector2(.5f, 1.025f),
-                fontKey, GUILocation.ProportioalWindowCenter);
+                fontKey, GUILocation.Center);
             coinsButton.Scale = ButtonsScale;
             coinsButton.TextScale = 0.8f;
             coinsButton.ShadowTextDisplacement = 1;
@@ -84,7 +84,7 @@ namespace EcoFishFrontend
 
             tutorialButton = new ButtonWithText(this, new string[] { "Frontend/Buttons/GameModes/IconoTutorial", "Frontend/Buttons/GameModes/IconoTutorialPressed", "Frontend/Buttons/GameModes/IconoTutorialPressed" },
                 new Vector2(.5f, .65f), LocalizationManager.Instance["ID_TUTORIAL"], new Vector2(.5f, 1.025f),
-                fontKey, GUILocation.ProportioalWindowCenter);
+                fontKey, GUILocation.Center);
             tutorialButton.Scale = 1f;
             tutorialButton.TextScale = 0.7f;
             tutorialButton.ShadowTextDisplacement = 1;
@@ -98,7 +98,7 @@ namespace EcoFishFrontend
                      LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"],
                      Color.Red, Color.Black, 2,
                      new Vector2(.5f, .15f),
-                     GUILocation.ProportioalWindowCenter);
+                     GUILocation.Center);
 
             unlockedLabel.Visible = false;
             this.AddControl(unlockedLabel);
@@ -107,7 +107,7 @@ namespace EcoFishFrontend
             backButton = new Button(this,
                                     new string[] { "Frontend/Buttons/iconoAtras", "Frontend/Buttons/iconoAtrasPressed", "Frontend/Buttons/iconoAtrasPressed" },
                                     new Vector2(.5f, .9f),
-                                    GUILocation.ProportioalWindowCenter);
+                                    GUILocation.Center);
 
             backButton.Scale = 0.7f;
             this.AddControl(backButton);
@@ -118,14 +118,14 @@ namespace EcoFishFrontend
             // The label starts at "0" and is replaced in Activate with the real total.
             gameModeStarsLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", "0", Color.White, Color.Black, 1,
                                                  new Vector2(.88f, .05f),
-                                                 GUILocation.ProportionalTopRight);
+                                                 GUILocation.TopRight);
 
             this.AddControl(gameModeStarsLabel);
 
 
             // The height is multiplied by the aspect ratio so the star icon stays square in
             // proportional window units. At 16:9 the size is 0.025 by about 0.0444.
-            starLabel = new Label(this , "Frontend/Labels/StarFull", new Vector2(.92f,.05f),new Vector2(.025f , aspectRatio * .025f), GUILocation.ProportionalTopRight);
+            starLabel = new Label(this , "Frontend/Labels/StarFull", new Vector2(.92f,.05f),new Vector2(.025f , aspectRatio * .025f), GUILocation.TopRight);
             this.AddControl(starLabel);
 
 
@@ -291,7 +291,7 @@ namespace EcoFishFrontend
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
             //ignore these events if keyboard is not the active input type
-            if (activeInputType != InputType.KeyboardEvents) return;
+            if (activeInputType != InputType.Keyboard) return;
 
 
             if (args.key == Keys.Escape)

@@ -33,9 +33,9 @@ namespace EcoFishFrontend
             base(content, graphics, spriteBatch, inputManager, windowRect, setupInfo, "Graphics Settings Changed Message", backgroundScene)
         {
             ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_GRAPHICS_SETTINGS_HAVE_CHANGED"], Color.White, Color.Black, 2,
-                new Vector2(0.5f, 0.3f), GUILocation.Proportional);
+                new Vector2(0.5f, 0.3f), GUILocation.Center);
             ShadowTextLabel subtitle1 = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_YOU_NEED_TO_RESTART_TO_TAKE_EFFECT"], Color.White, Color.Black, 2,
-                new Vector2(0.5f, 0.4f), GUILocation.Proportional);
+                new Vector2(0.5f, 0.4f), GUILocation.Center);
 
             // Three entries each, one for each button state, matching the three images used by
             // image buttons.
@@ -54,10 +54,10 @@ namespace EcoFishFrontend
             };
             
             quitButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_QUIT_GAME"],
-                scales, colors, new Vector2(0.25f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.2f, 0.06f), GUILocation.Proportional);
+                scales, colors, new Vector2(0.25f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.2f, 0.06f), GUILocation.Center);
 
             menuButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_GO_BACK_TO_MENU"],
-                scales, colors, new Vector2(0.75f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.2f, 0.06f), GUILocation.Proportional);
+                scales, colors, new Vector2(0.75f, 0.6f), "Frontend/Buttons/ItemMenu", new Vector2(0.2f, 0.06f), GUILocation.Center);
 
             quitButton.SetAnimationScale(true, 0.1f, 0.5f);
             menuButton.SetAnimationScale(true, 0.1f, 0.5f);
@@ -94,7 +94,7 @@ namespace EcoFishFrontend
 
             // The bound includes Gamepad5, which adds (int)Gamepad5 + 1 entries; 6 is only the
             // starting capacity.
-            for (int i = 0; i <= (int)InputType.Gamepad5; ++i)
+            for (int i = 0; i <= (int)InputType.Keyboard; ++i)
             {
                 buttonsInputTypes.Add((InputType)i);
             }

@@ -156,7 +156,7 @@ namespace EcoFishFrontend
 
             // Only KeyboardPlayerOne gets the Esc/Enter hints. Every other input type, including
             // KeyboardPlayerTwo, is shown the gamepad A/B hints.
-            if (inputType == InputType.KeyboardPlayerOne)
+            if (inputType == InputType.Keyboard)
             {
                 backLabel.Text = LocalizationManager.Instance["ID_ESC_TO_GO_BACK"];
                 nextLabel.Text = LocalizationManager.Instance["ID_ENTER_TO_NEXT_SCREEN"];
@@ -209,7 +209,7 @@ namespace EcoFishFrontend
         {
             // Keys are ignored unless the screen was opened from KeyboardPlayerOne, which matches
             // the Esc/Enter wording set in Activate. Any other key does nothing.
-            if (activeInputType != InputType.KeyboardPlayerOne) return;
+            if (activeInputType != InputType.Keyboard) return;
 
             if(args.key == Keys.Escape)
             {

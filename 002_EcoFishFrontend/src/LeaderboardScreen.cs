@@ -82,7 +82,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.5f, 0.075f),
-				GUILocation.Up);
+				GUILocation.Center);
 			AddControl(title);
 
             levelName = new ShadowTextLabel(this,
@@ -92,7 +92,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.5f, 0.15f),
-				GUILocation.Up);
+				GUILocation.Center);
 			AddControl(levelName);
 
 			backLabel = new ShadowTextLabel(this,
@@ -102,7 +102,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.25f, 0.9f),
-				GUILocation.Up);
+				GUILocation.Center);
 
             upDownLabel = new ShadowTextLabel(this,
 				"Fonts/FrontendMediumFont",
@@ -111,7 +111,7 @@ namespace EcoFishFrontend
 				Color.Black,
 				2,
 				new Vector2(0.5f, 0.85f),
-				GUILocation.Up);
+				GUILocation.Center);
 			AddControl(backLabel);
 
 			ShadowTextLabel PositionLabel = new ShadowTextLabel(this,
@@ -176,12 +176,12 @@ namespace EcoFishFrontend
 		{
 			base.Activate(inputType);
 
-			if (inputType == InputType.KEYBOARD)
+			if (inputType == InputType.Keyboard)
 			{
 				backLabel.Text = LocalizationManager.Instance["ID_PRESS_ESC_TO_GO_BACK_TO_MENU"];
 				upDownLabel.Text = LocalizationManager.Instance["ID_USE_KEYS_TO_CHANGE_LEADERBOARD"];
 			}
-			else if (inputType == InputType.MOUSE)
+			else if (inputType == InputType.Keyboard)
 			{
 				backLabel.Text = "!!!";
 				upDownLabel.Text = "???";
@@ -260,7 +260,7 @@ namespace EcoFishFrontend
 		public void OnKeyReleased(object sender, KeyEventArgs args)
 		{
 			// Avoid this if the Input isn't keyboard
-			if (activeInputType != InputType.KEYBOARD)
+			if (activeInputType != InputType.Keyboard)
 				return;
 
 			if (args.key == Keys.Escape)

@@ -61,7 +61,7 @@ namespace EcoFishFrontend
             String[] buttonBackTextures = new String[] { "Frontend/Buttons/iconoAtras", "Frontend/Buttons/iconoAtrasPressed", "Frontend/Buttons/iconoAtrasPressed" };
 
             // Create controls and add them to the control collection
-            backButton = new Button(this, buttonBackTextures, new Vector2(0.5f, 0.9f), GUILocation.CENTER);
+            backButton = new Button(this, buttonBackTextures, new Vector2(0.5f, 0.9f), GUILocation.Center);
             backButton.Scale = 0.7f;
             AddControl(backButton);
             backButton.HidingOffset = new Vector2(0f, 1.2f);
@@ -79,7 +79,7 @@ namespace EcoFishFrontend
 
             // Number of total stars required 
             levelLockedLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"],
-                 Color.LightCoral, Color.Black, 2, new Vector2(0.5f, 0.8f), GUILocation.CENTER);
+                 Color.LightCoral, Color.Black, 2, new Vector2(0.5f, 0.8f), GUILocation.Center);
             levelLockedLabel.Enabled = false;
             AddControl(levelLockedLabel);
 
@@ -91,10 +91,10 @@ namespace EcoFishFrontend
                 float aspectRatio = (float)WindowRect.Width / (float)WindowRect.Height;
 
                 gameModeStarsLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", "0",
-                    Color.White, Color.Black, 2, new Vector2(0.88f, 0.05f), GUILocation.CENTER_RIGHT);
+                    Color.White, Color.Black, 2, new Vector2(0.88f, 0.05f), GUILocation.TopRight);
                 AddControl(gameModeStarsLabel);
 
-                starLabel = new Label(this, "Frontend/Labels/StarFull", new Vector2(0.92f, 0.05f), new Vector2(0.025f, aspectRatio * 0.025f), GUILocation.CENTER_RIGHT);
+                starLabel = new Label(this, "Frontend/Labels/StarFull", new Vector2(0.92f, 0.05f), new Vector2(0.025f, aspectRatio * 0.025f), GUILocation.TopRight);
                 AddControl(starLabel);
             }
 
@@ -272,7 +272,7 @@ namespace EcoFishFrontend
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
             // Keyboard input counts only when the screen was activated with keyboard input.
-            if (activeInputType != InputType.KEYBOARD)
+            if (activeInputType != InputType.Keyboard)
                 return;
 
             if (args.key == Keys.Escape)

@@ -75,7 +75,7 @@ namespace EcoFishFrontend
             Vector2 SmallButtonsTextOffsetDir = new Vector2(0.5f, 1.15f);
 
             // Imagen de la cabecera.
-            Label fishLogoLabel = new Label(this, "Frontend/Labels/logo512", new Vector2(0.5f, 0.2f), GUILocation.InUpperCenter);
+            Label fishLogoLabel = new Label(this, "Frontend/Labels/logo512", new Vector2(0.5f, 0.2f), GUILocation.Center);
             // The logo hides upward. Play hides up, shop left, extras and options right, and exit
             // down, matching the signs of each HidingOffset.
             fishLogoLabel.HidingOffset = new Vector2(0f, -1.2f);
@@ -85,7 +85,7 @@ namespace EcoFishFrontend
             // Botón de jugar
             playButton = new ButtonWithText(this, new String[] { 
                 "Frontend/Buttons/MainMenu/IconoPlay", "Frontend/Buttons/MainMenu/IconoPlayPressed", "Frontend/Buttons/MainMenu/IconoPlayPressed" },
-                                                        new Vector2(0.5f, 0.475f), LocalizationManager.Instance["ID_PLAY"], BigButtonsTextOffsetDir, menuFont, GUILocation.InUpperCenter);
+                                                        new Vector2(0.5f, 0.475f), LocalizationManager.Instance["ID_PLAY"], BigButtonsTextOffsetDir, menuFont, GUILocation.Center);
             // Play uses the main scale (0.8), a bit smaller than the secondary shop and extras
             // buttons (0.85).
             playButton.HidingOffset = new Vector2(0f, -1f);
@@ -97,7 +97,7 @@ namespace EcoFishFrontend
             // Botón de Tienda
             shopButton = new ButtonWithText(this, new String[] { 
                 "Frontend/Buttons/MainMenu/IconoStore", "Frontend/Buttons/MainMenu/IconoStorePressed", "Frontend/Buttons/MainMenu/IconoStorePressed" },
-                                                        new Vector2(0.3f, 0.675f), LocalizationManager.Instance["ID_SHOP"], BigButtonsTextOffsetDir, menuFont, GUILocation.InUpperCenter);
+                                                        new Vector2(0.3f, 0.675f), LocalizationManager.Instance["ID_SHOP"], BigButtonsTextOffsetDir, menuFont, GUILocation.Center);
             // Shop and extras mirror each other around x = 0.5 (0.3 and 0.7), and their hiding
             // offsets are mirrored too.
             shopButton.HidingOffset = new Vector2(-1.2f, 0.2f);
@@ -109,7 +109,7 @@ namespace EcoFishFrontend
             // Botón de extras
             extrasButton = new ButtonWithText(this, new String[] { 
                 "Frontend/Buttons/MainMenu/IconoExtras", "Frontend/Buttons/MainMenu/IconoExtrasPressed", "Frontend/Buttons/MainMenu/IconoExtrasPressed" }, 
-                                                        new Vector2(0.7f, 0.675f), LocalizationManager.Instance["ID_EXTRAS"], BigButtonsTextOffsetDir, menuFont, GUILocation.InUpperCenter);
+                                                        new Vector2(0.7f, 0.675f), LocalizationManager.Instance["ID_EXTRAS"], BigButtonsTextOffsetDir, menuFont, GUILocation.Center);
             extrasButton.HidingOffset = new Vector2(1.2f, 0.2f);
             extrasButton.Scale = SecondaryButtonsScale;
             extrasButton.TextScale = BigIconsTextScale;
@@ -122,7 +122,7 @@ namespace EcoFishFrontend
             // so those two states look alike.
             optionsButton = new ButtonWithText(this, new String[] { 
                 "Frontend/Buttons/MainMenu/IconoOptions", "Frontend/Buttons/MainMenu/IconoOptionsPressed", "Frontend/Buttons/MainMenu/IconoOptionsPressed" }, 
-                                                        optionsButtonBasePos, LocalizationManager.Instance["ID_OPTIONS"], SmallButtonsTextOffsetDir, menuFont, GUILocation.InUpperCenter);
+                                                        optionsButtonBasePos, LocalizationManager.Instance["ID_OPTIONS"], SmallButtonsTextOffsetDir, menuFont, GUILocation.Center);
             optionsButton.HidingOffset = new Vector2(1.2f, 0f);
             // Options and exit share the minor scale (0.6).
             optionsButton.Scale = MinorButtonsScale;
@@ -133,7 +133,7 @@ namespace EcoFishFrontend
             // Botón de salir            
             exitButton = new Button(this, new String[] { 
                 "Frontend/Buttons/iconoAtras", "Frontend/Buttons/iconoAtrasPressed", "Frontend/Buttons/iconoAtrasPressed" }, 
-                                                        new Vector2(0.5f, 0.9f), GUILocation.InUpperCenter);
+                                                        new Vector2(0.5f, 0.9f), GUILocation.Center);
             exitButton.HidingOffset = new Vector2(0f, 1f);
             exitButton.Scale = MinorButtonsScale;
             AddControl(exitButton);
@@ -383,7 +383,7 @@ namespace EcoFishFrontend
         {
             // Escape counts only while the keyboard is the active input type, so a pad user's
             // session is not closed from the keyboard.
-            if (activeInputType != InputType.KEYBOARD)
+            if (activeInputType != InputType.Keyboard)
                 return;
 
             // Exit.

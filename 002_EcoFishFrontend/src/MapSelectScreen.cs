@@ -438,7 +438,7 @@ namespace EcoFishFrontend
 
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
-            if (this.activeInputType != InputType.KeyBoard)
+            if (this.activeInputType != InputType.Keyboard)
             {
                 return;
             }

@@ -36,7 +36,7 @@ namespace EcoFishFrontend
             ShadowTextLabel title = new ShadowTextLabel(
                 this, fontPath, LocalizationManager.Instance["ID_OPTIONS"],
                 Color.White, Color.Black, 2,
-                new Vector2(0.5f, 0.1f), GUILocation.HorizAlignCenter);
+                new Vector2(0.5f, 0.1f), GUILocation.Center);
             AddControl(title);
             title.HidingOffset = new Vector2(0.0f, -0.5f);
 
@@ -176,7 +176,7 @@ namespace EcoFishFrontend
                 rgba, shadowRGBA,
                 new Vector2(0.5f, height),
                 "Frontend/Buttons/ItemMenu",
-				new Vector2(0.25f, interline), GUILocation.HorizAlignCenter);
+				new Vector2(0.25f, interline), GUILocation.Center);
 			AddControl(resetProgressButton);
 
 			height += 0.1f;
@@ -190,7 +190,7 @@ namespace EcoFishFrontend
 			};
 			backButton = new Button(
 				this, backButtonTexturePaths, new Vector2(0.5f, 0.9f),
-				GUILocation.HorizAlignCenter);
+				GUILocation.Center);
             backButton.Scale = 0.7f;
 			AddControl(backButton);
 

@@ -96,31 +96,31 @@ namespace EcoFishFrontend
             base(content, graphics, spriteBatch, inputManager, windowRect, setupInfo, "Game Mode Screen", backgroundScene)
         {
             // Title
-            ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_POSTCARDS"], Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.TOP_CENTER);
+            ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_POSTCARDS"], Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Center);
             AddControl(title);
 
             // Postcard 1
             string[] imageFilenames = { "Frontend/Buttons/Postcards/IconoPostcards2", "Frontend/Buttons/Postcards/IconoPostcards2_pressed", "Frontend/Buttons/Postcards/IconoPostcards2_pressed" };
             // The pressed image is used twice in the array, presumably for both pressed and
             // focused states; the blocked image is shown while Locked is true.
-            postcard1Button = new RewardButton(this, imageFilenames, "Frontend/Buttons/Postcards/IconoPostcards_blocked", new Vector2(0.25f, 0.525f), GUILocation.MIDDLE_CENTER);
+            postcard1Button = new RewardButton(this, imageFilenames, "Frontend/Buttons/Postcards/IconoPostcards_blocked", new Vector2(0.25f, 0.525f), GUILocation.Center);
             postcard1Button.Scale = ButtonsScale;
             AddControl(postcard1Button);
             // Postcard 2
             imageFilenames = new string[] { "Frontend/Buttons/Postcards/IconoPostcards3", "Frontend/Buttons/Postcards/IconoPostcards3_pressed", "Frontend/Buttons/Postcards/IconoPostcards3_pressed" };
             // The middle card sits slightly higher (0.475 against 0.525) than the outer two,
             // giving the row a small arch.
-            postcard2Button = new RewardButton(this, imageFilenames, "Frontend/Buttons/Postcards/IconoPostcards_blocked", new Vector2(0.5f, 0.475f), GUILocation.MIDDLE_CENTER);
+            postcard2Button = new RewardButton(this, imageFilenames, "Frontend/Buttons/Postcards/IconoPostcards_blocked", new Vector2(0.5f, 0.475f), GUILocation.Center);
             postcard2Button.Scale = ButtonsScale;
             AddControl(postcard2Button);
             // Postcard 3
             imageFilenames = new string[] { "Frontend/Buttons/Postcards/IconoPostcards1", "Frontend/Buttons/Postcards/IconoPostcards1_pressed", "Frontend/Buttons/Postcards/IconoPostcards1_pressed" };
-            postcard3Button = new RewardButton(this, imageFilenames, "Frontend/Buttons/Postcards/IconoPostcards_blocked", new Vector2(0.75f, 0.525f), GUILocation.MIDDLE_CENTER);
+            postcard3Button = new RewardButton(this, imageFilenames, "Frontend/Buttons/Postcards/IconoPostcards_blocked", new Vector2(0.75f, 0.525f), GUILocation.Center);
             postcard3Button.Scale = ButtonsScale;
             AddControl(postcard3Button);
 
             // Label
-            needToUnlockLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", LocalizationManager.Instance["ID_POSTCARD_NOT_UNLOCKED"], Color.Red, Color.Black, 1, new Vector2(0.5f, 0.7f), GUILocation.MIDDLE_CENTER);
+            needToUnlockLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", LocalizationManager.Instance["ID_POSTCARD_NOT_UNLOCKED"], Color.Red, Color.Black, 1, new Vector2(0.5f, 0.7f), GUILocation.Center);
             // Hidden until an attempt to open a locked postcard; Activate hides it again so a
             // warning never carries over between visits.
             needToUnlockLabel.Visible = false;
@@ -137,7 +137,7 @@ namespace EcoFishFrontend
 
             // Back Button
             imageFilenames = new string[] { "Frontend/Buttons/iconoAtras", "Frontend/Buttons/iconoAtrasPressed", "Frontend/Buttons/iconoAtrasPressed" };
-            backButton = new Button(this, imageFilenames, new Vector2(0.5f, 0.9f), GUILocation.MIDDLE_CENTER);
+            backButton = new Button(this, imageFilenames, new Vector2(0.5f, 0.9f), GUILocation.Center);
             backButton.Scale = 0.7f;
             AddControl(backButton);
             // Animation
@@ -338,7 +338,7 @@ namespace EcoFishFrontend
         {
             // Escape only counts when the screen was activated by keyboard, so a key press does
             // not back out of a gamepad session.
-            if (activeInputType != InputType.KEYBOARD)
+            if (activeInputType != InputType.Keyboard)
             {
                 return;
             }

@@ -20,7 +20,7 @@ namespace EcoFishFrontend
         string lockedImageName;
         Texture2D lockedImage;
 
-        public RewardButton(Screen screen, string imageName, string lockedImageName, Vector2 pos) : this(screen, imageName, lockedImageName, pos, GUILocation.Absolute)
+        public RewardButton(Screen screen, string imageName, string lockedImageName, Vector2 pos) : this(screen, imageName, lockedImageName, pos, GUILocation.TopLeft)
         {
             
         }
@@ -32,7 +32,7 @@ namespace EcoFishFrontend
             this.lockedImageName = lockedImageName;
         }
 
-        public RewardButton(Screen screen, string[] imageNames, string lockedImageName, Vector2 pos) : this(screen, imageNames, lockedImageName, pos, GUILocation.Absolute)
+        public RewardButton(Screen screen, string[] imageNames, string lockedImageName, Vector2 pos) : this(screen, imageNames, lockedImageName, pos, GUILocation.TopLeft)
         {
 
         }
@@ -89,14 +89,14 @@ namespace EcoFishFrontend
 
             switch (location)
             {
-                case GUILocation.Absolute:
+                case GUILocation.TopLeft:
                     x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * imagePos.X);
                     y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * imagePos.Y);
                     break;
                 // Proportional places the image centre at the point, moving back by half the
                 // scaled size; for example a 200 px wide texture at scale 0.5 starts 50 px left of
                 // the point. Absolute uses the point as the top-left corner.
-                case GUILocation.Proportional:
+                case GUILocation.Center:
                     float currentScale = this.scale;
                     x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * imagePos.X) - (int)(0.5f * currentScale * image.Width);
                     y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * imagePos.Y) - (int)(0.5f * currentScale * image.Height);

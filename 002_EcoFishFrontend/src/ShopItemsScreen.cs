@@ -71,7 +71,7 @@ namespace EcoFishFrontend
             listItems = new ListStoreItemsControl(this, "Fonts/FrontendMediumFont",
                               new Vector2(0.5f, 0.5f),
                               new Vector2(0.7f, 0.63f),
-                              GUILocation.Upper);
+                              GUILocation.Center);
             listItems.ItemHeight = 0.15f;
 
             AddControl(listItems);
@@ -89,20 +89,20 @@ namespace EcoFishFrontend
             messageBoxBg = new Label(this, "Frontend/StoreItems/backgroundConfirmacionTienda",
                                new Vector2(0.5f, 0.4f),
                                new Vector2(0.75f, 0.45f),
-                               GUILocation.Upper);
+                               GUILocation.Center);
 
             messageBoxText1 = new ShadowTextLabel(this, "Fonts/FrontendMediumFont",
                                           LocalizationManager.Instance["ID_DO_YOU_WANT_TO_PURCHASE_"],
                                           Color.White, Color.Black,
                                           2,
                                           new Vector2(0.5f, 0.3f),
-                                          GUILocation.Upper);
+                                          GUILocation.Center);
             messageBoxText2 = new ShadowTextLabel(this, "Fonts/FrontendMediumFont",
                                           LocalizationManager.Instance["ID_FOR_"],
                                           Color.White, Color.Black,
                                           2,
                                           new Vector2(0.5f, 0.375f),
-                                          GUILocation.Upper);
+                                          GUILocation.Center);
 
             yesButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont",
                                                          LocalizationManager.Instance["ID_YES"],
@@ -110,27 +110,27 @@ namespace EcoFishFrontend
                                                          backgroundColorsForYesNoButtons,
                                                          new Vector2(0.25f, 0.5f),
                                                          "Frontend/Buttons/ItemMenu",
-                                                         new Vector2(0.15f, 0.06f), GUILocation.Upper);
+                                                         new Vector2(0.15f, 0.06f), GUILocation.Center);
             noButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont",
                                                          LocalizationManager.Instance["ID_NO"],
                                                          scaleForYesNoButtons,
                                                          backgroundColorsForYesNoButtons,
                                                          new Vector2(0.75f, 0.5f),
                                                          "Frontend/Buttons/ItemMenu",
-                                                         new Vector2(0.15f, 0.06f), GUILocation.Upper);
+                                                         new Vector2(0.15f, 0.06f), GUILocation.Center);
             okButton = new BackgroundShadowTextButton(this, "Fonts/FrontendBigFont",
                                                         LocalizationManager.Instance["ID_OK"],
                                                         scaleForYesNoButtons,
                                                         backgroundColorsForYesNoButtons,
                                                         new Vector2(0.5f, 0.5f),
                                                         "Frontend/Buttons/ItemMenu",
-                                                        new Vector2(0.15f, 0.06f), GUILocation.Upper);
+                                                        new Vector2(0.15f, 0.06f), GUILocation.Center);
 
             string[] facebookLikeButtonsResources = new string[] { "Frontend/Buttons/Store/IconoFacebook",
                                                                    "Frontend/Buttons/Store/IconoFacebookPressed",
                                                                    "Frontend/Buttons/Store/IconoFacebookPressed" };
             likeOnFacebookButton = new Button(this, facebookLikeButtonsResources, 
-                                              new Vector2(0.5f, 0.1f), GUILocation.Upper);
+                                              new Vector2(0.5f, 0.1f), GUILocation.Center);
             likeOnFacebookButton.Scale = 0.5f;
             // This is the offset applied when the screen hides. The like button and the back
             // button use opposite vertical directions.
@@ -147,7 +147,7 @@ namespace EcoFishFrontend
                                                    "Frontend/Buttons/iconoAtrasPressed" };
             backButton = new Button(this, backButtonResources,
                                     new Vector2(0.5f, 0.9f),
-                                    GUILocation.Upper);
+                                    GUILocation.Center);
             backButton.Scale = 0.7f;
             AddControl(backButton);
 

@@ -54,7 +54,7 @@ namespace EcoFishFrontend
         {
             // Title: Shop
             ShadowTextLabel titleLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_SHOP"],
-                Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.CENTER);
+                Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Center);
             AddControl(titleLabel);
             titleLabel.HidingOffset = new Vector2(0f, -1f);
 
@@ -72,7 +72,7 @@ namespace EcoFishFrontend
             // SHOP CHARACTERS
             String[] buttonShopCharacterTextures = new String[] { "Frontend/Buttons/Store/IconoBuyCharacters", "Frontend/Buttons/Store/IconoBuyCharactersPressed", "Frontend/Buttons/Store/IconoBuyCharactersPressed" };
             shopCharactersButton = new ButtonWithText(this, buttonShopCharacterTextures,
-               new Vector2(0.25f, 0.4f), LocalizationManager.Instance["ID_SHOP_CHARACTERS"], textOffset, fontPath, GUILocation.CENTER);
+               new Vector2(0.25f, 0.4f), LocalizationManager.Instance["ID_SHOP_CHARACTERS"], textOffset, fontPath, GUILocation.Center);
             shopCharactersButton.Scale = ButtonsScale;
             shopCharactersButton.TextScale = IconsTextScale;
             shopCharactersButton.ShadowTextDisplacement = 1;
@@ -81,7 +81,7 @@ namespace EcoFishFrontend
             // SHOP ITEMS
             String[] buttonShopItemsTextures = new String[] { "Frontend/Buttons/Store/IconoBuyItems", "Frontend/Buttons/Store/IconoBuyItemsPressed", "Frontend/Buttons/Store/IconoBuyItemsPressed" };
             shopItemsButton = new ButtonWithText(this, buttonShopItemsTextures,
-                new Vector2(0.75f, 0.4f), LocalizationManager.Instance["ID_SHOP_ITEMS"], textOffset, fontPath, GUILocation.CENTER);
+                new Vector2(0.75f, 0.4f), LocalizationManager.Instance["ID_SHOP_ITEMS"], textOffset, fontPath, GUILocation.Center);
             shopItemsButton.Scale = ButtonsScale;
             shopItemsButton.TextScale = IconsTextScale;
             shopItemsButton.ShadowTextDisplacement = 1;
@@ -90,7 +90,7 @@ namespace EcoFishFrontend
             // CONFIG PLAYER
             String[] buttonConfigPlayerTextures = new String[] { "Frontend/Buttons/MainMenu/IconoConfigPlayer", "Frontend/Buttons/MainMenu/IconoConfigPlayerPressed", "Frontend/Buttons/MainMenu/IconoConfigPlayerPressed" };
             configPlayerButton = new ButtonWithText(this, buttonConfigPlayerTextures,
-                new Vector2(0.5f, 0.65f), LocalizationManager.Instance["ID_CONFIG_PLAYER"], textOffset, fontPath, GUILocation.CENTER);
+                new Vector2(0.5f, 0.65f), LocalizationManager.Instance["ID_CONFIG_PLAYER"], textOffset, fontPath, GUILocation.Center);
             configPlayerButton.Scale = ButtonsScale;
             configPlayerButton.TextScale = IconsTextScale;
             configPlayerButton.ShadowTextDisplacement = 1;
@@ -99,7 +99,7 @@ namespace EcoFishFrontend
             // Back button
             String[] buttonBackTextures = new String[] { "Frontend/Buttons/iconoAtras", "Frontend/Buttons/iconoAtrasPressed", "Frontend/Buttons/iconoAtrasPressed" };
             backButton = new Button(this, buttonBackTextures,
-              new Vector2(0.5f, 0.9f), GUILocation.CENTER);
+              new Vector2(0.5f, 0.9f), GUILocation.Center);
             backButton.Scale = 0.7f;
             AddControl(backButton);
 
@@ -297,7 +297,7 @@ namespace EcoFishFrontend
 
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
-            if (activeInputType != InputType.KEYBOARD)
+            if (activeInputType != InputType.Keyboard)
                 return;
 
             if (args.key == Keys.Escape)

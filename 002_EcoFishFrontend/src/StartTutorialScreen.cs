@@ -83,7 +83,7 @@ namespace EcoFishFrontend
             // Four gamepads, keyboard and touch may all press these buttons, so any device can
             // answer the prompt.
             List<InputType> ValidInputs = new List<InputType>(6) 
-            { InputType.Game1, InputType.Game2, InputType.Game3, InputType.Game4, InputType.KeyBoard, InputType.Touch };
+            { InputType.Gamepad1, InputType.Gamepad2, InputType.Gamepad3, InputType.Gamepad4, InputType.Keyboard, InputType.Touch };
             yesButton.ValidInputTypes = ValidInputs;
             noButton.ValidInputTypes = ValidInputs;
         }

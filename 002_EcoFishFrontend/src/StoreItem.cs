@@ -341,7 +341,7 @@ namespace EcoFishFrontend
 
         public override void OnMouseUpdateEvent(object sender, MouseEventArgs args)
         {
-            if (!enabled || !ValidInputType (InputType.MOUSE))
+            if (!enabled || !ValidInputType (InputType.Keyboard))
             {
                 return;
             }
@@ -375,7 +375,7 @@ namespace EcoFishFrontend
 
         public override void OnLeftMouseButtonReleasedEvent(object sender, MouseEventArgs args)
         {
-            if (!enabled || !ValidInputType (InputType.MOUSE))
+            if (!enabled || !ValidInputType (InputType.Keyboard))
             {
                 return;
             }

@@ -57,33 +57,33 @@ namespace EcoFishFrontend
             base(content, graphics, spriteBatch, inputManager, windowRect, setupInfo, "Game Mode Screen", backgroundScene)
         {
             ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_STORY_REWARDS"], Color.White, Color.Black, 2,
-                new Vector2(0.5f, 0.1f), GUILocation.Proportional);
+                new Vector2(0.5f, 0.1f), GUILocation.Center);
             AddControl(title);
             title.HidingOffset = new Vector2(0.0f, -1.0f);
 
             // The pressed image is listed twice, so the last two button states share one texture.
             string[] chapter1Images = { "Frontend/Buttons/Story/1", "Frontend/Buttons/Story/1_pressed", "Frontend/Buttons/Story/1_pressed" };
-            chapter1Story = new RewardButton(this, chapter1Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.2f, 0.450f), GUILocation.Proportional);
+            chapter1Story = new RewardButton(this, chapter1Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.2f, 0.450f), GUILocation.Center);
             AddControl(chapter1Story);
 
             string[] chapter2Images = { "Frontend/Buttons/Story/2", "Frontend/Buttons/Story/2_pressed", "Frontend/Buttons/Story/2_pressed" };
-            chapter2Story = new RewardButton(this, chapter2Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.4f, 0.350f), GUILocation.Proportional);
+            chapter2Story = new RewardButton(this, chapter2Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.4f, 0.350f), GUILocation.Center);
             AddControl(chapter2Story);
 
             string[] chapter3Images = { "Frontend/Buttons/Story/3", "Frontend/Buttons/Story/3_pressed", "Frontend/Buttons/Story/3_pressed" };
-            chapter3Story = new RewardButton(this, chapter3Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.6f, 0.350f), GUILocation.Proportional);
+            chapter3Story = new RewardButton(this, chapter3Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.6f, 0.350f), GUILocation.Center);
             AddControl(chapter3Story);
 
             string[] chapter4Images = { "Frontend/Buttons/Story/4", "Frontend/Buttons/Story/4_pressed", "Frontend/Buttons/Story/4_pressed" };
-            chapter4Story = new RewardButton(this, chapter4Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.8f, 0.450f), GUILocation.Proportional);
+            chapter4Story = new RewardButton(this, chapter4Images, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.8f, 0.450f), GUILocation.Center);
             AddControl(chapter4Story);
 
             string[] finalImages = { "Frontend/Buttons/Story/final", "Frontend/Buttons/Story/final_pressed", "Frontend/Buttons/Story/final_pressed" };
-            finalStory = new RewardButton(this, finalImages, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.5f, 0.575f), GUILocation.Proportional);
+            finalStory = new RewardButton(this, finalImages, "Frontend/Buttons/Story/chapter_blocked", new Vector2(0.5f, 0.575f), GUILocation.Center);
             AddControl(finalStory);
 
             needToUnlockLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", LocalizationManager.Instance["ID_FINISH_CHAPTER_1_TO_UNLOCK"],
-                Color.Red, Color.Black, 1, new Vector2(0.5f, 0.7f), GUILocation.Proportional);
+                Color.Red, Color.Black, 1, new Vector2(0.5f, 0.7f), GUILocation.Center);
             needToUnlockLabel.Visible = false;
             AddControl(needToUnlockLabel);
             
@@ -101,7 +101,7 @@ namespace EcoFishFrontend
                                  "Frontend/Buttons/iconoAtrasPressed" };
             backButton = new Shared.GUI2D.Button(this,
                 images_,
-                new Vector2(0.5f, 0.9f), GUILocation.Proportional);
+                new Vector2(0.5f, 0.9f), GUILocation.Center);
             backButton.Scale = 0.7f;
             backButton.HidingOffset = new Vector2(0.0f, 1.0f);
             AddControl(backButton);
@@ -282,7 +282,7 @@ namespace EcoFishFrontend
         public void OnKeyReleased(object sender, KeyEventArgs args)
         {
             // Escape only counts while the keyboard and mouse are the active input.
-            if(activeInputType != InputType.MouseAndKeyboard)
+            if(activeInputType != InputType.Keyboard)
             {
                 return;
             }

@@ -56,7 +56,7 @@ namespace EcoFishFrontend
 
             // Create and add the controls
             congratulationsLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_CONGRATS_YOU_FINISHED_CHAPTER_IN_SURVIVAL_MODE"],
-                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.25f), GUILocation.CenterCenter);
+                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.25f), GUILocation.Center);
             AddControl(congratulationsLabel);
 
             scoreTextLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_SCORE"],
@@ -76,11 +76,11 @@ namespace EcoFishFrontend
             AddControl(topScoreLabel);
 
             newTopScoreLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_YOU_HAVE_ACHIEVED_NEW_TOP_SCORE_CHAPTER"],
-                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.7f), GUILocation.CenterCenter);
+                                          Color.White, Color.Black, 2, new Vector2(0.5f, 0.7f), GUILocation.Center);
             AddControl(newTopScoreLabel);
 
             backLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_ESC_TO_GO_BACK"],
-                                          Color.LightBlue, Color.Black, 2, new Vector2(0.5f, 0.9f), GUILocation.CenterCenter);
+                                          Color.LightBlue, Color.Black, 2, new Vector2(0.5f, 0.9f), GUILocation.Center);
             AddControl(backLabel);
         }
         #endregion

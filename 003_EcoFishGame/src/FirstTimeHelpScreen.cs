@@ -50,12 +50,12 @@ namespace EcoFishGame
 
             string fontCat = "Fonts/FrontendMediumFont";
 
-            ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_HOW_TO_PLAY"], Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.HCenter);
+            ShadowTextLabel title = new ShadowTextLabel(this, "Fonts/FrontendBigFont", LocalizationManager.Instance["ID_HOW_TO_PLAY"], Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Center);
             AddControl(title);
 
             // Starts with the gamepad prompt; Activate replaces the text once the real input type
             // is known.
-            nextLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", LocalizationManager.Instance["ID_A_TO_NEXT_SCREEN"], Color.LightBlue, Color.Black, 2, new Vector2(0.5f, 0.925f), GUILocation.HCenter);
+            nextLabel = new ShadowTextLabel(this, "Fonts/FrontendMediumFont", LocalizationManager.Instance["ID_A_TO_NEXT_SCREEN"], Color.LightBlue, Color.Black, 2, new Vector2(0.5f, 0.925f), GUILocation.Center);
             AddControl(nextLabel);
 
             // Keys/buttons to use Icons.
@@ -72,14 +72,14 @@ namespace EcoFishGame
             ShadowTextLabel movementLabel = new ShadowTextLabel(this, fontCat, LocalizationManager.Instance["ID_MOVE_LIGHTFISH_USING_KEYS"], Color.White, Color.Black, 2, new Vector2(0.1f, 0.17f));
             ShadowTextLabel orThumbstick = new ShadowTextLabel(this, fontCat, LocalizationManager.Instance["ID_OR_THE_THUMBSTICK"], Color.White, Color.Black, 2, new Vector2(0.1f, 0.22f));
 
-            Label leftThumbstickLabel = new Label(this, "Frontend/Labels/xboxControllerLeftThumbstick", new Vector2(0.325f, 0.24f), GUILocation.HCenter);
+            Label leftThumbstickLabel = new Label(this, "Frontend/Labels/xboxControllerLeftThumbstick", new Vector2(0.325f, 0.24f), GUILocation.Center);
             AddControl(movementLabel);
             AddControl(orThumbstick);
             AddControl(leftThumbstickLabel);
 
             // To create a thread...
             ShadowTextLabel threadLabel = new ShadowTextLabel(this, fontCat, LocalizationManager.Instance["ID_PRESS_CTRL_OR_TO_CREATE_LINE"], Color.White, Color.Black, 2, new Vector2(0.4f, 0.45f));
-            Label buttonALabel = new Label(this, "Frontend/Labels/xboxControllerButtonA", new Vector2(0.6f, 0.47f), GUILocation.HCenter);
+            Label buttonALabel = new Label(this, "Frontend/Labels/xboxControllerButtonA", new Vector2(0.6f, 0.47f), GUILocation.Center);
             ShadowTextLabel portionLabel = new ShadowTextLabel(this, fontCat, LocalizationManager.Instance["ID_ENCLOSE_PORTION_TO_GAIN_IT"], Color.White, Color.Black, 2, new Vector2(0.4f, 0.5f));
             AddControl(threadLabel);
             AddControl(portionLabel);

@@ -28,7 +28,7 @@ namespace EcoFishGame
             {
                 keyToPress = LocalizationManager.Instance["ID_ENTER_TO_CONTINUE"];
             }
-            else if (setupInfo.User.InputType == InputType.TouchScreen)
+            else if (setupInfo.User.InputType == InputType.Touch)
             {
                 keyToPress = LocalizationManager.Instance["ID_TOUCH_SCREEN_TO_CONTINUE"];
             }
@@ -41,22 +41,22 @@ namespace EcoFishGame
 
             String fontStr = "Fonts/FrontendMediumFont";
 
-            pressAToContinueLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", keyToPress, Color.White, Color.Black, 2, new Vector2(0.5f, 0.85f), GUILocation.Middle);
+            pressAToContinueLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", keyToPress, Color.White, Color.Black, 2, new Vector2(0.5f, 0.85f), GUILocation.Center);
             AddControl(pressAToContinueLabel);
 
             string imageSprite = helpDesc.Image;
-            image = new Label(this, imageSprite, new Vector2(0.5f, 0.3f), GUILocation.Middle);
+            image = new Label(this, imageSprite, new Vector2(0.5f, 0.3f), GUILocation.Center);
             AddControl(image);
 
-            ShadowTextLabel line1 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line1], Color.White, Color.Black, 2, new Vector2(0.5f, 0.55f), GUILocation.Middle);
+            ShadowTextLabel line1 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line1], Color.White, Color.Black, 2, new Vector2(0.5f, 0.55f), GUILocation.Center);
             AddControl(line1);
-            ShadowTextLabel line2 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line2], Color.White, Color.Black, 2, new Vector2(0.5f, 0.6f), GUILocation.Middle);
+            ShadowTextLabel line2 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line2], Color.White, Color.Black, 2, new Vector2(0.5f, 0.6f), GUILocation.Center);
             AddControl(line2);
-            ShadowTextLabel line3 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line3], Color.White, Color.Black, 2, new Vector2(0.5f, 0.65f), GUILocation.Middle);
+            ShadowTextLabel line3 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line3], Color.White, Color.Black, 2, new Vector2(0.5f, 0.65f), GUILocation.Center);
             AddControl(line3);
-            ShadowTextLabel line4 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line4], Color.White, Color.Black, 2, new Vector2(0.5f, 0.7f), GUILocation.Middle);
+            ShadowTextLabel line4 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line4], Color.White, Color.Black, 2, new Vector2(0.5f, 0.7f), GUILocation.Center);
             AddControl(line4);
-            ShadowTextLabel line5 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line5], Color.White, Color.Black, 2, new Vector2(0.5f, 0.75f), GUILocation.Middle);
+            ShadowTextLabel line5 = new ShadowTextLabel(this, fontStr, LocalizationManager.Instance[helpDesc.Line5], Color.White, Color.Black, 2, new Vector2(0.5f, 0.75f), GUILocation.Center);
             AddControl(line5);
         }
 

@@ -1335,12 +1335,12 @@ namespace EcoFishGame
         /// </summary>
         public void OnKeyReleasedEvent( object sender, KeyEventArgs args )
         {
-            if ( !ValidInputType( Shared.Input.InputType.KeyboardMouse ) )
+            if ( !ValidInputType( Shared.Input.InputType.Keyboard ) )
                 return;
 
             if ( args.key == Keys.Escape )
             {
-                SetPause( !Paused, InputType.KeyboardMouse );
+                SetPause( !Paused, InputType.Keyboard );
             }
         }
 
@@ -1368,7 +1368,7 @@ namespace EcoFishGame
             if ( x >= pauseIconRect.Left && x <= pauseIconRect.Right
                 && y >= pauseIconRect.Top && y <= pauseIconRect.Bottom )
             {
-                SetPause( true, Shared.Input.InputType.KeyboardMouse );
+                SetPause( true, Shared.Input.InputType.Keyboard );
                 return;
             }
         }
@@ -1376,8 +1376,8 @@ namespace EcoFishGame
         public void OnResumeGame()
         {
             pauseScreen.Deactivate();
-            // InputType.Undefined is passed because resuming does not activate the pause screen.
-            SetPause( false, InputType.Undefined );
+            // InputType.None is passed because resuming does not activate the pause screen.
+            SetPause( false, InputType.None );
         }
 
         /// <summary>

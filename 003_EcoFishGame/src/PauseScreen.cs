@@ -44,9 +44,9 @@ namespace EcoFishGame
                 "Frontend/Buttons/iconoPlaypressed" 
             };
 
-            backToMenuButton = new Button(this, backButtonSprites, new Vector2(0.2f, 0.5f), GUILocation.Middle);
-            restartButton = new Button(this, restartButtonSprites, new Vector2(0.5f, 0.5f), GUILocation.Middle);
-            resumeButton = new Button(this, playButtonSprites, new Vector2(0.8f, 0.5f), GUILocation.Middle);
+            backToMenuButton = new Button(this, backButtonSprites, new Vector2(0.2f, 0.5f), GUILocation.Center);
+            restartButton = new Button(this, restartButtonSprites, new Vector2(0.5f, 0.5f), GUILocation.Center);
+            resumeButton = new Button(this, playButtonSprites, new Vector2(0.8f, 0.5f), GUILocation.Center);
 
             backToMenuButton.Scale = 1f;
             restartButton.Scale = 1f;
@@ -140,7 +140,7 @@ namespace EcoFishGame
                     {
                         objectiveText = LocalizationManager.Instance["ID_KILL_A_PARTICULAR_ENEMY_TO_WIN"];
                         String targetEnemyIcon = WaitingToStartScreen.GetTargetEnemyIcon(desc.EnemyToKillToFinish);
-                        enemyTargetIcon = new Label(this, targetEnemyIcon, new Vector2(0.75f, 0.15f), GUILocation.Middle);
+                        enemyTargetIcon = new Label(this, targetEnemyIcon, new Vector2(0.75f, 0.15f), GUILocation.Center);
                         enemyTargetIcon.HidingOffset = new Vector2(0, -1.2f);
                         AddControl(enemyTargetIcon);
                         break;
@@ -162,7 +162,7 @@ namespace EcoFishGame
                                                       Color.Black, 
                                                       2, 
                                                       new Vector2(0.5f, 0.15f), 
-                                                      GUILocation.Middle);
+                                                      GUILocation.Center);
             levelObjectiveLabel.Scale = 0.9f;
             levelObjectiveLabel.HidingOffset = new Vector2(0, -1.2f);
             AddControl(levelObjectiveLabel);

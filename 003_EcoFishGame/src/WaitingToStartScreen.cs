@@ -30,7 +30,7 @@ namespace EcoFishGame
             {
                 LabelText = LocalizationManager.Instance["ID_PRESS_ENTER_TO_START"];
             }
-            else if (setupInfo.User.InputType == InputType.TouchScreen)
+            else if (setupInfo.User.InputType == InputType.Touch)
             {
                 LabelText = LocalizationManager.Instance["ID_TOUCH_SCREEN_TO_START"];
             }

@@ -95,12 +95,12 @@ namespace EcoFishGame
                                 Color.Black, 2, new Vector2(0.2f, 0.3f));
             scoreGameLabel =
                 new ShadowTextLabel(this, scoreLabelFont, "0", Color.White, Color.Black, 2, new Vector2(0.6f, 0.3f),
-                                    GUILocation.Left);
+                                    GUILocation.TopLeft);
             rewardTextLabel =
                 new ShadowTextLabel(this, scoreLabelFont, LocalizationManager.Instance["ID_REWARD"], Color.White, Color.Black, 2,
                                 new Vector2(0.2f, 0.4f));
             rewardLabel =
-                new ShadowTextLabel(this, scoreLabelFont, "0", Color.White, Color.Black, 2, new Vector2(0.6f, 0.4f), GUILocation.Left);
+                new ShadowTextLabel(this, scoreLabelFont, "0", Color.White, Color.Black, 2, new Vector2(0.6f, 0.4f), GUILocation.TopLeft);
                 
             doubloonIcon =
                     new Label(this, "Icons/Doubloon_Small", new Vector2(0.61f, 0.41f));
@@ -110,7 +110,7 @@ namespace EcoFishGame
                                 Color.Black, 2, new Vector2(0.15f, 0.5f));
             scoreSurvivalTotalLabel =
                 new ShadowTextLabel(this, scoreLabelFont, "0", Color.White, Color.Black, 2, new Vector2(0.6f, 0.5f),
-                                    GUILocation.Left);
+                                    GUILocation.TopLeft);
 
             AddControl(scoreGameTextLabel);
             AddControl(scoreGameLabel);
@@ -128,7 +128,7 @@ namespace EcoFishGame
                                 new Vector2(0.2f, 0.65f));
             topScoreLabel =
                 new ShadowTextLabel(this, scoreLabelFont, "0", Color.White, Color.Black, 2, new Vector2(0.6f, 0.65f),
-                                    GUILocation.Left);
+                                    GUILocation.TopLeft);
             
             AddControl(beatenTopScoreLabel);
             AddControl(topScoreTextLabel);

@@ -280,7 +280,7 @@ namespace Shared.GUI2D
 
         public override void OnMouseUpdateEvent(Object sender, MouseEventArgs args)
         {
-            if (!enabled || !this.ValidInputType(InputType.Mouse))
+            if (!enabled || !this.ValidInputType(InputType.Keyboard))
                 return;
 
             // Hovering gains or loses focus, and holding the left button inside shows the pressed
@@ -297,7 +297,7 @@ namespace Shared.GUI2D
 
         public override void OnLeftMouseButtonReleasedEvent(Object sender, MouseEventArgs args)
         {
-            if (!enabled || !this.ValidInputType(InputType.Mouse))
+            if (!enabled || !this.ValidInputType(InputType.Keyboard))
                 return;
 
             // The click fires only if the release happens inside the button. Pressing inside and
@@ -328,7 +328,7 @@ namespace Shared.GUI2D
 
         public virtual void OnKeyReleased(Object sender, KeyEventArgs args)
         {
-            if (!enabled || !this.ValidInputType(InputType.Mouse))
+            if (!enabled || !this.ValidInputType(InputType.Keyboard))
                 return;
 
             // The focused button fires when Enter is released.
@@ -392,7 +392,7 @@ namespace Shared.GUI2D
         protected bool ValidInputType(InputType inputType)
         {
             bool ret = true;
-            // With the list empty and Activate(InputType.Mouse), only Mouse is accepted. With a
+            // With the list empty and Activate(InputType.Keyboard), only Mouse is accepted. With a
             // non-empty list, any listed type is accepted whatever Activate was given.
             if (validInputTypes.Count > 0)
             {
