@@ -92,41 +92,41 @@ namespace EcoFish
         }
 
 
-        public EcoFish.Achievements.EcoFishAchievement GetAchievement(AchievementType type)
+        public EcoFishAchievement GetAchievement(AchievementType type)
         {
-            return (EcoFish.Achievements.EcoFishAchievement)achievements[(int)type];
+            return (EcoFishAchievement)achievements[(int)type];
         }
 
 
         private void CreateAchievements()
         {
-            base.achievements = new EcoFish.Achievements.EcoFishAchievement[(int)AchievementType.NumAchievements];
+            base.achievements = new EcoFishAchievement[(int)AchievementType.NumAchievements];
 
 
-            base.achievements[(int)AchievementType.ScreenCleared] = new EcoFish.Achievements.ScreenCleared(this);
-            base.achievements[(int)AchievementType.ScreenClearedTimeTrial] = new EcoFish.Achievements.ScreenClearedTimeTrial(this);
-            base.achievements[(int)AchievementType.ScreenClearedCoins] = new EcoFish.Achievements.ScreenClearedCoins(this);
-            base.achievements[(int)AchievementType.TutorialFinished] = new EcoFish.Achievements.TutorialFinished(this);
-            base.achievements[(int)AchievementType.AllStarsInScreen] = new EcoFish.Achievements.AllStarsInScreen(this);
-            base.achievements[(int)AchievementType.EnemyKilled] = new EcoFish.Achievements.EnemyKilled(this);
-            base.achievements[(int)AchievementType.KillEnemyLevelComplete] = new EcoFish.Achievements.KillEnemyLevelComplete(this);
-            base.achievements[(int)AchievementType.KillAllEnemysLevelComplete] = new EcoFish.Achievements.KillAllEnemiesLevelComplete(this);
-            base.achievements[(int)AchievementType.Chapter1Completed] = new EcoFish.Achievements.Chapter1Completed(this);
-            base.achievements[(int)AchievementType.Chapter2Completed] = new EcoFish.Achievements.Chapter2Completed(this);
-            base.achievements[(int)AchievementType.Chapter3Completed] = new EcoFish.Achievements.Chapter3Completed(this);
-            base.achievements[(int)AchievementType.GameCompletedNormal] = new EcoFish.Achievements.GameCompletedNormal(this);
-            base.achievements[(int)AchievementType.GameCompletedTimeTrial] = new EcoFish.Achievements.GameCompletedTimeTrial(this);
-            base.achievements[(int)AchievementType.GameCompletedCoins] = new EcoFish.Achievements.GameCompletedCoins(this);
-            base.achievements[(int)AchievementType.AllStarsGameNormal] = new EcoFish.Achievements.AllStarsGameNormal(this);
-            base.achievements[(int)AchievementType.AllStarsGameTimeTrial] = new EcoFish.Achievements.AllStarsGameTimeTrial(this);
-            base.achievements[(int)AchievementType.AllStarsGameCoins] = new EcoFish.Achievements.AllStarsGameCoins(this);
-            base.achievements[(int)AchievementType.FinishWith4Enemies] = new EcoFish.Achievements.FinishWith4Enemies(this);
-            base.achievements[(int)AchievementType.FinishWitn1SecLeft] = new EcoFish.Achievements.FinishWitn1SecLeft(this);
-            base.achievements[(int)AchievementType.FinishWithCrab] = new EcoFish.Achievements.FinishWithCrab(this);
-            base.achievements[(int)AchievementType.FinishKillingJustTheEnemy] = new EcoFish.Achievements.FinishKillingJustTheEnemy(this);
-            base.achievements[(int)AchievementType.FinishWith95Perc] = new EcoFish.Achievements.FinishWith95Perc(this);
-            base.achievements[(int)AchievementType.DressUpFish] = new EcoFish.Achievements.DressUpFish(this);
-            base.achievements[(int)AchievementType.DayOfTheSeaAchievemnt] = new EcoFish.Achievements.DayOfTheSea(this);
+            base.achievements[(int)AchievementType.ScreenCleared] = new ScreenCleared(this);
+            base.achievements[(int)AchievementType.ScreenClearedTimeTrial] = new ScreenClearedTimeTrial(this);
+            base.achievements[(int)AchievementType.ScreenClearedCoins] = new ScreenClearedCoins(this);
+            base.achievements[(int)AchievementType.TutorialFinished] = new TutorialFinished(this);
+            base.achievements[(int)AchievementType.AllStarsInScreen] = new AllStarsInScreen(this);
+            base.achievements[(int)AchievementType.EnemyKilled] = new EnemyKilled(this);
+            base.achievements[(int)AchievementType.KillEnemyLevelComplete] = new KillEnemyLevelComplete(this);
+            base.achievements[(int)AchievementType.KillAllEnemysLevelComplete] = new KillAllEnemiesLevelComplete(this);
+            base.achievements[(int)AchievementType.Chapter1Completed] = new Chapter1Completed(this);
+            base.achievements[(int)AchievementType.Chapter2Completed] = new Chapter2Completed(this);
+            base.achievements[(int)AchievementType.Chapter3Completed] = new Chapter3Completed(this);
+            base.achievements[(int)AchievementType.GameCompletedNormal] = new GameCompletedNormal(this);
+            base.achievements[(int)AchievementType.GameCompletedTimeTrial] = new GameCompletedTimeTrial(this);
+            base.achievements[(int)AchievementType.GameCompletedCoins] = new GameCompletedCoins(this);
+            base.achievements[(int)AchievementType.AllStarsGameNormal] = new AllStarsGameNormal(this);
+            base.achievements[(int)AchievementType.AllStarsGameTimeTrial] = new AllStarsGameTimeTrial(this);
+            base.achievements[(int)AchievementType.AllStarsGameCoins] = new AllStarsGameCoins(this);
+            base.achievements[(int)AchievementType.FinishWith4Enemies] = new FinishWith4Enemies(this);
+            base.achievements[(int)AchievementType.FinishWitn1SecLeft] = new FinishWitn1SecLeft(this);
+            base.achievements[(int)AchievementType.FinishWithCrab] = new FinishWithCrab(this);
+            base.achievements[(int)AchievementType.FinishKillingJustTheEnemy] = new FinishKillingJustTheEnemy(this);
+            base.achievements[(int)AchievementType.FinishWith95Perc] = new FinishWith95Perc(this);
+            base.achievements[(int)AchievementType.DressUpFish] = new DressUpFish(this);
+            base.achievements[(int)AchievementType.DayOfTheSeaAchievemnt] = new DayOfTheSea(this);
 
 
             // Empty slots are skipped. Every created achievement reports its unlock to
@@ -178,11 +178,16 @@ namespace EcoFish
 
         public void Load()
         {
+            LoadFromTxtFile();
+            AchievementsReady = true;
         }
 
 
         public void Save()
         {
+            BackgroundWorker saveWorker = new BackgroundWorker();
+            saveWorker.DoWork += SaveBackgroundWorker;
+            saveWorker.RunWorkerAsync();
         }
 
 
@@ -216,7 +221,7 @@ namespace EcoFish
 
             for (int i = 0; i < achievements.Length; ++i)
             {
-                EcoFish.Achievements.EcoFishAchievement achievement = achievements[i] as EcoFish.Achievements.EcoFishAchievement;
+                EcoFishAchievement achievement = achievements[i] as EcoFishAchievement;
 
                 if (achievement != null && achievement.IsAchieved)
                 {
@@ -268,6 +273,7 @@ namespace EcoFish
 
         public void OnAchievementAchieved(BaseAchievement achievement)
         {
+            Save();
         }
 
     }

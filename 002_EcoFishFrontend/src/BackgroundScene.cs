@@ -290,7 +290,7 @@ namespace EcoFishFrontend
             // draw the performance metrics if the global flag is enabled
             if(RenderDebugInfo)
             {
-            	renderer.Parameters.Metrics = ProfilerMetrics.SampleAverage;
+            	renderer.Parameters.Metrics = ProfilerMetrics.AverageTime;
             	renderer.Render(drawer);
             }
 			

@@ -92,7 +92,7 @@ namespace EcoFishFrontend
             // is Active.
             timer += elapsedInSecs;
 
-            if (State == ScreenState.Active)
+            if (State == ScreenState.Normal)
             {
                 // Once past 4 seconds this branch runs on every Active frame, so
                 // ScreenFinishedEvent keeps firing until a handler changes the screen's state.

@@ -236,7 +236,7 @@ namespace EcoFishFrontend
         protected override void SetHidingProportionToControls(float t)
         {
             base.SetHidingProportionToControls(t);
-            if ((State == ScreenState.Shown) || (State == ScreenState.Showing))
+            if ((State == ScreenState.Normal) || (State == ScreenState.Activating))
             {
                 // Only moves the fish while showing or shown, so a hiding screen leaves the fish
                 // where it was.
@@ -316,8 +316,8 @@ namespace EcoFishFrontend
 
                 switch (info.ItemType)
                 {
-                    case ItemShoppingType.HAT: ownedHats.Add(info); break;
-                    case ItemShoppingType.FACE_ITEM: ownedFaceItems.Add(info);  break;
+                    case ItemShoppingType.Hat: ownedHats.Add(info); break;
+                    case ItemShoppingType.Face: ownedFaceItems.Add(info);  break;
                 }
             }
         }

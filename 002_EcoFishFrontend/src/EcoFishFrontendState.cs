@@ -328,13 +328,13 @@ namespace EcoFishFrontend
             {
                 switch (setupInfo.GameFinishedInfo.ScreenAfterGame)
                 {
-                    case ScreenAfterGame.Lose:
+                    case ScreenAfterGame.InitialScreen:
                         levelToShow = (int)EcoFishFrontendState.ScreenTypes.InitialScreen;
                         break;
-                    case ScreenAfterGame.GoToMainMenu:
+                    case ScreenAfterGame.MainMenu:
                         levelToShow = (int)EcoFishFrontendState.ScreenTypes.MainMenu;
                         break;
-                    case ScreenAfterGame.GoToLevelSelect:
+                    case ScreenAfterGame.LevelSection:
                         {
                             if (setupInfo.GameType == GameType.CoinsGame)
                                 levelToShow = (int)EcoFishFrontendState.ScreenTypes.CoinsLevelSelect;
@@ -342,7 +342,7 @@ namespace EcoFishFrontend
                                 levelToShow = (int)EcoFishFrontendState.ScreenTypes.NormalLevelSelect;
                         }
                         break;
-                    case ScreenAfterGame.WinChapter:
+                    case ScreenAfterGame.ChapterFinishedScreen:
                         levelToShow = (int)EcoFishFrontendState.ScreenTypes.ChapterStoryScreen;
                         // LevelSet is increased before the reward is unlocked and saved, so the
                         // reward id is the new level set value. For example, winning in level set
@@ -357,7 +357,7 @@ namespace EcoFishFrontend
                         // After a chapter is won, its story screen leads into normal level select.
                         chapterStoryScreen.NextScreen = ScreenTypes.NormalLevelSelect;
                         break;
-                    case ScreenAfterGame.SurvivalChapterFinished:
+                    case ScreenAfterGame.SurvivalChapterFinishedScreen:
                         levelToShow = (int)EcoFishFrontendState.ScreenTypes.SurvivalChapterFinishedScreen;
                         break;
                     // A first launch, and any outcome not listed here, falls through to the
@@ -402,7 +402,7 @@ namespace EcoFishFrontend
             if (activeScreen != null)
             {
                 activeScreen.FinishedDeactivating -= OnFinishedDeactivatingScreen;
-                activeScreen.State = Screen.ScreenState.Off;
+                activeScreen.State = Screen.ScreenState.Inactive;
                 activeScreen = null;
             }
 
@@ -883,7 +883,7 @@ namespace EcoFishFrontend
 
         public void OnGoToTimeTrial(EcoFishScreen sender)
         {
-            setupInfo.GameType = GameType.TimeTrialGame;
+            setupInfo.GameType = GameType.TimeTrial;
             ChangeScreen(screens[(int)ScreenTypes.NormalLevelSelect]);
         }
 
@@ -1048,21 +1048,21 @@ namespace EcoFishFrontend
             ShopItemsScreen shopItemsScreen = (ShopItemsScreen)screens[(int)ScreenTypes.ShopItemsScreen];
             // A single items screen serves every shop category. The category must be set before it
             // activates.
-            shopItemsScreen.ShopItemType = ShopItemType.Character;
+            shopItemsScreen.ShopItemType = ShopItemType.Characters;
             ChangeScreen(shopItemsScreen);
         }
 
         public void OnGoToShopSkins(EcoFishScreen sender)
         {
             ShopItemsScreen shopItemsScreen = (ShopItemsScreen)screens[(int)ScreenTypes.ShopItemsScreen];
-            shopItemsScreen.ShopItemType = ShopItemType.Skin;
+            shopItemsScreen.ShopItemType = ShopItemType.Costumes;
             ChangeScreen(shopItemsScreen);
         }
 
         public void OnGoToShopItems(EcoFishScreen sender)
         {
             ShopItemsScreen shopItemsScreen = (ShopItemsScreen)screens[(int)ScreenTypes.ShopItemsScreen];
-            shopItemsScreen.ShopItemType = ShopItemType.Item;
+            shopItemsScreen.ShopItemType = ShopItemType.Items;
             ChangeScreen(shopItemsScreen);
         }
 

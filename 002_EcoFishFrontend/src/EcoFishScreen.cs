@@ -28,6 +28,11 @@ namespace EcoFishFrontend
         /// </summary>
         public const string CoinIconFilename = "Icons/Doubloon_Small";
 
+        /// <summary>
+        /// The medium size font of the frontend
+        /// </summary>
+        protected const string mediumFontPath = "Fonts/FrontendMediumFont";
+
         #endregion CONSTS
 
         /// <summary>

@@ -298,9 +298,9 @@ namespace EcoFishFrontend
 		/// <param name="args">Parameters of the event that has ocurred</param>
 		public void OnStoryButtonPressed(System.Object sender, System.EventArgs args)
 		{
-			// GameType is set before StoryEvent is raised, so listeners already see GameType.Story
+			// GameType is set before StoryEvent is raised, so listeners already see the adventure game
 			// when they handle the event.
-			setupInfo.GameType = GameType.Story;
+			setupInfo.GameType = GameType.NormalGame;
 
 			if (StoryEvent != null)
 				StoryEvent(this);

@@ -8,9 +8,7 @@ using Shared.GameStateMachine;
 using Shared.Graphics;
 using Shared.GUI2D;
 using Shared.Particles;
-using Shared.StateEngine;
 using EcoFishFrontend;
-using EcoFishLogic;
 using Shared.Input;
 
 

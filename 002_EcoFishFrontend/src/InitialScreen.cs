@@ -201,7 +201,7 @@ namespace EcoFishFrontend
 
             // Input timers and the state machine advance only in the fully active state, not
             // during transitions.
-            if (base.State != Shared.GUI2D.Screen.ScreenState.Active)
+            if (base.State != Shared.GUI2D.Screen.ScreenState.Normal)
             {
                 // The rest of the update is for active state.
                 return;

@@ -110,9 +110,9 @@ namespace EcoFishFrontend
             float wantedValue = currTargetSize;
             switch (buttonState)
             {
-                case GUIButtonState.Unpressed: wantedValue = sizes[0]; break;
+                case GUIButtonState.Idle: wantedValue = sizes[0]; break;
                 case GUIButtonState.Pressed: wantedValue = sizes[1]; break;
-                case GUIButtonState.Hover: wantedValue = sizes[2]; break;
+                case GUIButtonState.Focused: wantedValue = sizes[2]; break;
             }
 
             // Reset the easing clock only when the target actually changes. Otherwise the button
@@ -151,13 +151,13 @@ namespace EcoFishFrontend
 
             switch (buttonState)
             {
-                case GUIButtonState.Unpressed:
+                case GUIButtonState.Idle:
                     t = images[0];
                     break;
                 case GUIButtonState.Pressed:
                     t = images[1];
                     break;
-                case GUIButtonState.Hover:
+                case GUIButtonState.Focused:
                     t = images[2];
                     break;
             }
@@ -226,12 +226,12 @@ namespace EcoFishFrontend
 
             // The number and its shadow are offset by -1 and +1 pixels. This produces a 2-pixel
             // diagonal drop shadow.
-            Vector2 pos = new Vector2(tx + 0.5f * (sizeX - stringSize.X)-1, ty + heightRatio * (sizeY - stringSize.Y)-1);
+            Vector2 posNumber = new Vector2(tx + 0.5f * (sizeX - stringSize.X)-1, ty + heightRatio * (sizeY - stringSize.Y)-1);
 
             Vector2 posShadow = new Vector2(tx + 0.5f * (sizeX - stringSize.X) + 1, ty + heightRatio * (sizeY - stringSize.Y) + 1);
             screen.SpriteBatch.DrawString(font, s, posShadow, 
                 ShadowNumberColor, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
-            screen.SpriteBatch.DrawString(font, s, pos, NumberColor, 
+            screen.SpriteBatch.DrawString(font, s, posNumber, NumberColor, 
                 0, Vector2.Zero, scale, SpriteEffects.None, 0);
 
             if (showRating)
@@ -339,9 +339,9 @@ namespace EcoFishFrontend
 
             switch (rating)
             {
-                case GameRating.Good: ret = Color.LightGreen; break;
-                case GameRating.Medium: ret = Color.Lavender; break;
-                case GameRating.Bad: ret = Color.Violet; break;
+                case GameRating.A: ret = Color.LightGreen; break;
+                case GameRating.B: ret = Color.Lavender; break;
+                case GameRating.C: ret = Color.Violet; break;
                 default:
                     ret = Color.Red; break;
             }

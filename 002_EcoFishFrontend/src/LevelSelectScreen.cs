@@ -122,16 +122,16 @@ namespace EcoFishFrontend
             // Texts
             switch (setupInfo.GameType)
             {
-                case GameType.kAdventureMode:
+                case GameType.NormalGame:
                     gameModeLabel.Text = LocalizationManager.Instance["ID_ADVENTURE_GAME"];
                     break;
-                case GameType.kTimeTrial:
+                case GameType.TimeTrial:
                     gameModeLabel.Text = LocalizationManager.Instance["ID_TIME_TRIAL"];
                     break;
-                case GameType.kSurvival:
+                case GameType.Survival:
                     gameModeLabel.Text = LocalizationManager.Instance["ID_SURVIVAL"];
                     break;
-                case GameType.kCoins:
+                case GameType.CoinsGame:
                     gameModeLabel.Text = LocalizationManager.Instance["ID_COINS_GAME"];
                     break;
             }
@@ -235,7 +235,7 @@ namespace EcoFishFrontend
         private void DoStartGame()
         {
             // If we are in the middle of a transition effect
-            if(State == ScreenState.TRANSITION_ON)
+            if(State == ScreenState.Activating)
                 return;
 
             int levelid = levelSelector.SelectionIndex;
@@ -247,7 +247,7 @@ namespace EcoFishFrontend
                 // level.
                 setupInfo.LevelSet = levelSelector.SelectionIndex;
 
-                if (setupInfo.GameType != GameType.kSurvival)
+                if (setupInfo.GameType != GameType.Survival)
                 {
                     if (StartGame != null)
                         StartGame(this);

@@ -182,7 +182,7 @@ namespace EcoFishFrontend
 		/// </summary>
 		public override void LoadResources()
 		{
-			bool coinsGame = gameMode == GameType.coinsGame;
+			bool coinsGame = gameMode == GameType.CoinsGame;
 
 			font = screen.ContentManager.Load<SpriteFont>(fontName);
 			lockedImage = screen.ContentManager.Load<Texture2D>("Frontend/Labels/locked");
@@ -394,13 +394,11 @@ namespace EcoFishFrontend
 				int indexLevel = i * 15 - 1;
 				// Levels are always read from the normal game list, whatever the given mode.
 				LevelUserRecords levelInfo = User.GetLevelInfo(LevelManager.Instance.NormalGameLevels[indexLevel].Name);
-				if (gameMode == GameType.normalGame && levelInfo.BestScoreNormal == 0)
+				if (gameMode == GameType.NormalGame && levelInfo.BestScoreNormal == 0)
 					return;
-				if (gameMode == GameType.timedGame && levelInfo.BestScoreTimeTrial == 0)
+				if (gameMode == GameType.TimeTrial && levelInfo.BestScoreTimeTrial == 0)
 					return;
-				if (gameMode == GameType.coinsGame && levelInfo.BestScoreCoinsGame == 0)
-					return;
-				if (gameMode == GameType.multiplayer)
+				if (gameMode == GameType.CoinsGame && levelInfo.BestScoreCoinsGame == 0)
 					return;
 				selectionIndex = i;
 			}
@@ -505,7 +503,7 @@ namespace EcoFishFrontend
 			float levelSetVisibilityProportion = 1f - HidingProportion;
 			Color c = new Color(TextColor.R, TextColor.G, TextColor.B, (int)(255f * levelSetVisibilityProportion));
 			string levelSetName;
-			if (gameMode == GameType.coinsGame)
+			if (gameMode == GameType.CoinsGame)
 				levelSetName = LocalizationManager.Instance["ID_COINS_CHAPTER_" + selectionIndex.ToString()];
 			else
 				levelSetName = LocalizationManager.Instance["ID_ADVENTURE_CHAPTER_" + selectionIndex.ToString() + "_NAME"];

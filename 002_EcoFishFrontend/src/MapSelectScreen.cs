@@ -250,7 +250,7 @@ namespace EcoFishFrontend
 			ReadOnlyCollection<LevelDesc> descriptions;
 			switch (gameMode)
 			{						
-                case GameType.EcoCoinGame:
+                case GameType.CoinsGame:
                     descriptions = LevelManager.Instance.CoinsGameLevels;
                     break;
                 default:
@@ -273,7 +273,7 @@ namespace EcoFishFrontend
             ReadOnlyCollection<LevelDesc> descriptions;
             switch (this.setupInfo.GameType)
             {
-                case GameType.EcoCoinGame:
+                case GameType.CoinsGame:
                     descriptions = levelMgr.CoinsGameLevels;
                     break;
                 default:
@@ -350,7 +350,7 @@ namespace EcoFishFrontend
         {
             switch (this.setupInfo.GameType)
             {
-                case GameType.Normal:
+                case GameType.NormalGame:
                     numStars = records.StarsNormal;
                     topScore = records.BestScoreNormal;
                     return;
@@ -358,12 +358,9 @@ namespace EcoFishFrontend
                     numStars = records.StarsTimeTrial;
                     topScore = records.BestScoreTimeTrial;
                     return;
-                case GameType.EcoCoinGame:
+                case GameType.CoinsGame:
                     numStars = records.StarsCoinsGame;
                     topScore = records.BestScoreCoinsGame;
-                    return;
-                case GameType.Editor:
-                    numStars = 0; topScore = 0;
                     return;
                 default:
                     numStars = 0; topScore = 0;
@@ -377,7 +374,7 @@ namespace EcoFishFrontend
         }
 
         /// <summary>
-        /// Best score of a level in the current set, for the current game type. Editor and unknown
+        /// Best score of a level in the current set, for the current game type. Other
         /// types give 0.
         /// </summary>
         private int GetBestScoreLevel(int buttonIndex)
@@ -392,13 +389,13 @@ namespace EcoFishFrontend
  
                 switch (this.setupInfo.GameType)
                 {
-                    case GameType.Normal:
+                    case GameType.NormalGame:
                         best = levelRecords.BestScoreNormal;
                         break;
                     case GameType.TimeTrial:
                         best = levelRecords.BestScoreTimeTrial;
                         break;
-                    case GameType.EcoCoinGame:
+                    case GameType.CoinsGame:
                         best = levelRecords.BestScoreCoinsGame;
                         break;
                 }
@@ -418,9 +415,7 @@ namespace EcoFishFrontend
 
                 switch (this.setupInfo.GameType)
                 {
-                    case GameType.Editor:
-                        break;
-                    case GameType.Normal:
+                    case GameType.NormalGame:
                         bestScore = levelRecords.BestScoreNormal;
                         numStars = levelRecords.StarsNormal;
                         break;
@@ -428,7 +423,7 @@ namespace EcoFishFrontend
                         bestScore = levelRecords.BestScoreTimeTrial;
                         numStars = levelRecords.StarsTimeTrial;
                         break;
-                    case GameType.EcoCoinGame:
+                    case GameType.CoinsGame:
                         bestScore = levelRecords.BestScoreCoinsGame;
                         numStars = levelRecords.StarsCoinsGame;
                         break;

@@ -290,11 +290,11 @@ namespace EcoFishFrontend
                     FillCharactersItemsList();
                     listItems.SortItemsPerPrice();
                     break;
-                case ShopItemType.Costume:
+                case ShopItemType.Costumes:
                     FillCostumesItemsList();
                     listItems.SortItemsPerPrice();
                     break;
-                case ShopItemType.Dress:
+                case ShopItemType.Items:
                     FillDressItemsList();
                     listItems.SortItemsPerPrice();
                     break;
@@ -408,7 +408,7 @@ namespace EcoFishFrontend
                 case ShopItemType.Characters:
                     ShowMessageBoxCharacterPurchase((CharacterShoppingInfo) purchaseItem);
                     break;
-                case ShopItemType.Dress:
+                case ShopItemType.Items:
                     ShowMessageBoxItemPurchase((ItemShoppingInfo) purchaseItem);
                     break;
             }
@@ -661,7 +661,7 @@ namespace EcoFishFrontend
                         }
                     }
                     break;
-                case ShopItemType.Dress:
+                case ShopItemType.Items:
                     {
                         ItemShoppingInfo itemInfo = purchaseItem as ItemShoppingInfo;
                         if (itemInfo != null)
@@ -765,7 +765,7 @@ namespace EcoFishFrontend
                 case ShopItemType.Characters:
                     purchaseItem = shoppingInfo.GetCharacterShoppingInfo(item.Id);
                     break;
-                case ShopItemType.Dress:
+                case ShopItemType.Items:
                     purchaseItem = shoppingInfo.GetItemShoppingInfo(item.Id);
                     break;
             }

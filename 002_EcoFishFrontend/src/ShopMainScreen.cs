@@ -7,7 +7,6 @@ using Shared.Input;
 using Shared.GUI2D;
 using Logic;
 using Shared.Localization;
-using Logic.ShopItems;
 using Shared.Graphics;
 using Microsoft.Xna.Framework.Content;
 using EcoFishSetupInfo;

@@ -10,9 +10,7 @@ using Microsoft.Xna.Framework.Media;
 using Shared.Graphics;
 using Shared.Utils;
 
-using EcoFishInputActions;
 using Graphics;
-using EcoFishContent;
 using EcoFishSetupInfo;
 
 namespace EcoFishFrontend
@@ -92,8 +90,8 @@ namespace EcoFishFrontend
             // RenderJumpingFishes and ResetJumpingFish index this array, so they need LoadContent
             // to have run first.
             jumpingFishes = new JumpingFish[3];
-            jumpingFishes[0] = new JumpingFish(setupInfo, particleManager, camera, "player");
-            jumpingFishes[1] = new JumpingFish(setupInfo, particleManager, camera, "Wanderer");
+            jumpingFishes[0] = new JumpingFish(setupInfo, particleManager, camera, "player", false);
+            jumpingFishes[1] = new JumpingFish(setupInfo, particleManager, camera, "Wanderer", false);
             jumpingFishes[2] = new JumpingFish(setupInfo, particleManager, camera, "Ping Pong", true);
         }
 

@@ -313,9 +313,9 @@ namespace EcoFishFrontend
 
             switch (buttonState)
             {
-                case GUIButtonState.NORMAL: return normalColor;
-                case GUIButtonState.FOCUSED: return focusedColor;
-                case GUIButtonState.PRESSED: return focusedColor;
+                case GUIButtonState.Idle: return normalColor;
+                case GUIButtonState.Focused: return focusedColor;
+                case GUIButtonState.Pressed: return focusedColor;
             }
             return normalColor;
         }
@@ -369,7 +369,7 @@ namespace EcoFishFrontend
             // itself fires on release.
             if (result && args.leftButton)
             {
-                ButtonState = GUIButtonState.PRESSED;
+                ButtonState = GUIButtonState.Pressed;
             }
         }
 

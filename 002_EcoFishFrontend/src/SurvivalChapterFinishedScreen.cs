@@ -10,7 +10,6 @@ using Shared.ResourceManagement;
 
 using Shared.Graphics;
 using Shared;
-using Shared.SceneGraph;
 using Shared.Input;
 using EcoFishSetupInfo;
 using Microsoft.Xna.Framework.GamerServices;

@@ -18,7 +18,6 @@ namespace EcoFishGame
     /// <summary>
     /// Game-level notifications; each one passes the raising game instance to the handler.
     /// </summary>
-    public delegate void GameEventDelegate(EcoFishGame syrovio);
     public delegate void EnemyDeathDelegate(EcoFishGame syrovio, Vector2 position, bool byFriend, Color enemyColor);
     public delegate void PortionDeathDelegate(EcoFishGame syrovio, Vector2 position);
     public delegate void CoinPickedDelegate(EcoFishGame syrovio, Vector2 position);
@@ -331,7 +330,7 @@ namespace EcoFishGame
         {
             if (DebugRenderProfiler) 
             {
-                profilerRenderer.Parameters.Metrics = ProfilerMetrics.MetricTimings;
+                profilerRenderer.Parameters.Metrics = ProfilerMetrics.AverageTime;
                 profilerRenderer.Parameters.YOffset = -0.1f;
                 
                 profilerRenderer.Render(Drawer);
@@ -498,7 +497,7 @@ namespace EcoFishGame
             {
                 switch (GameType)
                 {
-                    case GameType.Normal:
+                    case GameType.NormalGame:
                         CheckNormalGameFinishingConditions();
                         break;
 
@@ -506,7 +505,7 @@ namespace EcoFishGame
                         CheckTimeTrialGameFinishingConditions();
                         break;
 
-                    case GameType.Coins:
+                    case GameType.CoinsGame:
                         CheckCoinsGameFinishingConditions();
                         break;
 
@@ -523,7 +522,7 @@ namespace EcoFishGame
             LevelFinishCondition finishingCondition = setupInfo.Level.FinishingCondition;
             switch (finishingCondition)
             {
-                case LevelFinishCondition.PercentageCovered:
+                case LevelFinishCondition.PercentageFilled:
                     {
                         // Total check.
                         float uncoveredPercentage = 1.0f - ((float)canvas.UncoveredArea / (float)canvas.TotalArea);
@@ -537,7 +536,7 @@ namespace EcoFishGame
                     {
                         // Enemy win checks apply only in the Update state, so a count of zero in
                         // another state does not end the level.
-                        if (enemiesManager.CurrState == EnemiesManager.State.Update)
+                        if (enemiesManager.CurrState == EnemiesManager.State.Playing)
                         {
                             if (enemiesManager.NumActiveEnemiesAlive == 0)
                             {
@@ -546,9 +545,9 @@ namespace EcoFishGame
                         }
                         break;
                     }
-                    case LevelFinishCondition.KillSpecificEnemyType:
+                    case LevelFinishCondition.KillParticularEnemy:
                     {
-                        if (enemiesManager.CurrState == EnemiesManager.State.Update)
+                        if (enemiesManager.CurrState == EnemiesManager.State.Playing)
                         {
                             EnemyType enemyTypeToKill = setupInfo.Level.EnemyToKillToFinish;
                             
@@ -591,7 +590,7 @@ namespace EcoFishGame
 
         private void CheckCoinsGameFinishingConditions()
         {
-            if (enemiesManager.CurrState == EnemiesManager.State.Update)
+            if (enemiesManager.CurrState == EnemiesManager.State.Playing)
             {
                 // Check you've got all the coins to win the game!
                 int numCoinsAlive = 0;
@@ -600,7 +599,7 @@ namespace EcoFishGame
                 for (int i = 0; i < enemiesManager.NumEnemies; i++)
                 {
                     BaseEnemy enemy = enemiesManager.GetEnemy(i);
-                    if ((enemy.Type == EnemyType.Coin) && !enemy.Dead)
+                    if ((enemy.Type == EnemyType.Collectable) && !enemy.Dead)
                     {
                         ++numCoinsAlive;
                     }                                

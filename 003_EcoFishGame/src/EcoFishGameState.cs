@@ -224,8 +224,8 @@ namespace EcoFishGame
         {
             if (active && (int)args.Gamer.PlayerIndex == (int)User.InputType)
             {
-                setupInfo.GameFinishedInfo.FinishReason = GameFinishReason.PlayerSignedIn;
-                setupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.Menu;
+                setupInfo.GameFinishedInfo.FinishReason = GameFinishReason.QuitThroughMenu;
+                setupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.MainMenu;
                 OnGameFinished(this);
             }
         }
@@ -234,8 +234,8 @@ namespace EcoFishGame
         {
             if (active && (int)args.Gamer.PlayerIndex == (int)User.InputType)
             {
-                setupInfo.GameFinishedInfo.FinishReason = GameFinishReason.PlayerSignedIn;
-                setupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.Menu;
+                setupInfo.GameFinishedInfo.FinishReason = GameFinishReason.QuitThroughMenu;
+                setupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.MainMenu;
                 OnGameFinished(this);
             }
         }

@@ -10,15 +10,6 @@ namespace EcoFishGame
     using Shared.Graphics;
     using Shared.ResourceManagement;
     using Shared.Input;
-    #region Delegate
-
-    /// <summary>
-    /// Parameterless callback used by screens and the in-game UI to signal a transition; the game
-    /// class subscribes its own handlers to it.
-    /// </summary>
-    public delegate void InGameScreensDelegate();
-
-    #endregion Delegate
     /// <summary>
     /// Help screen shown before play. It never changes screen itself, it only raises LeaveScreen
     /// and leaves the transition to whoever subscribed.

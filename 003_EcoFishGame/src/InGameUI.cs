@@ -19,9 +19,6 @@ using EcoFishGame.Tutorial;
 
 namespace EcoFishGame
 {
-    public delegate void InGameScreensDelegate();
-    public delegate void InGameUIDelegate( InGameUI gameUI );
-
     public class InGameUI
     {
         public const int ScorePerLifeLeft = 5000;
@@ -406,7 +403,7 @@ namespace EcoFishGame
         private void LoadTargetEnemyTexture()
         {
             GameSetupInfo setupInfo = this.game.SetupInfo;
-            if ( setupInfo.Level.FinishingCondition == LevelFinishCondition.KillTargetEnemy )
+            if ( setupInfo.Level.FinishingCondition == LevelFinishCondition.KillParticularEnemy )
             {
                 string enemyIconName =
                     WaitingToStartScreen.GetTargetEnemyIcon( setupInfo.Level.EnemyToKillToFinish );
@@ -684,7 +681,7 @@ namespace EcoFishGame
         {
             // Only completed games are recorded. A lose or exit returns -1, which callers show as
             // the top score.
-            if ( game.SetupInfo.GameFinishedInfo.FinishReason != GameFinishReason.Completed )
+            if ( game.SetupInfo.GameFinishedInfo.FinishReason != GameFinishReason.PlayerWins )
             {
                 return -1;
             }
@@ -699,7 +696,7 @@ namespace EcoFishGame
             int bestScoreGameMode = -1;
             switch ( game.SetupInfo.GameType )
             {
-                case GameType.Normal:
+                case GameType.NormalGame:
                     {
                         //save the best score for this level in the normal game mode
                         if ( currLevelRecords.BestScoreNormal < score )
@@ -723,7 +720,7 @@ namespace EcoFishGame
                     }
                     break;
 
-                case GameType.Coins:
+                case GameType.CoinsGame:
                     {
                         //save the best score
                         if ( currLevelRecords.BestScoreCoinsGame < score )
@@ -735,7 +732,7 @@ namespace EcoFishGame
                     }
                     break;
 
-                case GameType.Endless:
+                case GameType.Survival:
                     {
                         //save best score for this endless session
                         int totalScore = score + game.SetupInfo.SurvivalInfo.TotalScore;
@@ -776,7 +773,7 @@ namespace EcoFishGame
 
             switch ( gameType )
             {
-                case GameType.Normal:
+                case GameType.NormalGame:
                     {
                         if ( nextLevelIndex < levelManager.TotalNormalGameLevels )
                         {
@@ -798,7 +795,7 @@ namespace EcoFishGame
                     }
                     break;
 
-                case GameType.Endless:
+                case GameType.Survival:
                     {
                         if ( nextLevelIndex < LevelManager.Instance.TotalNormalGameLevels )
                         {
@@ -809,7 +806,7 @@ namespace EcoFishGame
                     }
                     break;
 
-                case GameType.Coins:
+                case GameType.CoinsGame:
                     if ( nextLevelIndex < LevelManager.Instance.TotalCoinsGameLevels )
                     {
                         LevelUserRecords userModesInfo =
@@ -834,14 +831,14 @@ namespace EcoFishGame
             // instead, so the two can differ.
             int numStars = GetStarsFromScore( score );
 
-            game.SetupInfo.GameFinishedInfo.FinishReason = GameFinishReason.Completed;
+            game.SetupInfo.GameFinishedInfo.FinishReason = GameFinishReason.PlayerWins;
             game.SetupInfo.GameFinishedInfo.PlayerScore = score;
             game.SetupInfo.GameFinishedInfo.NumStars = numStars;
-            game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.FinishGameScreen;
+            game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.LevelSection;
 
             this.game.Canvas.Finished = true;
 
-            // Must run after FinishReason is set to Completed just above, otherwise the save
+            // Must run after FinishReason is set to PlayerWins just above, otherwise the save
             // returns -1 and stores nothing.
             int bestScore = SaveGameResultsInUserInfo( score );
             // The reward shown is computed again from the same score. It matches the credits that
@@ -860,7 +857,7 @@ namespace EcoFishGame
 
             this.game.PlayerManager.GetPlayer( 0 ).TouchInputManager.Deactivate();
 
-            if ( game.SetupInfo.GameType == GameType.Endless && game.SetupInfo.SurvivalInfo != null )
+            if ( game.SetupInfo.GameType == GameType.Survival && game.SetupInfo.SurvivalInfo != null )
             {
                 // The endless-session total is accumulated after saving. SaveGameResultsInUserInfo
                 // therefore adds this level's score to the previous total itself.
@@ -893,9 +890,9 @@ namespace EcoFishGame
 
         public void LoseGame()
         {
-            game.SetupInfo.GameFinishedInfo.FinishReason = GameFinishReason.Lose;
+            game.SetupInfo.GameFinishedInfo.FinishReason = GameFinishReason.PlayerLoses;
             game.SetupInfo.GameFinishedInfo.PlayerScore = game.PlayerManager.GetPlayer( 0 ).Score;
-            game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.FinishGameScreen;
+            game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.LevelSection;
 
             this.game.Canvas.Finished = true;
 
@@ -1151,19 +1148,19 @@ namespace EcoFishGame
 
             switch( condition )
             {
-                case LevelFinishCondition.AreaCovered:
+                case LevelFinishCondition.PercentageFilled:
                     RenderAreaCovered();
                     break;
 
-                case LevelFinishCondition.NumEnemiesKilled:
+                case LevelFinishCondition.KillAllEnemies:
                     RenderEnemiesLeftToKill();
                     break;
 
-                case LevelFinishCondition.KillTargetEnemy:
+                case LevelFinishCondition.KillParticularEnemy:
                     RenderTargetEnemyIcon();
                     break;
 
-                case LevelFinishCondition.NumCoinsCollected:
+                case LevelFinishCondition.CoinsCollected:
                     RenderCoinsLeftToCollect();
                     break;
             }
@@ -1386,9 +1383,9 @@ namespace EcoFishGame
         /// </summary>
         public void OnPauseGoBackToMenu()
         {
-            game.SetupInfo.GameFinishedInfo.FinishReason = GameFinishReason.Exit;
+            game.SetupInfo.GameFinishedInfo.FinishReason = GameFinishReason.QuitThroughMenu;
             game.SetupInfo.GameFinishedInfo.PlayerScore = -1;
-            game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.MainMenuScreen;
+            game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.MainMenu;
             this.OnGoBackToMenu();
         }
 
@@ -1397,16 +1394,16 @@ namespace EcoFishGame
             // Finishing a chapter's final level in Normal or Endless goes to a victory screen
             // instead of the menu.
             if ( LevelManager.Instance.IsFinalChapterLevel( this.game.SetupInfo.LevelName ) &&
-                 this.game.SetupInfo.GameFinishedInfo.FinishReason == GameFinishReason.Completed &&
-                 ( this.game.SetupInfo.GameType == GameType.Normal || this.game.SetupInfo.GameType == GameType.Endless ) )
+                 this.game.SetupInfo.GameFinishedInfo.FinishReason == GameFinishReason.PlayerWins &&
+                 ( this.game.SetupInfo.GameType == GameType.NormalGame || this.game.SetupInfo.GameType == GameType.Survival ) )
             {
-                if ( this.game.SetupInfo.GameType == GameType.Normal )
+                if ( this.game.SetupInfo.GameType == GameType.NormalGame )
                 {
-                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.NormalGameVictoryScreen;
+                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.ChapterFinishedScreen;
                 }
                 else
                 {
-                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.EndlessVictoryScreen;
+                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.SurvivalChapterFinishedScreen;
                 }
 
                 if ( this.ChapterFinished != null )
@@ -1438,15 +1435,15 @@ namespace EcoFishGame
             // On a chapter's final level, "next level" becomes the chapter-finished path,
             // regardless of finish reason.
             if ( LevelManager.Instance.IsFinalChapterLevel( this.game.SetupInfo.LevelName ) &&
-                 ( this.game.SetupInfo.GameType == GameType.Normal || this.game.SetupInfo.GameType == GameType.Endless ) )
+                 ( this.game.SetupInfo.GameType == GameType.NormalGame || this.game.SetupInfo.GameType == GameType.Survival ) )
             {
-                if ( this.game.SetupInfo.GameType == GameType.Normal )
+                if ( this.game.SetupInfo.GameType == GameType.NormalGame )
                 {
-                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.NormalGameVictoryScreen;
+                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.ChapterFinishedScreen;
                 }
                 else
                 {
-                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.EndlessVictoryScreen;
+                    this.game.SetupInfo.GameFinishedInfo.ScreenAfterGame = ScreenAfterGame.SurvivalChapterFinishedScreen;
                 }
 
                 if ( this.ChapterFinished != null )

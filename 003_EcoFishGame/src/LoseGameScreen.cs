@@ -9,7 +9,6 @@ using Shared.Graphics;
 using Shared.GUI2D;
 
 using EcoFishSetupInfo;
-using EcoFishSetupInfo.Gameplay;
 
 using Shared.Localization;
 
@@ -59,7 +58,7 @@ namespace EcoFishGame
 
             // Retry is hidden and disabled in the tutorial; OnPlayAgain also refuses it there, so
             // gamepad and keyboard input cannot retry either.
-            if (setupInfo.GameType == GameType.Tutorial)
+            if (setupInfo.IsTutorial)
             {
                 retryButton.Enabled = false;
                 retryButton.Visible = false;
@@ -160,7 +159,7 @@ namespace EcoFishGame
         public void OnPlayAgain(object sender, EventArgs args)
         {
             // Retry is never raised during the tutorial, whatever input triggered it.
-            if (setupInfo.GameType == GameType.Tutorial)
+            if (setupInfo.IsTutorial)
             {
                 return;
             }

@@ -123,20 +123,20 @@ namespace EcoFishGame
             LevelDesc desc = this.setupInfo.Level;
             switch (desc.FinishingCondition)
             {
-                case LevelFinishCondition.CoverAPercentageOfTheScreen:
+                case LevelFinishCondition.PercentageFilled:
                     {
                         int covered = (int)Math.Round(desc.PercentageCoveredToFinish * 100);
                         objectiveText = LocalizationManager.Instance["ID_FILL"] + covered + LocalizationManager.Instance["ID_PERC_OF_THE_SCREEN_TO_WIN"];
                         break;
                     }
 
-                case LevelFinishCondition.RemoveAllEnemies:
+                case LevelFinishCondition.KillAllEnemies:
                     {
                         objectiveText = LocalizationManager.Instance["ID_KILL_ALL_ENEMIES_TO_WIN"];
                         break;
                     }
 
-                case LevelFinishCondition.BeatParticularEnemy:
+                case LevelFinishCondition.KillParticularEnemy:
                     {
                         objectiveText = LocalizationManager.Instance["ID_KILL_A_PARTICULAR_ENEMY_TO_WIN"];
                         String targetEnemyIcon = WaitingToStartScreen.GetTargetEnemyIcon(desc.EnemyToKillToFinish);
@@ -146,7 +146,7 @@ namespace EcoFishGame
                         break;
                     }
 
-                case LevelFinishCondition.CollectAllCoins:
+                case LevelFinishCondition.CoinsCollected:
                     {
                         objectiveText = LocalizationManager.Instance["ID_COLLECT_ALL_COINS_TO_WIN"];
                         break;

@@ -51,7 +51,7 @@ namespace EcoFishGame
             var level = setupInfo.Level;
             switch (level.FinishingCondition)
             {
-                case LevelFinishCondition.FillBackground:
+                case LevelFinishCondition.PercentageFilled:
                     // PercentageCoveredToFinish is a fraction; 0.755 becomes 76 after scaling by
                     // 100 and rounding.
                     int perc = (int)Math.Round(100 * level.PercentageCoveredToFinish);
@@ -64,7 +64,7 @@ namespace EcoFishGame
                     levelObjectiveString = LocalizationManager.Instance["ID_KILL_ALL_ENEMIES_TO_WIN"];
                     break;
 
-                case LevelFinishCondition.KillOneEnemy:
+                case LevelFinishCondition.KillParticularEnemy:
                     levelObjectiveString = LocalizationManager.Instance["ID_KILL_A_PARTICULAR_ENEMY_TO_WIN"];
                     // Only this condition adds the target icon; enemyTargetIcon stays null for
                     // every other condition.
@@ -73,7 +73,7 @@ namespace EcoFishGame
                     AddControl(enemyTargetIcon);
                     break;
 
-                case LevelFinishCondition.CollectAllCoins:
+                case LevelFinishCondition.CoinsCollected:
                     levelObjectiveString = LocalizationManager.Instance["ID_COLLECT_ALL_COINS_TO_WIN"];
                     break;
             }
@@ -149,15 +149,15 @@ namespace EcoFishGame
         {
             switch (enemyType)
             {
-                case EnemyType.Hedgehog:
+                case EnemyType.PingPong:
                     return "Icons/Targets/ErizoObjetivos";
                 case EnemyType.Jellyfish:
                     return "Icons/Targets/MedusaObjetivos";
-                case EnemyType.Crab:
+                case EnemyType.Worm:
                     return "Icons/Targets/CangrejoObjetivos";
                 case EnemyType.Bomber:
                     return "Icons/Targets/BomberObjetivos";
-                case EnemyType.Octopus:
+                case EnemyType.Wanderer:
                     return "Icons/Targets/PulpoObjetivos";
                 case EnemyType.Hunter:
                     return "Icons/Targets/HunterObjetivos";

@@ -178,7 +178,7 @@ namespace EcoFishGame
             // must already hold this game's values before Activate runs.
             this.beatenTopScoreLabel.Enabled = this.TopScore == this.TotalScore;
 
-            if (this.setupInfo.GameType == GameType.SURVIVAL && this.setupInfo.SurvivalInfo != null)
+            if (this.setupInfo.GameType == GameType.Survival && this.setupInfo.SurvivalInfo != null)
             {
                 // In survival, the total counts up from the previously stored survival total to
                 // SurvivalTotalScore, not from zero. SurvivalTotalScore must be set before
@@ -347,7 +347,7 @@ namespace EcoFishGame
             this.nextButton.Visible = true;
             this.nextButton.Enabled = true;
 
-            if (this.setupInfo.GameType != EcoFishSetupInfo.GameType.SURVIVAL)
+            if (this.setupInfo.GameType != EcoFishSetupInfo.GameType.Survival)
             {
                 this.backButton.Visible = true;
                 this.retryButton.Visible = true;
@@ -356,7 +356,7 @@ namespace EcoFishGame
                 this.retryButton.Enabled = true;
             }
 
-            if (this.setupInfo.GameType != EcoFishSetupInfo.GameType.SURVIVAL)
+            if (this.setupInfo.GameType != EcoFishSetupInfo.GameType.Survival)
             {
 	            this.ratingLabels[0].Visible = true;
     	        this.ratingLabels[1].Visible = true;
@@ -400,16 +400,16 @@ namespace EcoFishGame
             Color ratingColor = Color.Red;
             switch (rating)
             {
-                case EcoFishSetupInfo.GameRating.FourStar:
+                case EcoFishSetupInfo.GameRating.A:
                     ratingColor = Color.LightGreen;
                     break;
-                case EcoFishSetupInfo.GameRating.ThreeStar:
+                case EcoFishSetupInfo.GameRating.B:
                     ratingColor = Color.Lavender;
                     break;
-                case EcoFishSetupInfo.GameRating.TwoStar:
+                case EcoFishSetupInfo.GameRating.C:
                     ratingColor = Color.Violet;
                     break;
-                case EcoFishSetupInfo.GameRating.OneStar:
+                case EcoFishSetupInfo.GameRating.D:
                     ratingColor = Color.Red;
                     break;
             }
@@ -445,7 +445,7 @@ namespace EcoFishGame
             }
 
             // hack for survival, don't know why it's triggering on keypad 2 go back
-            if (this.setupInfo.GameType == GameType.SURVIVAL)
+            if (this.setupInfo.GameType == GameType.Survival)
             {
                 return;
             }
@@ -474,7 +474,7 @@ namespace EcoFishGame
             }
 
             // hack for survival, don't know why it's triggering on keypad 2 go back
-            if (this.setupInfo.GameType == GameType.SURVIVAL)
+            if (this.setupInfo.GameType == GameType.Survival)
             {
                 return;
             }

@@ -134,7 +134,7 @@ public class UserInfo
   public bool ShowTipsOnLevel(string name, GameType gameType) {
     TipsShowingOptions tipsShowingOption = Options.TipsShowing;
 
-    if ( tipsShowingOption == TipsShowingOptions.Disabled ) {
+    if ( tipsShowingOption == TipsShowingOptions.Never ) {
       return false;
     }
 

@@ -222,7 +222,7 @@ namespace Graphics
         /// <summary>
         /// The order matters. The hierarchy must exist before the animation and particle systems
         /// read this part, defaultTexture must be set before LoadAnimationTextures copies it into
-        /// slot None, and the animation must exist before CreateVertices checks for a fin
+        /// slot Default, and the animation must exist before CreateVertices checks for a fin
         /// animation.
         /// </summary>
         public CharacterPart(Character character, EcoFishSetupInfo.CharacterRenderPartDesc desc, ParticleSystemManager partSystemMgr)
@@ -407,20 +407,20 @@ namespace Graphics
 
         protected void LoadAnimationTextures(EcoFishSetupInfo.CharacterRenderPartDesc desc)
         {
-            // The array is sized to hold every value up to Special, so it is indexed directly by
-            // TextureAnimationType. This assumes Special is the largest value.
-            int animations = (int)TextureAnimationType.Special + 1;
+            // The array is sized to hold every value up to SpecialAnimation, so it is indexed directly by
+            // TextureAnimationType. This assumes SpecialAnimation is the largest value.
+            int animations = (int)TextureAnimationType.SpecialAnimation + 1;
             animationTextures = new Texture2D[animations];
-            // Slot None always maps to the default texture. The other slots stay null when no
+            // Slot Default always maps to the default texture. The other slots stay null when no
             // filename is given.
-            animationTextures[(int)TextureAnimationType.None] = defaultTexture;
+            animationTextures[(int)TextureAnimationType.Default] = defaultTexture;
             animationTextures[(int)TextureAnimationType.Idle1] = LoadTexture(desc.Idle1TextureFilename);
             animationTextures[(int)TextureAnimationType.Idle2] = LoadTexture(desc.Idle2TextureFilename);
             animationTextures[(int)TextureAnimationType.Rebound] = LoadTexture(desc.ReboundTextureFilename);
             animationTextures[(int)TextureAnimationType.Die] = LoadTexture(desc.DieTextureFilename);
             animationTextures[(int)TextureAnimationType.CreatingNewLine] = LoadTexture(desc.CreatingNewLineTextureFilename);
             animationTextures[(int)TextureAnimationType.FinishedNewLine] = LoadTexture(desc.FinishedNewLineTextureFilename);
-            animationTextures[(int)TextureAnimationType.Special] = LoadTexture(desc.SpecialAnimationTextureFilename);
+            animationTextures[(int)TextureAnimationType.SpecialAnimation] = LoadTexture(desc.SpecialAnimationTextureFilename);
         }
 
         public void Reset()

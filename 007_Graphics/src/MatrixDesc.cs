@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 // Project includes
-using Shared.Graphics.Extensions;
 using Shared.Utils;
 using Shared.Particles;
 using Shared.Graphics;

@@ -31,7 +31,7 @@ namespace Logic
         {
             get
             {
-                if (currentAnimation == null) return TextureAnimationType.None;
+                if (currentAnimation == null) return TextureAnimationType.Default;
                 else return currentAnimation.Type;
             }
         }
@@ -160,7 +160,7 @@ namespace Logic
             currentAnimation = nextAnim;
 
             if (currentAnimation != null) currentAnimation.Activate();
-            else character.SetCurrentAnimation(TextureAnimationType.None);
+            else character.SetCurrentAnimation(TextureAnimationType.Default);
         }
 
         #endregion

@@ -30,15 +30,15 @@ namespace Logic
         public static BaseAnimationInfo CreateAnimation(AnimationManager manager, EcoFishSetupInfo.AnimationInfoDesc desc)
         {
             BaseAnimationInfo anim;
-            // Walking reuses the idle animation; unknown types yield null, so callers must handle
+            // Both idle types use the idle animation; unknown types yield null, so callers must handle
             // a null result.
             switch (desc.Type)
             {
-                case EcoFishSetupInfo.TextureAnimationType.Walking:
+                case EcoFishSetupInfo.TextureAnimationType.Idle2:
                     anim = new Logic.Animations.IdleAnimation(manager, desc);
                     break;
 
-                case EcoFishSetupInfo.TextureAnimationType.Idle:
+                case EcoFishSetupInfo.TextureAnimationType.Idle1:
                     anim = new Logic.Animations.IdleAnimation(manager, desc);
                     break;
 
@@ -46,19 +46,19 @@ namespace Logic
                     anim = new Logic.Animations.ReboundAnimation(manager, desc);
                     break;
 
-                case EcoFishSetupInfo.TextureAnimationType.CreatingLine:
+                case EcoFishSetupInfo.TextureAnimationType.CreatingNewLine:
                     anim = new Logic.Animations.CreatingNewLineAnimation(manager, desc);
                     break;
 
-                case EcoFishSetupInfo.TextureAnimationType.FinishedLine:
+                case EcoFishSetupInfo.TextureAnimationType.FinishedNewLine:
                     anim = new Logic.Animations.FinishedNewLineAnimation(manager, desc);
                     break;
 
-                case EcoFishSetupInfo.TextureAnimationType.Dying:
+                case EcoFishSetupInfo.TextureAnimationType.Die:
                     anim = new Logic.Animations.DieAnimation(manager, desc);
                     break;
 
-                case EcoFishSetupInfo.TextureAnimationType.Special:
+                case EcoFishSetupInfo.TextureAnimationType.SpecialAnimation:
                     anim = new Logic.Animations.SpecialAnimation(manager, desc);
                     break;
 

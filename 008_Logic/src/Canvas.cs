@@ -92,8 +92,8 @@ namespace Logic
             set { camera = value; }
         }
 
-        protected Background.LevelBackground background;
-        public Background.LevelBackground Background
+        protected Graphics.Background.LevelBackground background;
+        public Graphics.Background.LevelBackground Background
         {
             get { return background; }
         }
@@ -321,7 +321,7 @@ namespace Logic
             threadRenderer.LoadContent(setupInfo.Content);
 
             CanvasInfo canvasInfo = CreateCanvasInfo();
-            background = new Background.LevelBackground();
+            background = new Graphics.Background.LevelBackground();
             background.Init(Graphics, setupInfo.Content, camera, levelDesc.Background, canvasInfo, levelDesc.LevelPosition);
             background.LoadContent(levelDesc.IPhoneBackgroundImage);
 
@@ -841,7 +841,7 @@ namespace Logic
         public void AddEnemyToRespawnQueue(BaseEnemy enemy)
         {
             // Tutorial and time-limited levels never respawn enemies.
-            if (setupInfo.IsTutorial || setupInfo.Level.FinishingCondition == LevelFinishCondition.Time)
+            if (setupInfo.IsTutorial || setupInfo.GameType == GameType.TimeTrial)
             {
                 // No respawn en tutorial o en modo tiempo 
                 return;

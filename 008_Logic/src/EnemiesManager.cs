@@ -2,7 +2,7 @@ namespace Logic
 {
     using Graphics;
     using Logic.Enemies;
-    using DorbeNiaSetupInfo;
+    using EcoFishSetupInfo;
     using Microsoft.Xna.Framework;
     using Microsoft.Xna.Framework.Graphics;
     using Shared.Graphics;
@@ -317,7 +317,7 @@ namespace Logic
             BaseEnemy enemy = null;
             switch (info.EnemyDesc.Type)
             {
-                case EnemyType.Basic:
+                case EnemyType.PingPong:
                     enemy = new BasicEnemy(this, info);
                     break;
 
@@ -357,15 +357,15 @@ namespace Logic
                     enemy = new LavaEnemy(this, info);
                     break;
 
-                case EnemyType.SlowArea:
+                case EnemyType.SlowDownArea:
                     enemy = new SlowDownAreaEnemy(this, info);
                     break;
 
-				case EnemyType.Background:
+				case EnemyType.BackgroundMonster:
 					enemy = new BackgroundMonster(this, info);
 				    break;
 
-				case EnemyType.FishBank:
+				case EnemyType.BackgroundFishBank:
 					enemy = new BackgroundFishBank(this, info);
 				    break;
 
@@ -384,7 +384,7 @@ namespace Logic
             return enemy;
         }
         /// <summary>
-        /// Takes the first ShockWave power-up description; if there is none, no power-up is added
+        /// Takes the first power-up description; if there is none, no power-up is added
         /// and the list stays empty.
         /// </summary>
         private void CreatePowerUps(ref int enemyCount)
@@ -395,10 +395,6 @@ namespace Logic
             {
                 EnemyDesc desc = descMgr.GetEnemy(d);
                 if (desc.Type != EnemyType.PowerUp)
-                {
-                    continue;
-                }
-                if (desc.PowerUpType != PowerUpType.ShockWave)
                 {
                     continue;
                 }
@@ -496,7 +492,7 @@ namespace Logic
                 }
                 else if (enemies[i] is WallEnemy)
 				{
-					if (enemies[i].Type != EnemyType.SlowArea)
+					if (enemies[i].Type != EnemyType.SlowDownArea)
 					{
 						listNonIceAreas.Add(enemies[i]);
 					}
@@ -800,10 +796,7 @@ namespace Logic
             PowerUpType type = powerUp.PowerUpType;
             switch (type)
             {
-                case PowerUpType.ShockWave:
-                    break;
-
-                case PowerUpType.SlowDown:
+                case PowerUpType.SlowDownEnemies:
                     slowDownActive = true;
                     elapsedSlowDownTime = 0.0f;
                     targetSlowDownTime = powerUp.PowerUpSlowDownDuration;

@@ -29,7 +29,6 @@ using Logic.Enemies;
 
 namespace Logic
 {
-    public delegate void PlayerDelegate(Player sender);
 
     public class Player : Graphics.ICanvasFXActor
     {
@@ -1379,27 +1378,27 @@ namespace Logic
         {
             switch (powerUp.PowerUpType)
             {
-                case EcoFishSetupInfo.PowerUpType.PuScoreMultiplicator:
+                case EcoFishSetupInfo.PowerUpType.ScoreMultiplicator:
                     scoreMultiplier += powerUp.PowerUpScoreMultiplicatorInc;
 
                     break;
-                case EcoFishSetupInfo.PowerUpType.PuTime:
+                case EcoFishSetupInfo.PowerUpType.Time:
                     if (TimeIncreasedEvent != null)
                     {
                         TimeIncreasedEvent(this, powerUp.PowerUpExtraTime);
                     }
 
                     break;
-                case EcoFishSetupInfo.PowerUpType.PuShield:
+                case EcoFishSetupInfo.PowerUpType.Shield:
                     shieldActive = true;
                     elapsedShieldTime = 0f;
                     targetShieldTime = powerUp.PowerUpShieldDuration;
                     break;
 
-                case EcoFishSetupInfo.PowerUpType.PuFreezeEnemies:
+                case EcoFishSetupInfo.PowerUpType.SlowDownEnemies:
                     manager.Canvas.EnemiesManager.StartPowerUp(powerUp);
                     break;
-                case EcoFishSetupInfo.PowerUpType.PuExtraLife:
+                case EcoFishSetupInfo.PowerUpType.ExtraLife:
                     livesLeft++;
                     break;
             }
@@ -1498,7 +1497,7 @@ namespace Logic
 
         public void UpdateGamePad(float deltaTime)
         {
-            GamePadState gs = Device.GetState(inputType);
+            GamePadState gs = Device.GetState((PlayerIndex)inputType);
 
             inputs.direction = gs.ThumbSticks.Left;
             // The stick's Y axis points up, but the canvas Y points down.

@@ -1,4 +1,4 @@
-using DorbeNiaSetupInfo;
+using EcoFishSetupInfo;
 using Microsoft.Xna.Framework.Graphics;
 
 namespace Logic

@@ -190,7 +190,7 @@ namespace Logic
             // checked by NewPointCrossesWall.
             for (int i = 0; i < enemyMan.NumEnemies; i++)
             {
-                Enemy enemy = enemyMan.GetEnemy(i);
+                BaseEnemy enemy = enemyMan.GetEnemy(i);
                 // The type check runs before the cast; an enemy reporting Wall that is not a
                 // WallEnemy is skipped, not added as null.
                 if (enemy.Type == EcoFishSetupInfo.EnemyType.Wall)

@@ -68,6 +68,51 @@ namespace Shared.Graphics
             return angleInDeg * (180.0f / PI);
         }
 
+        /// <summary>
+        /// Angle of the vector in radians, from -PI to PI, measured from +X towards +Y.
+        /// </summary>
+        public static float ToAngle(Vector2 dir)
+        {
+            return (float)Math.Atan2(dir.Y, dir.X);
+        }
+
+        /// <summary>
+        /// Unit vector of the angle: the inverse of ToAngle.
+        /// </summary>
+        public static Vector2 ToVector(float angle)
+        {
+            return new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+        }
+
+        /// <summary>
+        /// Brings the angle into -PI..PI by whole turns.
+        /// </summary>
+        public static float ClampAngleToOneLoop(float angle)
+        {
+            return MathHelper.WrapAngle(angle);
+        }
+
+        /// <summary>
+        /// Signed shortest turn from angle 'from' to angle 'to', from -PI to PI: adding it to
+        /// 'from' gives 'to'.
+        /// </summary>
+        public static float AngleDist(float to, float from)
+        {
+            return MathHelper.WrapAngle(to - from);
+        }
+
+        /// <summary>
+        /// Scales rect as large as fits inside area without changing its aspect ratio, centred in
+        /// area.
+        /// </summary>
+        public static Rectangle ResizeToFitKeepingAspectRation(Rectangle rect, Rectangle area)
+        {
+            float scale = Math.Min((float)area.Width / rect.Width, (float)area.Height / rect.Height);
+            int width = (int)(rect.Width * scale);
+            int height = (int)(rect.Height * scale);
+            return new Rectangle(area.X + (area.Width - width) / 2, area.Y + (area.Height - height) / 2, width, height);
+        }
+
         #endregion
     }
 }

@@ -47,7 +47,7 @@ namespace EcoFish.Achievements
             GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
             // Only a win of the current map counts, and three stars is the full set named in the
             // description.
-            if (gameFinishedInfo.FinishReason == GameFinishReason.WinCurrentMap && gameFinishedInfo.NumStars == 3)
+            if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins && gameFinishedInfo.NumStars == 3)
             {
                 Achieved();
             }

@@ -52,7 +52,7 @@ namespace EcoFish.Achievements
             numEnemiesKilled = 0;
             // Unlike KillEnemyLevelComplete this has no null check on Level, so a game with no
             // level would throw here.
-            isKillEnemyLevel = manager.Game.SetupInfo.Level.FinishingCondition == LevelFinishCondition.KillConcreteEnemy;
+            isKillEnemyLevel = manager.Game.SetupInfo.Level.FinishingCondition == LevelFinishCondition.KillParticularEnemy;
 
             player = manager.Game.PlayerManager.GetPlayer(0);
             player.PlayerKillsEnemyEvent += new PlayerDelegate(OnPlayerKillsEnemy);
@@ -72,7 +72,7 @@ namespace EcoFish.Achievements
             if (isKillEnemyLevel && numEnemiesKilled == 1) // Kill just one enemy, that is, the concrete one
             {
                 GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
-                if (gameFinishedInfo.FinishReason == GameFinishReason.Win)
+                if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins)
                 {
                     Achieved();
                 }

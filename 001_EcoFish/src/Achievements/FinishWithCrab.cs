@@ -91,7 +91,7 @@ namespace EcoFish.Achievements
             {
                 Logic.BaseEnemy enemy = enemyMgr.GetEnemy(i);
 
-                bool isCrab = enemy.Type == EnemyType.Crab;
+                bool isCrab = enemy.Type == EnemyType.Worm;
                 if (isCrab && !enemy.Dead)
                     ++numCrabs;
             }

@@ -51,7 +51,7 @@ namespace EcoFish.Achievements
             }
 
             GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
-            if (gameFinishedInfo.FinishReason == GameFinishReason.Win && gameFinishedInfo.GameType == GameType.Normal)
+            if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins && gameFinishedInfo.GameType == GameType.NormalGame)
             {
                 Achieved();
             }

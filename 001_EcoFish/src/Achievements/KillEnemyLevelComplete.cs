@@ -42,7 +42,7 @@ namespace EcoFish.Achievements
         /// </summary>
         public void OnGameStarted()
         {
-            isKillEnemyLevel = manager.Game.SetupInfo.Level != null && manager.Game.SetupInfo.Level.FinishingCondition == LevelFinishCondition.KillConcreteEnemy; 
+            isKillEnemyLevel = manager.Game.SetupInfo.Level != null && manager.Game.SetupInfo.Level.FinishingCondition == LevelFinishCondition.KillParticularEnemy; 
         }
 
         public void OnGameFinished()
@@ -55,7 +55,7 @@ namespace EcoFish.Achievements
             }
 
             GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
-            if (gameFinishedInfo.FinishReason == GameFinishReason.Win && gameFinishedInfo.GameType == GameType.Normal)
+            if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins && gameFinishedInfo.GameType == GameType.NormalGame)
             {
                 Achieved();
             }

@@ -52,7 +52,7 @@ namespace EcoFish.Achievements
             GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
             // Both conditions are needed: a win in any other game type, or a non-winning finish in
             // adventure mode, does not count.
-            if (gameFinishedInfo.FinishReason == GameFinishReason.WonLevel && gameFinishedInfo.GameType == GameType.Normal)
+            if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins && gameFinishedInfo.GameType == GameType.NormalGame)
                 Achieved();
         }
     }

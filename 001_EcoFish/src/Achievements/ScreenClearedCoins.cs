@@ -38,7 +38,7 @@ namespace EcoFish.Achievements
 
             GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
             // Any coins-mode win qualifies on its own.
-            if (gameFinishedInfo.FinishReason == GameFinishReason.Win && gameFinishedInfo.GameType == GameType.Coins)
+            if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins && gameFinishedInfo.GameType == GameType.CoinsGame)
             {
                 Achieved();
             }

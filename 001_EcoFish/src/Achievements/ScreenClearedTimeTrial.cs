@@ -42,7 +42,7 @@ namespace EcoFish.Achievements
             }
 
             GameFinishedInfo gameFinishedInfo = manager.Game.SetupInfo.GameFinishedInfo;
-            if (gameFinishedInfo.FinishReason == GameFinishReason.Win && gameFinishedInfo.GameType == GameType.TimeTrial)
+            if (gameFinishedInfo.FinishReason == GameFinishReason.PlayerWins && gameFinishedInfo.GameType == GameType.TimeTrial)
             {
                 Achieved();
             }

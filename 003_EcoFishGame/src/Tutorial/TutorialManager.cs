@@ -96,10 +96,10 @@ namespace EcoFishGame.Tutorial
                 PrepareForCurrentStage();
             }
 
-            // Quitting waits while the UI is in BackingFrontendVictory; PrepareForStage6 sets the
+            // Quitting waits while the UI is in Finished; PrepareForStage6 sets the
             // Tutorial state, so in most cases the quit happens in the same update that reaches
             // the final stage.
-            if (currentStage == TutorialStage.TutorialFinished && inGameUI.CurrentState != InGameUI.State.BackingFrontendVictory)
+            if (currentStage == TutorialStage.TutorialFinished && inGameUI.CurrentState != InGameUI.State.Finished)
             {
                 PrepareToQuitTutorial();
 
@@ -171,9 +171,9 @@ namespace EcoFishGame.Tutorial
             EnemiesManager enemiesManager = game.EnemiesManager;
 
             // Spawning is stopped first, so no enemies appear again after the kill loop.
-            if (enemiesManager.CurrState == EnemiesManager.State.SpawningEnemies)
+            if (enemiesManager.CurrState == EnemiesManager.State.CreatingCharacters)
             {
-                enemiesManager.CurrState = EnemiesManager.State.Waiting;
+                enemiesManager.CurrState = EnemiesManager.State.Playing;
             }
 
             for (int i = 0; i < enemiesManager.NumEnemies; ++i)
@@ -189,13 +189,13 @@ namespace EcoFishGame.Tutorial
         private void PrepareToQuitTutorial()
         {
             GameSetupInfo gameSetupInfo = game.SetupInfo;
-            // The tutorial always ends as Aborted with no score and no stars, and then returns to
-            // the level intro.
-            gameSetupInfo.GameFinishedInfo.FinishReason = EcoFishSetupInfo.GameFinishReason.Aborted;
-            gameSetupInfo.GameFinishedInfo.GameType = GameType.Tutorial;
+            // The tutorial always ends as a quit with no score and no stars, and then returns to
+            // the level select.
+            gameSetupInfo.GameFinishedInfo.FinishReason = EcoFishSetupInfo.GameFinishReason.QuitThroughMenu;
+            gameSetupInfo.GameFinishedInfo.GameType = gameSetupInfo.GameType;
             gameSetupInfo.GameFinishedInfo.PlayerScore = 0;
             gameSetupInfo.GameFinishedInfo.NumStars = 0;
-            gameSetupInfo.GameFinishedInfo.ScreenAfterGame = EcoFishSetupInfo.ScreenAfterGame.LevelIntro;
+            gameSetupInfo.GameFinishedInfo.ScreenAfterGame = EcoFishSetupInfo.ScreenAfterGame.LevelSection;
         }
 
         private void FillTutorialScreenForStage(int stage)

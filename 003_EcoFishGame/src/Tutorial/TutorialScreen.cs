@@ -10,7 +10,6 @@ using Shared.Utils;
 using Shared.Graphics;
 
 using EcoFishSetupInfo;
-using EcoFishSetupInfo.Gameplay;
 
 namespace EcoFishGame.Tutorial
 {

@@ -45,14 +45,14 @@ namespace Logic.Animations
 
         public override EcoFishSetupInfo.TextureAnimationType Type
         {
-            get { return EcoFishSetupInfo.TextureAnimationType.CreatingLine; }
+            get { return EcoFishSetupInfo.TextureAnimationType.CreatingNewLine; }
         }
 
         public override void Update(float dt)
         {
             base.Update(dt);
 
-            if (manager.CharacterCreatingNewLine && manager.CurrentAnimationType == EcoFishSetupInfo.TextureAnimationType.None)
+            if (manager.CharacterCreatingNewLine && manager.CurrentAnimationType == EcoFishSetupInfo.TextureAnimationType.Default)
             {
                 timeIdle += dt;
             }

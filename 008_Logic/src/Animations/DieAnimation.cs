@@ -13,7 +13,7 @@ namespace Logic.Animations
 
         public override TextureAnimationType Type
         {
-            get { return TextureAnimationType.CharacterDying; }
+            get { return TextureAnimationType.Die; }
         }
 
         internal DieAnimation(AnimationManager manager, AnimationInfoDesc desc)

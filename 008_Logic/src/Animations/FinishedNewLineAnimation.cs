@@ -44,7 +44,7 @@ namespace Logic.Animations
             base.Deactivate();
         }
 
-        public override EcoFishSetupInfo.TextureAnimationType Type { get { return EcoFishSetupInfo.TextureAnimationType.FinishedLine; } }
+        public override EcoFishSetupInfo.TextureAnimationType Type { get { return EcoFishSetupInfo.TextureAnimationType.FinishedNewLine; } }
 
         public override void Update(float dt)
         {

@@ -74,7 +74,7 @@ namespace Logic.Animations
         {
             base.Update(dt);
             
-            if (manager.CurrentAnimationType == TextureAnimationType.Idle)
+            if (manager.CurrentAnimationType == TextureAnimationType.Default)
                 timeIdle += dt;
         }
 

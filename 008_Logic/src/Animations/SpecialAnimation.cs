@@ -10,7 +10,7 @@ namespace Logic.Animations
     {
         public override TextureAnimationType Type
         {
-            get { return TextureAnimationType.SpecialBoard; }
+            get { return TextureAnimationType.SpecialAnimation; }
         }
 
         public SpecialAnimation(AnimationManager manager, AnimationInfoDesc desc) : base(manager, desc) { }

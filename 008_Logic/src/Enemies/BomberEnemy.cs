@@ -16,7 +16,7 @@ namespace Logic.Enemies
         protected float nextMineDropPeriod = 5.0f;
         protected float timeSinceLastBombDrop;
 
-        public override EnemyType Type { get { return EnemyType.BOMBER; } }
+        public override EnemyType Type { get { return EnemyType.Bomber; } }
         internal MineEnemy[] Mines { get { return mines; } }
         public float TimeSinceLastBombDrop { get { return timeSinceLastBombDrop; } }
 

@@ -128,7 +128,7 @@ namespace Logic.Enemies
                 // While the game is Playing, a dead kamikaze is revived into SearchingPlayer. In
                 // any other game state it stays dead.
                 case KamikazeState.Dead:
-                    if (state == GameState.Playing)
+                    if (state == State.Playing)
                         kamikazeState = KamikazeState.SearchingPlayer;
                     else
                         Dead = true;

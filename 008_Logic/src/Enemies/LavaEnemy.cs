@@ -1,5 +1,4 @@
 using System;
-using Resources;
 using EcoFishSetupInfo;
 using Microsoft.Xna.Framework;
 using Shared.Graphics;
@@ -16,12 +15,12 @@ namespace Logic.Enemies
 {
     public class LavaEnemy: WallEnemy
     {
-        private Logic.Graphics.BubblesSystem bubblesSystem;
+        private global::Graphics.BubblesSystem bubblesSystem;
 
         override public EnemyType Type { get {return EnemyType.Lava;} }
         public LavaEnemy( EnemiesManager manager, EnemyInstance instanceInfo ): base( manager, instanceInfo )
         {
-            bubblesSystem = new Logic.Graphics.BubblesSystem();
+            bubblesSystem = new global::Graphics.BubblesSystem();
 
             Vector2 bubblesArea = size;
             float bubbleRadius = instanceInfo.EnemyDesc.LavaBubbles.MaxBubbleRadius;

@@ -2,7 +2,7 @@ namespace Logic.Enemies
 {
     using System;
     using System.Collections.Generic;
-    using DorbeNiaSetupInfo;
+    using EcoFishSetupInfo;
     using Microsoft.Xna.Framework;
 
     public class LineKillerEnemy : BaseEnemy

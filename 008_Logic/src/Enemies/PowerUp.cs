@@ -11,7 +11,6 @@ using Shared.Graphics;
 using Shared.Input;
 
 using EcoFishSetupInfo;
-using Logic.EnemyBrains;
 
 namespace Logic.Enemies
 {
@@ -136,7 +135,7 @@ namespace Logic.Enemies
             {
                 // A pickup that is not yet playing becomes playing on its first update; other
                 // states are left as they are.
-                case State.NotPlaying:
+                case State.Spawning:
                     this.state = State.Playing;
                     break;
             }

@@ -23,7 +23,7 @@ namespace Logic.Enemies
         protected Vector2 center;
         protected Vector2 size;
 
-        public override EnemyType Type { get { return EnemyType.WALL; } }
+        public override EnemyType Type { get { return EnemyType.Wall; } }
         public override bool GenerateCanvasForce { get { return false; } }
         public Vector2 Center { get { return center; } }
         public Vector2 Size { get { return size; } }
@@ -330,7 +330,7 @@ namespace Logic.Enemies
     {
         private GlitterEffect glitter;
 
-        public override EnemyType Type { get { return EnemyType.SLOW_DOWN_AREA; } }
+        public override EnemyType Type { get { return EnemyType.SlowDownArea; } }
         public float SlowDownFactor { get { return setupInfo.SlowDownAreaFactor; } }
         public bool SlowDownPlayers { get { return setupInfo.SlowDownPlayers; } }
         public bool SlowDownEnemies { get { return setupInfo.SlowDownEnemies; } }

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Shared;
 using Shared.GameStateMachine;
-using StateMachineManager = Shared.GameStateMachine.StateMachineManager;
 using EcoFishSetupInfo;
 
 

@@ -1,5 +1,4 @@
 using System;
-using Resources;
 using EcoFishSetupInfo;
 using Microsoft.Xna.Framework;
 using Shared.Graphics;

@@ -6,16 +6,16 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Shared.GUI2D
 {
     /// <summary>
-    /// A TextButton drawn over a background image scaled by 1.3 relative to the text scale, with
-    /// the click area matching the image.
+    /// A ShadowTextButton drawn over a background image scaled by 1.3 relative to the text scale,
+    /// with the click area matching the image.
     /// </summary>
-    public class BackgroundTextButton : TextButton
+    public class BackgroundShadowTextButton : ShadowTextButton
     {
         private string backgroundImageFilename;
         private Texture2D backgroundImage;
         private Vector2 backgroundSize;
 
-        public BackgroundTextButton(Screen screen, string fontName, string text,
+        public BackgroundShadowTextButton(Screen screen, string fontName, string text,
                                     float[] sizeScale, Color[] colors, 
                                     Vector2 pos, string backgroundImgFilename,
                                     Vector2 backgroundSize, GUILocation location)
@@ -81,6 +81,7 @@ namespace Shared.GUI2D
 
             // draw text
             Vector2 paintingPos = new Vector2(x, y);
+            screen.SpriteBatch.DrawString(font, text, paintingPos + new Vector2(shadowDisplacement, shadowDisplacement), shadowColor, 0, Vector2.Zero, paintingScale, SpriteEffects.None, 0);
             screen.SpriteBatch.DrawString(font, text, paintingPos, col, 0, Vector2.Zero, paintingScale, SpriteEffects.None, 0);
         }
 

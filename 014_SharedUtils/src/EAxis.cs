@@ -1,0 +1,9 @@
+namespace Shared.Utils
+{
+    public enum EAxis
+    {
+        X,
+        Y,
+        Z
+    }
+}

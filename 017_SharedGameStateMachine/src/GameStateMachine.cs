@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+
+namespace Shared.GameStateMachine
+{
+    /// <summary>
+    /// Holds the game's states and runs the active one.
+    /// </summary>
+    public class GameStateMachine
+    {
+        #region Attributes
+
+        protected List<IGameState> states = new List<IGameState>();
+        protected IGameState activeState;
+
+        #endregion
+
+        #region Properties
+
+        public IGameState ActiveState
+        {
+            get { return activeState; }
+        }
+
+        #endregion
+
+        public GameStateMachine()
+        {
+        }
+
+        #region Methods
+
+        public void AddState(IGameState state)
+        {
+            states.Add(state);
+        }
+
+        /// <summary>
+        /// Loads the content of every state.
+        /// </summary>
+        public virtual void LoadContent(ILoadingProgressMgr loadingProgressMgr)
+        {
+            for (int i = 0; i < states.Count; i++)
+            {
+                ILoadingProgressMgr range = NestedLoadingProgressMgr.StartRange(loadingProgressMgr,
+                    100.0f * i / states.Count, 100.0f * (i + 1) / states.Count);
+                states[i].LoadContent(range);
+            }
+        }
+
+        /// <summary>
+        /// Deactivates the active state and unloads the content of every state.
+        /// </summary>
+        public virtual void UnloadContent()
+        {
+            if (activeState != null)
+            {
+                activeState.Deactivate(null);
+                activeState = null;
+            }
+            foreach (IGameState state in states)
+            {
+                state.UnloadContent();
+            }
+        }
+
+        public virtual void Update(GameTime gameTime)
+        {
+            if (activeState != null)
+            {
+                activeState.Update(gameTime);
+            }
+        }
+
+        public virtual void Render(float timeElapsedInSecs)
+        {
+            if (activeState != null)
+            {
+                activeState.Render(timeElapsedInSecs);
+            }
+        }
+
+        /// <summary>
+        /// Deactivates the active state and activates the new one (null leaves none active).
+        /// </summary>
+        public virtual void ChangeState(IGameState newActiveState, ILoadingProgressMgr loadingProgressMgr)
+        {
+            if (activeState != null)
+            {
+                activeState.Deactivate(loadingProgressMgr);
+            }
+            activeState = newActiveState;
+            if (activeState != null)
+            {
+                activeState.Activate(loadingProgressMgr);
+            }
+        }
+
+        #endregion
+    }
+}
