@@ -478,9 +478,9 @@ namespace EcoFishFrontend
             if (activeScreen != null)
             {
                 //Get the user input type, or if it's null then just default to player 1
-                InputType defaultType = InputType.Gamepad1;
+                InputType defaultType = InputType.Keyboard;
                 // When no user exists yet, such as during the logo screen before SetUpUser, input
-                // goes to player one.
+                // goes to player one (keyboard and mouse, on a computer).
                 InputType usersInputType = (User != null) ? User.InputType : defaultType;
 
                 activeScreen.Activate(usersInputType);
@@ -730,10 +730,10 @@ namespace EcoFishFrontend
             if (setupInfo.User == null)
             {
                 //Get the user name
-                setupInfo.User = new UserInfo(InputType.Gamepad1);
+                setupInfo.User = new UserInfo(InputType.Keyboard);
                 // With no signed-in gamer, the fixed name "User" is used. Otherwise the name of
                 // the gamer at PlayerIndex.One is used, even though the user is always created
-                // with Player1 input.
+                // with player one's input (keyboard and mouse).
                 if (SignedInGamer.SignedInGamers.Count > 0)
                 {
                     SignedInGamer signedInGamer = SignedInGamer.SignedInGamers[PlayerIndex.One];

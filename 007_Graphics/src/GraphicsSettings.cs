@@ -43,7 +43,7 @@ namespace Graphics
         /// <summary>
         /// The file beside the user's other saves (ApplicationData/EcoFish).
         /// </summary>
-        public static string SettingsFile
+        private static string SettingsFile
         {
             get
             {

@@ -38,11 +38,6 @@ namespace Graphics
             set { player = value; }
         }
 
-        public Rectangle Bounds
-        {
-            get { return bounds; }
-        }
-
         #endregion
 
         public LightFishCamera(Rectangle bounds, float zoom, GraphicsDevice graphics)

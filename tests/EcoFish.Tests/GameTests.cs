@@ -21,6 +21,8 @@ namespace EcoFish.Tests
         {
             oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
             configHome = Path.Combine(Path.GetTempPath(), "EcoFishGameTests" + Guid.NewGuid().ToString("N"));
+            // ApplicationData follows XDG_CONFIG_HOME here, and only once the folder exists.
+            Directory.CreateDirectory(configHome);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             LocalizationManager.Create();
             AchievementsManager.Destroy();
