@@ -13,7 +13,7 @@ using System.Reflection;
 [assembly: System.Reflection.AssemblyCompanyAttribute("EcoFish")]
 [assembly: System.Reflection.AssemblyConfigurationAttribute("Debug")]
 [assembly: System.Reflection.AssemblyFileVersionAttribute("1.0.0.0")]
-[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+cdf8b70c762ce9d60a81778471abdb6c88b91c5c")]
+[assembly: System.Reflection.AssemblyInformationalVersionAttribute("1.0.0+41e882f62c64b4df616805a22fc04eef7e1c4937")]
 [assembly: System.Reflection.AssemblyProductAttribute("EcoFish")]
 [assembly: System.Reflection.AssemblyTitleAttribute("EcoFish")]
 [assembly: System.Reflection.AssemblyVersionAttribute("1.0.0.0")]
