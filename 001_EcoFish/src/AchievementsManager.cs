@@ -229,7 +229,7 @@ namespace EcoFish
                 }
             }
 
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
             path = Path.Combine(path, AchievementsFilename);
 
             GenericIO<List<AchievementType>>.Save(achievedList, path);
@@ -239,7 +239,7 @@ namespace EcoFish
 
         private void LoadFromTxtFile()
         {
-            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+            string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
             path = Path.Combine(path, AchievementsFilename);
             // A null result leaves every flag unchanged. Each stored type is used directly as an
             // array index, so it must be below NumAchievements.

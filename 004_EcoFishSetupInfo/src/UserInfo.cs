@@ -67,7 +67,7 @@ public class UserInfo
     Name = "Placeholder!";
 
     // Saves go to the per-user application data folder, in an EcoFish subfolder.
-    SaveFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+    SaveFolder = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData, System.Environment.SpecialFolderOption.Create);
     SaveFolder = System.IO.Path.Combine(SaveFolder, "EcoFish");
   }
 

@@ -47,7 +47,7 @@ namespace Graphics
         {
             get
             {
-                string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+                string folder = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
                 folder = Path.Combine(folder, "EcoFish");
                 return Path.Combine(folder, SettingsFilename);
             }
