@@ -165,8 +165,8 @@ namespace EcoFish
             this.game = null;
         }
         /// <summary>
-        /// Clears the flags in memory only and writes nothing. Every slot must be filled, or this
-        /// throws on the empty one.
+        /// Clears the flags and saves them, so the reset outlasts the next launch. Every slot must
+        /// be filled, or this throws on the empty one.
         /// </summary>
         public void ResetAchievements()
         {
@@ -174,6 +174,8 @@ namespace EcoFish
             {
                 base.achievements[i].IsAchieved = false;
             }               
+
+            Save();
         }
 
         public void Load()

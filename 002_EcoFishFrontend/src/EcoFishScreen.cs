@@ -85,10 +85,9 @@ namespace EcoFishFrontend
         /// </summary>
         protected void AddDoubloonsToScreen()
         {
-            // The label and the icon share a left edge region: the text is anchored middle-left at
-            // x 0.14 while the icon sits top-left at x 0.15, so the number starts just left of the
-            // coin.
-            creditsLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", "0", Color.White, Color.Black, 2, new Vector2(0.14f, 0.04f), GUILocation.TopLeft);
+            // The text is anchored top-right at x 0.14 while the icon sits top-left at x 0.15, so
+            // the number ends just left of the coin.
+            creditsLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont", "0", Color.White, Color.Black, 2, new Vector2(0.14f, 0.04f), GUILocation.TopRight);
             doubloonIconLabel = new Label(this, CoinIconFilename, new Vector2(0.15f, 0.05f), GUILocation.TopLeft);
             AddControl(creditsLabel);
             AddControl(doubloonIconLabel);

@@ -447,9 +447,9 @@ namespace EcoFishFrontend
             // counts as a change here.
             GetResolution(screenResolution.SelectedElement, out resX, out resY);
             bool fullscreen = (useFullscreen.SelectedIndex == 0);
-            // Compared before the new values are stored below; once stored, a later change would
-            // compare against them.
-            graphicsChangedMessageNeeded = ((fullscreen != GraphicsSettings.Fullscreen) ||
+            // Compared before the new values are stored below, and kept once set, so a later
+            // change of another option during this visit does not clear it.
+            graphicsChangedMessageNeeded |= ((fullscreen != GraphicsSettings.Fullscreen) ||
                                             (resX != GraphicsSettings.ScreenResolutionX) ||
                                             (resY != GraphicsSettings.ScreenResolutionY));
 

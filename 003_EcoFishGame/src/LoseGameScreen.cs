@@ -77,6 +77,7 @@ namespace EcoFishGame
         {
             base.RegisterCallbacks();
 
+            InputManager.KeyReleasedEvent += OnKeyReleasedEvent;
             InputManager.BGamePadButtonReleasedEvent += OnGoBackToMenu;
             InputManager.StartGamePadButtonReleasedEvent += OnPlayAgain;
             // X acts on press while B and Start act on release.
@@ -90,6 +91,7 @@ namespace EcoFishGame
         {
             base.UnregisterCallbacks();
 
+            InputManager.KeyReleasedEvent -= OnKeyReleasedEvent;
             InputManager.BGamePadButtonReleasedEvent -= OnGoBackToMenu;
             InputManager.StartGamePadButtonReleasedEvent -= OnPlayAgain;
             InputManager.XGamePadButtonPressedEvent -= OnPlayAgain;

@@ -252,6 +252,7 @@ namespace EcoFishGame
             // remove them in pairs, or a handler will fire twice or keep firing after the screen
             // closes.
             InputManager.LeftMouseButtonReleasedEvent += OnLeftMouseButtonReleasedEvent;
+            InputManager.KeyReleasedEvent += OnKeyReleasedEvent;
             // Both B and Start lead back to the menu. Y and A react on press, while B and Start
             // react on release.
             InputManager.BGamePadButtonReleasedEvent += OnGoBackToMenu;
@@ -269,6 +270,7 @@ namespace EcoFishGame
             base.UnregisterCallbacks();
 
             InputManager.LeftMouseButtonReleasedEvent -= OnLeftMouseButtonReleasedEvent;
+            InputManager.KeyReleasedEvent -= OnKeyReleasedEvent;
             InputManager.BGamePadButtonReleasedEvent -= OnGoBackToMenu;
             InputManager.StartGamePadButtonReleasedEvent -= OnGoBackToMenu;
             InputManager.YGamePadButtonPressedEvent -= OnPlayAgain;

@@ -233,7 +233,8 @@ namespace Graphics
 
         public void Render(float deltaTime, BaseCamera camera)
         {
-            if (!visible)
+            // An inactive character (a dead enemy, a killed player) is not drawn.
+            if (!visible || !active)
                 return;
 
             if (EnableTrailRendering && desc.TrailDesc.RenderTrail)

@@ -457,6 +457,14 @@ namespace Logic
         public void UpdateInputs(float deltaTime)
         {
             touchInputMgr.Update(deltaTime, ref inputs);
+            // A mouse path steers while it lasts; otherwise the player's keyboard or pad does.
+            if (touchInputMgr.CurrentPath == null)
+            {
+                if (inputType == InputType.Keyboard)
+                    UpdateKeyboard(deltaTime);
+                else if (inputType < InputType.Keyboard)
+                    UpdateGamePad(deltaTime);
+            }
         }
 
         public void Update(float deltaTime)

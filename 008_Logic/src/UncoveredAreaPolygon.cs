@@ -32,7 +32,9 @@ namespace Logic
         public void GeneratePolygonForWeb(Canvas canvas, Color color)
         {
             this.canvas = canvas;
-            this.color = color;
+            // The mask's alpha is its weight over the polluted picture, which the vertex colour
+            // multiplies.
+            this.color = Color.Lerp(Color.White, new Color(color.R, color.G, color.B), color.A / 255f);
 
             List<Thread> threads = canvas.Web.Threads;
             List<int> ys = new List<int>();

@@ -51,6 +51,13 @@ namespace Shared.Input
         private MouseState mouseState;
         private GamePadState[] gamePadStates = new GamePadState[NumGamePads];
 
+        /// <summary>
+        /// Where Update(float) reads the keyboard and the mouse: the real devices, unless the
+        /// tests (InternalsVisibleTo EcoFish.Tests) stand in their own.
+        /// </summary>
+        internal Func<KeyboardState> PollKeyboard = Keyboard.GetState;
+        internal Func<MouseState> PollMouse = Mouse.GetState;
+
         #endregion
 
         #region Properties
@@ -94,7 +101,7 @@ namespace Shared.Input
             {
                 pads[i] = GamePad.GetState((PlayerIndex)i);
             }
-            Update(elapsedTime, Keyboard.GetState(), Mouse.GetState(), pads);
+            Update(elapsedTime, PollKeyboard(), PollMouse(), pads);
         }
 
         /// <summary>

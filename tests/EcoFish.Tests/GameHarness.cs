@@ -1,0 +1,280 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using EcoFishFrontend;
+using EcoFishGame;
+using Xunit;
+
+namespace EcoFish.Tests
+{
+    /// <summary>
+    /// Runs the real game as Program.Main starts it (graphics settings, then EcoFish) on the X
+    /// display in DISPLAY, one fixed step per frame, with saves in a fresh temporary folder.
+    /// Input: the game polls its InputManager each frame as usual, which reads the keys and the
+    /// mouse that the test holds (InputManager.PollKeyboard/PollMouse) instead of the devices.
+    /// Each test makes its own game (using), so it starts at launch with a fresh profile; games
+    /// made one after another in one process run fine.
+    /// </summary>
+    public sealed class GameHarness : IDisposable
+    {
+        public const int DefaultMaxFrames = 1200;
+
+        public global::EcoFish.EcoFish Game { get; private set; }
+
+        /// <summary>
+        /// The temporary XDG_CONFIG_HOME; the game saves into its EcoFish folder (SaveFolder).
+        /// </summary>
+        public string ConfigHome { get; private set; }
+
+        /// <summary>
+        /// True once the game has exited (its Exiting event).
+        /// </summary>
+        public bool Exited { get; private set; }
+
+        private readonly string oldConfigHome;
+
+        public string SaveFolder
+        {
+            get { return Path.Combine(ConfigHome, "EcoFish"); }
+        }
+
+        public EcoFishStateMachine StateMachine
+        {
+            get { return Game.StateMachine; }
+        }
+
+        /// <summary>
+        /// True while the loading screen runs (a state loads on a background worker).
+        /// </summary>
+        public bool Loading
+        {
+            get { return StateMachine.Loading; }
+        }
+
+        public LoadingScreen LoadingScreen
+        {
+            get { return (LoadingScreen)LoadingScreenField.GetValue(StateMachine); }
+        }
+
+        /// <summary>
+        /// The menu state while it is the active one and loaded, else null.
+        /// </summary>
+        public EcoFishFrontendState Frontend
+        {
+            get { return Loading ? null : StateMachine.ActiveState as EcoFishFrontendState; }
+        }
+
+        /// <summary>
+        /// The game state while it is the active one and loaded, else null.
+        /// </summary>
+        public EcoFishGameState GameState
+        {
+            get { return Loading ? null : StateMachine.ActiveState as EcoFishGameState; }
+        }
+
+        /// <summary>
+        /// The menu's active screen (null during a load or in game).
+        /// </summary>
+        public EcoFishScreen Screen
+        {
+            get { return Frontend == null ? null : Frontend.ActiveScreen; }
+        }
+
+        // The keyboard and mouse the game polls each frame, in place of the real devices.
+        private readonly List<Keys> heldKeys = new List<Keys>();
+        private MouseState mouse = new MouseState(640, 360, 0, ButtonState.Released, ButtonState.Released,
+                                                  ButtonState.Released, ButtonState.Released, ButtonState.Released);
+
+        private static readonly FieldInfo LoadingScreenField =
+            typeof(EcoFishStateMachine).GetField("loadingScreen", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        private static readonly MethodInfo RunQueuedGraphicsWork = typeof(Microsoft.Xna.Framework.Game).Assembly
+            .GetType("Microsoft.Xna.Framework.Threading").GetMethod("Run", BindingFlags.Static | BindingFlags.NonPublic);
+
+        public GameHarness()
+        {
+            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            ConfigHome = Path.Combine(Path.GetTempPath(), "EcoFishHarness" + Guid.NewGuid().ToString("N"));
+            // ApplicationData follows XDG_CONFIG_HOME only once the folder exists.
+            Directory.CreateDirectory(ConfigHome);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
+            // The data files are read as Content/... from the working folder; the test output
+            // holds them and the built placeholders (EcoFish.Tests.csproj copies them).
+            Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+
+            Graphics.GraphicsSettings.LoadGraphicsSettings();
+            Game = new global::EcoFish.EcoFish();
+            Game.Exiting += (sender, args) => Exited = true;
+            // The test window may never have focus: no sleeping as an inactive window would.
+            Game.InactiveSleepTime = TimeSpan.Zero;
+            Game.IsFixedTimeStep = true;
+            // The first frame opens the window, loads the content and starts the loading worker.
+            RunFrames(1);
+            Game.InputManager.PollKeyboard = () => new KeyboardState(heldKeys.ToArray());
+            Game.InputManager.PollMouse = () => mouse;
+        }
+
+        /// <summary>
+        /// Quits as the game does (EcoFish.Quit; the next frame unloads the content and the
+        /// states, and the menu saves the profile).
+        /// </summary>
+        public void Quit()
+        {
+            Game.Quit();
+            RunFrames(1);
+            Assert.True(Exited, "The game did not exit");
+        }
+
+        /// <summary>
+        /// Quits if the game still runs, then disposes it as Program.Main does.
+        /// </summary>
+        public void Dispose()
+        {
+            if (!Exited)
+                Quit();
+            Game.Dispose();
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            if (Directory.Exists(ConfigHome))
+                Directory.Delete(ConfigHome, true);
+        }
+
+        #region Frames
+
+        /// <summary>
+        /// Runs n frames, each one Update of the game's fixed step and one Draw.
+        /// </summary>
+        public void RunFrames(int n)
+        {
+            for (int i = 0; i < n; i++)
+            {
+                // With no time left over, Tick waits one step and then updates once.
+                Game.ResetElapsedTime();
+                Game.RunOneFrame();
+                // The rest of one turn of MonoGame's own loop (SdlGamePlatform.RunLoop): run the
+                // graphics work that other threads (the loading worker) queued for this one.
+                RunQueuedGraphicsWork.Invoke(null, null);
+            }
+        }
+
+        /// <summary>
+        /// Runs frames until done() holds (checked before each frame); fails after maxFrames.
+        /// </summary>
+        public void RunUntil(Func<bool> done, int maxFrames = DefaultMaxFrames, string what = "condition")
+        {
+            for (int i = 0; i < maxFrames; i++)
+            {
+                if (done())
+                    return;
+                RunFrames(1);
+            }
+            Assert.True(done(), "Not reached within " + maxFrames + " frames: " + what);
+        }
+
+        /// <summary>
+        /// Runs until the menu shows the given screen and it has finished its transition.
+        /// </summary>
+        public void RunUntilScreen(EcoFishFrontendState.ScreenTypes screen, int maxFrames = DefaultMaxFrames)
+        {
+            RunUntil(() => Frontend != null && Frontend.ActiveScreenIndex == (int)screen
+                           && Screen.State == Shared.GUI2D.Screen.ScreenState.Normal,
+                     maxFrames, "screen " + screen);
+        }
+
+        /// <summary>
+        /// From launch: waits for the logo, skips it with a key and waits for the main menu.
+        /// </summary>
+        public void GoToMainMenu()
+        {
+            RunUntilScreen(EcoFishFrontendState.ScreenTypes.CompanyLogoScreen);
+            PressKey(Keys.Enter);
+            RunUntilScreen(EcoFishFrontendState.ScreenTypes.MainMenu);
+        }
+
+        #endregion
+
+        #region Input
+
+        /// <summary>
+        /// Holds the keys down from the next frame on (e.g. LeftControl and an arrow to draw a
+        /// thread), until ReleaseKeys.
+        /// </summary>
+        public void HoldKeys(params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+                if (!heldKeys.Contains(key))
+                    heldKeys.Add(key);
+        }
+
+        public void ReleaseKeys(params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+                heldKeys.Remove(key);
+        }
+
+        /// <summary>
+        /// A key held for one frame and released in the next (the game acts on the release).
+        /// </summary>
+        public void PressKey(Keys key)
+        {
+            HoldKeys(key);
+            RunFrames(1);
+            ReleaseKeys(key);
+            RunFrames(1);
+        }
+
+        /// <summary>
+        /// Moves the pointer (window coordinates, 1280x720) and runs one frame (hover).
+        /// </summary>
+        public void MoveMouse(int x, int y)
+        {
+            mouse = new MouseState(x, y, 0, mouse.LeftButton, ButtonState.Released, ButtonState.Released,
+                                   ButtonState.Released, ButtonState.Released);
+            RunFrames(1);
+        }
+
+        /// <summary>
+        /// Sets the left button from the next frame on, until changed again.
+        /// </summary>
+        public void SetLeftButton(bool pressed)
+        {
+            mouse = new MouseState(mouse.X, mouse.Y, 0, pressed ? ButtonState.Pressed : ButtonState.Released,
+                                   ButtonState.Released, ButtonState.Released, ButtonState.Released, ButtonState.Released);
+        }
+
+        /// <summary>
+        /// Moves the pointer to (x, y) (one frame of hover), presses the left button for one frame
+        /// and releases it in the next.
+        /// </summary>
+        public void Click(int x, int y)
+        {
+            MoveMouse(x, y);
+            SetLeftButton(true);
+            RunFrames(1);
+            SetLeftButton(false);
+            RunFrames(1);
+        }
+
+        /// <summary>
+        /// Clicks the middle of a button of the menu's active screen, named by its field in the
+        /// screen's class (e.g. "playButton" of MainMenuScreen).
+        /// </summary>
+        public void ClickButton(string buttonField)
+        {
+            Shared.GUI2D.Button button = (Shared.GUI2D.Button)Screen.GetType()
+                .GetField(buttonField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Screen);
+            // The button's hit area, found by sampling the window every 4 pixels.
+            Rectangle area = Rectangle.Empty;
+            for (int y = 0; y < 720; y += 4)
+                for (int x = 0; x < 1280; x += 4)
+                    if (button.PointInButton(x, y))
+                        area = area == Rectangle.Empty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(area, new Rectangle(x, y, 1, 1));
+            Assert.True(area != Rectangle.Empty, buttonField + " is not in the window");
+            Click(area.Center.X, area.Center.Y);
+        }
+
+        #endregion
+    }
+}
