@@ -356,9 +356,11 @@ namespace EcoFishSetupInfo
         /// </summary>
         public static void Destroy()
         {
-            // Destroy releases resources but doesn't unsubscribe from MediaStateChanged.
+            // Destroy releases resources and unsubscribes from MediaStateChanged, so a song that
+            // ends afterwards does not reach the unloaded instance.
             if (instance != null)
             {
+                MediaPlayer.MediaStateChanged -= instance.OnMediaStateChanged;
                 instance.UnloadResources();
             }
 

@@ -347,7 +347,6 @@ namespace Logic
                 if (!paused)
                 {
                     Vector2 direction = currPath.Update();
-                    Log.WriteLine("P1DBG nodes=" + currPath.Nodes.Count + " dir=" + direction + " pos=" + player.Pos + " ntp=" + currPath.NewThreadsPath + " closed=" + currPath.Closed + " creating=" + player.CreatingThread + " target=" + currPath.Target);
                     playerInput.movDirection = direction;
                     playerInput.thumbDirection = direction;
                     playerInput.direction = direction;

@@ -105,11 +105,20 @@ namespace EcoFish.Tests
             // holds them and the built placeholders (EcoFish.Tests.csproj copies them).
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
 
+            // The game makes its singletons once (Create keeps one made before); those of an
+            // earlier game are dropped so that each game starts as in a new process.
+            Shared.Localization.LocalizationManager.Destroy();
+            global::EcoFish.AchievementsManager.Destroy();
+            EcoFishSetupInfo.EnemyDescManager.Destroy();
+            EcoFishSetupInfo.LevelManager.Destroy();
+            EcoFishSetupInfo.RewardsSetupInfo.Destroy();
+
             Graphics.GraphicsSettings.LoadGraphicsSettings();
             Game = new global::EcoFish.EcoFish();
             Game.Exiting += (sender, args) => Exited = true;
             // The test window may never have focus: no sleeping as an inactive window would.
             Game.InactiveSleepTime = TimeSpan.Zero;
+            // One fixed step per frame, also for the Low detail level (variable step there).
             Game.IsFixedTimeStep = true;
             // The first frame opens the window, loads the content and starts the loading worker.
             RunFrames(1);

@@ -1,0 +1,408 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+using EcoFishFrontend;
+using EcoFishGame;
+using EcoFishGame.Tutorial;
+using EcoFishSetupInfo;
+using Logic;
+using Xunit;
+using Screens = EcoFishFrontend.EcoFishFrontendState.ScreenTypes;
+
+namespace EcoFish.Tests
+{
+    /// <summary>
+    /// Jobs 7, 9, 10, 12, 15-21 played in the running game (GameHarness): the tutorial, the modes,
+    /// tips, pause, restart, quit, winning and losing, and the game-to-menu hand-off.
+    /// In-game screens are not menu screens, so their buttons are clicked at their places in the
+    /// 1280x720 window: pause Back (0.2, 0.5), Restart (0.5, 0.5), Resume (0.8, 0.5); lose Back
+    /// (0.25, 0.9); win Back (0.175, 0.9), Next (0.825, 0.9).
+    /// </summary>
+    public class FlowJobTests
+    {
+        private static UserInfo User(GameHarness game)
+        {
+            return game.StateMachine.GameSetupInfo.User;
+        }
+
+        private static EcoFishGame.EcoFishGame Level(GameHarness game)
+        {
+            return game.GameState.Game;
+        }
+
+        private static InGameUI UI(GameHarness game)
+        {
+            return game.GameState.Game.InGameUI;
+        }
+
+        /// <summary>
+        /// Gives the profile stars (3 on levels 1..count of the normal list, with a score) and
+        /// unlocks what they open, as wins would.
+        /// </summary>
+        private static void GiveStars(GameHarness game, int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                LevelUserRecords record = User(game).GetLevelInfo(LevelManager.Instance.NormalGameLevels[i].Name);
+                record.BestScoreNormal = 60000;
+                record.StarsNormal = 3;
+            }
+            User(game).UnlockLevelsAccordingToStars(false);
+        }
+
+        /// <summary>
+        /// Main menu → Play → (first run: no tutorial) → the mode's button → its chapter picker →
+        /// the first chapter → Enter on the focused level, and waits for the level to be loaded.
+        /// </summary>
+        private static void StartLevel(GameHarness game, string modeButton)
+        {
+            game.ClickButton("playButton");
+            if (!User(game).HasPlayedTutorial)
+            {
+                game.RunUntilScreen(Screens.StartTutorialScreen);
+                game.ClickButton("noButton");
+            }
+            game.RunUntilScreen(Screens.GameModeScreen);
+            game.ClickButton(modeButton);
+            Screens picker = modeButton == "coinsButton" ? Screens.CoinsLevelSelect : Screens.NormalLevelSelect;
+            // Adventure shows the first story page once, before its chapter picker.
+            game.RunUntil(() => game.Frontend != null && game.Screen.State == Shared.GUI2D.Screen.ScreenState.Normal
+                                && (game.Frontend.ActiveScreenIndex == (int)picker
+                                    || game.Frontend.ActiveScreenIndex == (int)Screens.ChapterStoryScreen), what: "chapter picker");
+            if (game.Frontend.ActiveScreenIndex == (int)Screens.ChapterStoryScreen)
+            {
+                game.PressKey(Keys.Enter);
+                game.RunUntilScreen(picker);
+            }
+            game.PressKey(Keys.Enter);
+            game.RunUntilScreen(Screens.MapSelect);
+            game.PressKey(Keys.Enter);
+            game.RunUntil(() => game.GameState != null, what: "level loaded");
+        }
+
+        /// <summary>
+        /// From the level's first screen (tips or waiting to start) to playing.
+        /// </summary>
+        private static void Play(GameHarness game)
+        {
+            if (UI(game).CurrentState == InGameUI.State.HelpScreen)
+                game.PressKey(Keys.Enter);
+            Assert.Equal(InGameUI.State.WaitingToStart, UI(game).CurrentState);
+            game.RunFrames(30);
+            game.PressKey(Keys.Enter);
+            Assert.Equal(InGameUI.State.Playing, UI(game).CurrentState);
+        }
+
+        private static TutorialStage Stage(GameHarness game)
+        {
+            object manager = typeof(InGameUI).GetField("tutorialManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UI(game));
+            return ((TutorialManager)manager).CurrentStage;
+        }
+
+        /// <summary>
+        /// A click held for a few frames, which the gesture manager takes as a tap.
+        /// </summary>
+        private static void Tap(GameHarness game, int x, int y)
+        {
+            game.MoveMouse(x, y);
+            game.SetLeftButton(true);
+            game.RunFrames(3);
+            game.SetLeftButton(false);
+            game.RunFrames(1);
+        }
+
+        [Fact]
+        public void TheTutorialPlayedToItsEndReturnsToTheMenuAndIsNotOfferedAgain()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                game.ClickButton("playButton");
+                game.RunUntilScreen(Screens.StartTutorialScreen);
+                game.ClickButton("yesButton");
+                game.RunUntil(() => game.GameState != null, what: "tutorial loaded");
+                Assert.True(game.StateMachine.GameSetupInfo.IsTutorial);
+
+                // Stage 1: a click on the edge sends the fish there.
+                Assert.Equal(InGameUI.State.Tutorial, UI(game).CurrentState);
+                game.PressKey(Keys.Enter);
+                game.Click(1100, 4);
+                game.RunUntil(() => Stage(game) == TutorialStage.DrawNewLine, what: "stage 2");
+
+                // Stage 2: Ctrl and the arrows draw a thread that closes an area.
+                game.PressKey(Keys.Enter);
+                game.HoldKeys(Keys.LeftControl, Keys.Down);
+                game.RunFrames(40);
+                game.ReleaseKeys(Keys.Down);
+                game.HoldKeys(Keys.Right);
+                game.RunFrames(40);
+                game.ReleaseKeys(Keys.Right);
+                game.HoldKeys(Keys.Up);
+                game.RunUntil(() => Stage(game) == TutorialStage.PauseLine, what: "stage 3");
+                game.ReleaseKeys(Keys.LeftControl, Keys.Up);
+
+                // Stage 3: a tap while the fish swims to a clicked point stops it.
+                game.PressKey(Keys.Enter);
+                game.Click(4, 700);
+                game.RunFrames(40);
+                Tap(game, 640, 400);
+                game.RunUntil(() => Stage(game) == TutorialStage.CancelLine, what: "stage 4");
+
+                // Stage 4: a double tap cancels the move, which ends the tutorial.
+                game.PressKey(Keys.Enter);
+                game.Click(900, 716);
+                game.RunFrames(40);
+                Tap(game, 640, 400);
+                Tap(game, 640, 400);
+                game.RunUntilScreen(Screens.NormalLevelSelect);
+                Assert.Equal(GameFinishReason.QuitThroughMenu, game.StateMachine.GameSetupInfo.GameFinishedInfo.FinishReason);
+
+                // Back in the main menu, Play goes straight to the game modes.
+                game.PressKey(Keys.Escape);
+                game.RunUntilScreen(Screens.GameModeScreen);
+                game.PressKey(Keys.Escape);
+                game.RunUntilScreen(Screens.MainMenu);
+                game.ClickButton("playButton");
+                game.RunUntilScreen(Screens.GameModeScreen);
+            }
+        }
+
+        [Fact]
+        public void TimeTrialOpensAtOneHundredStarsAndRunningOutOfTimeLosesTheLevel()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                GiveStars(game, 34);
+                Assert.True(User(game).IsChapterUnlocked(GameType.TimeTrial, 0));
+
+                LevelDesc level = LevelManager.Instance.NormalGameLevels[0];
+                int targetTime = level.TargetTime;
+                // A short clock for the test; the level list is shared by the process.
+                level.TargetTime = 2;
+                try
+                {
+                    StartLevel(game, "timeTrialButton");
+                    Assert.Equal(GameType.TimeTrial, Level(game).GameType);
+                    Play(game);
+                    float timeLeft = Level(game).TimeLeft;
+                    game.RunFrames(30);
+                    Assert.True(Level(game).TimeLeft < timeLeft);
+                    game.RunUntil(() => UI(game).LoseScreen.Active, what: "lose screen");
+                    Assert.Equal(GameFinishReason.PlayerLoses, game.StateMachine.GameSetupInfo.GameFinishedInfo.FinishReason);
+                }
+                finally
+                {
+                    level.TargetTime = targetTime;
+                }
+            }
+        }
+
+        [Fact]
+        public void TreasureHuntShowsTipsFirstAndCollectingEveryCoinWinsIt()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                GiveStars(game, 17);
+                StartLevel(game, "coinsButton");
+                Assert.Equal(GameType.CoinsGame, Level(game).GameType);
+
+                // Job 12: the level's tips come first, then the waiting-to-start screen.
+                Assert.Equal(InGameUI.State.HelpScreen, UI(game).CurrentState);
+                Play(game);
+
+                // The fish collects the coins it touches; the last one wins the level.
+                EnemiesManager enemies = Level(game).EnemiesManager;
+                Player player = Level(game).PlayerManager.GetPlayer(0);
+                for (int i = 0; i < enemies.NumEnemies; i++)
+                {
+                    BaseEnemy coin = enemies.GetEnemy(i);
+                    if (coin.Type == EnemyType.Collectable && !coin.Dead)
+                        player.AddKillScore(true, coin.KillEnemy());
+                }
+                game.RunUntil(() => UI(game).WinScreen.Active, what: "win screen");
+                Assert.True(User(game).GetLevelInfo("Treasure 1").BestScoreCoinsGame > 0);
+            }
+        }
+
+        [Fact]
+        public void PauseShowsThePauseScreenAndResumeGoesOnPlaying()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                StartLevel(game, "normalGameButton");
+                Play(game);
+
+                game.PressKey(Keys.Escape);
+                Assert.Equal(InGameUI.State.Paused, UI(game).CurrentState);
+                Assert.True(UI(game).PauseScreen.Active);
+                float elapsed = Level(game).TimeElapsed;
+                game.RunFrames(30);
+                Assert.Equal(elapsed, Level(game).TimeElapsed);
+
+                game.RunUntil(() => UI(game).PauseScreen.State == Shared.GUI2D.Screen.ScreenState.Normal, what: "pause screen shown");
+                game.Click(1024, 360);
+                Assert.Equal(InGameUI.State.Playing, UI(game).CurrentState);
+                game.RunFrames(30);
+                Assert.True(Level(game).TimeElapsed > elapsed);
+            }
+        }
+
+        [Fact]
+        public void RestartFromThePauseScreenReloadsTheLevel()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                StartLevel(game, "normalGameButton");
+                Play(game);
+                EcoFishGame.EcoFishGame first = Level(game);
+
+                game.PressKey(Keys.Escape);
+                game.RunUntil(() => UI(game).PauseScreen.State == Shared.GUI2D.Screen.ScreenState.Normal, what: "pause screen shown");
+                game.Click(640, 360);
+                game.RunUntil(() => game.GameState != null && Level(game) != first, what: "level reloaded");
+                Assert.Equal("Level 1", game.StateMachine.GameSetupInfo.LevelName);
+                Assert.Equal(InGameUI.State.WaitingToStart, UI(game).CurrentState);
+            }
+        }
+
+        [Fact]
+        public void QuitFromThePauseScreenReturnsToTheMainMenuWithoutARecord()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                StartLevel(game, "normalGameButton");
+                Play(game);
+
+                game.PressKey(Keys.Escape);
+                game.RunUntil(() => UI(game).PauseScreen.State == Shared.GUI2D.Screen.ScreenState.Normal, what: "pause screen shown");
+                game.Click(256, 360);
+                game.RunUntilScreen(Screens.MainMenu);
+                Assert.Equal(ScreenAfterGame.MainMenu, game.StateMachine.GameSetupInfo.GameFinishedInfo.ScreenAfterGame);
+                Assert.Equal(0, User(game).GetLevelInfo("Level 1").BestScoreNormal);
+            }
+        }
+
+        [Fact]
+        public void WinningALevelSavesItsRecordAndNextPlaysTheFollowingLevel()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                StartLevel(game, "normalGameButton");
+                Play(game);
+
+                // The level's own finish check, as when the fish has covered enough of the sea.
+                UI(game).WinGame();
+                Assert.True(UI(game).WinScreen.Active);
+                GameFinishedInfo info = game.StateMachine.GameSetupInfo.GameFinishedInfo;
+                Assert.Equal(GameFinishReason.PlayerWins, info.FinishReason);
+
+                // Job 18: the record, stars and doubloons are saved in LevelsInfo.xml.
+                UserInfo saved = new UserInfo(Shared.Input.InputType.Keyboard);
+                saved.LoadUserData();
+                LevelUserRecords record = saved.GetLevelInfo("Level 1");
+                Assert.Equal(info.PlayerScore, record.BestScoreNormal);
+                Assert.Equal(info.NumStars, record.StarsNormal);
+                Assert.Equal(UserInfo.GetCreditsFromScore(info.PlayerScore), saved.EconomyInfo.Credits);
+
+                // Job 19: Next (Enter) loads the following level of the list.
+                game.RunFrames(5);
+                game.PressKey(Keys.Enter);
+                if (game.GameState != null && UI(game).WinScreen.Active)
+                    game.PressKey(Keys.Enter);
+                game.RunUntil(() => game.GameState != null && game.StateMachine.GameSetupInfo.LevelName == "Level 2",
+                              what: "next level");
+            }
+        }
+
+        [Fact]
+        public void WinningTheLastLevelOfAChapterShowsTheStoryAndOpensTheNextChapter()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                // Levels 1-14 won with three stars: the focus goes to level 15, the chapter's last.
+                GiveStars(game, 14);
+                StartLevel(game, "normalGameButton");
+                Assert.Equal("Level 15", game.StateMachine.GameSetupInfo.LevelName);
+                Play(game);
+
+                UI(game).WinGame();
+                game.RunFrames(5);
+                game.Click(1056, 648);
+                if (game.GameState != null && UI(game).WinScreen.Active)
+                    game.Click(1056, 648);
+                game.RunUntilScreen(Screens.ChapterStoryScreen);
+                Assert.Equal(1, game.StateMachine.GameSetupInfo.LevelSet);
+                Assert.True(User(game).IsChapterUnlocked(GameType.NormalGame, 1));
+
+                game.PressKey(Keys.Enter);
+                game.RunUntilScreen(Screens.NormalLevelSelect);
+            }
+        }
+
+        [Fact]
+        public void LosingTheLastLifeShowsTheLoseScreenAndBackReturnsToTheLevelSelect()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                StartLevel(game, "normalGameButton");
+                Play(game);
+
+                // Each life ends as when an enemy hits the fish.
+                Player player = Level(game).PlayerManager.GetPlayer(0);
+                BaseEnemy enemy = Level(game).EnemiesManager.GetEnemy(0);
+                game.RunUntil(() =>
+                {
+                    if (player.CurrentState == Player.State.Playing)
+                        player.KillPlayer(Player.KillReason.EnemyHitPlayer, player.Pos, enemy);
+                    return UI(game).LoseScreen.Active;
+                }, what: "lose screen");
+                Assert.Equal(0, player.LivesLeft);
+
+                game.RunFrames(5);
+                game.Click(320, 648);
+                game.RunUntilScreen(Screens.NormalLevelSelect);
+                Assert.Equal(0, User(game).GetLevelInfo("Level 1").BestScoreNormal);
+            }
+        }
+
+        /// <summary>
+        /// The hand-off: the menu opens on the screen that GameFinishedInfo.ScreenAfterGame names.
+        /// </summary>
+        [Fact]
+        public void TheMenuOpensOnTheScreenThatTheGameNamed()
+        {
+            using (GameHarness game = new GameHarness())
+            {
+                game.GoToMainMenu();
+                GameSetupInfo setup = game.StateMachine.GameSetupInfo;
+                Assert.Equal((int)Screens.InitialScreen, ScreenAfter(game, ScreenAfterGame.InitialScreen, GameType.NormalGame));
+                Assert.Equal((int)Screens.MainMenu, ScreenAfter(game, ScreenAfterGame.MainMenu, GameType.NormalGame));
+                Assert.Equal((int)Screens.NormalLevelSelect, ScreenAfter(game, ScreenAfterGame.LevelSection, GameType.TimeTrial));
+                Assert.Equal((int)Screens.CoinsLevelSelect, ScreenAfter(game, ScreenAfterGame.LevelSection, GameType.CoinsGame));
+                Assert.Equal((int)Screens.SurvivalChapterFinishedScreen, ScreenAfter(game, ScreenAfterGame.SurvivalChapterFinishedScreen, GameType.Survival));
+                int levelSet = setup.LevelSet;
+                Assert.Equal((int)Screens.ChapterStoryScreen, ScreenAfter(game, ScreenAfterGame.ChapterFinishedScreen, GameType.NormalGame));
+                Assert.Equal(levelSet + 1, setup.LevelSet);
+            }
+        }
+
+        private static int ScreenAfter(GameHarness game, ScreenAfterGame screen, GameType gameType)
+        {
+            EcoFishFrontendState frontend = game.Frontend;
+            frontend.Deactivate(null);
+            game.StateMachine.GameSetupInfo.GameType = gameType;
+            game.StateMachine.GameSetupInfo.GameFinishedInfo.ScreenAfterGame = screen;
+            frontend.Activate(null);
+            return frontend.ActiveScreenIndex;
+        }
+    }
+}
