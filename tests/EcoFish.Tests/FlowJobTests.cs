@@ -76,9 +76,11 @@ namespace EcoFish.Tests
                 game.RunUntilScreen(picker);
             }
             game.PressKey(Keys.Enter);
+            // The pointer is moved off the level buttons, which it would focus by hovering.
+            game.MoveMouse(1270, 710);
             game.RunUntilScreen(Screens.MapSelect);
             game.PressKey(Keys.Enter);
-            game.RunUntil(() => game.GameState != null, what: "level loaded");
+            game.RunUntil(() => game.GameState != null, 3000, "level loaded");
         }
 
         /// <summary>

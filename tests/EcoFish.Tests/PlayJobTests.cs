@@ -47,7 +47,7 @@ namespace EcoFish.Tests
             game.PressKey(Keys.Enter);
             game.RunUntilScreen(Screens.MapSelect);
             game.PressKey(Keys.Enter);
-            game.RunUntil(() => game.GameState != null, what: "level loaded");
+            game.RunUntil(() => game.GameState != null, maxFrames: 4000, what: "level loaded");
             Assert.Equal(InGameUI.State.WaitingToStart, Level(game).InGameUI.CurrentState);
             game.RunFrames(30);
             game.PressKey(Keys.Enter);
