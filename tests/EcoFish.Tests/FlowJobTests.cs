@@ -53,9 +53,9 @@ namespace EcoFish.Tests
 
         /// <summary>
         /// Main menu → Play → (first run: no tutorial) → the mode's button → its chapter picker →
-        /// the first chapter → Enter on the focused level, and waits for the level to be loaded.
+        /// the first chapter → the level's button, and waits for the level to be loaded.
         /// </summary>
-        private static void StartLevel(GameHarness game, string modeButton)
+        private static void StartLevel(GameHarness game, string modeButton, int level = 0)
         {
             game.ClickButton("playButton");
             if (!User(game).HasPlayedTutorial)
@@ -76,11 +76,25 @@ namespace EcoFish.Tests
                 game.RunUntilScreen(picker);
             }
             game.PressKey(Keys.Enter);
-            // The pointer is moved off the level buttons, which it would focus by hovering.
-            game.MoveMouse(1270, 710);
             game.RunUntilScreen(Screens.MapSelect);
-            game.PressKey(Keys.Enter);
+            ClickLevelButton(game, level);
             game.RunUntil(() => game.GameState != null, 3000, "level loaded");
+        }
+
+        /// <summary>
+        /// Clicks the middle of the map's level button (its hit area, sampled every 4 pixels).
+        /// </summary>
+        private static void ClickLevelButton(GameHarness game, int level)
+        {
+            LevelButton[] buttons = (LevelButton[])typeof(MapSelectScreen)
+                .GetField("levelButtons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Screen);
+            Microsoft.Xna.Framework.Rectangle area = Microsoft.Xna.Framework.Rectangle.Empty;
+            for (int y = 0; y < 720; y += 4)
+                for (int x = 0; x < 1280; x += 4)
+                    if (buttons[level].PointInButton(x, y))
+                        area = area == Microsoft.Xna.Framework.Rectangle.Empty ? new Microsoft.Xna.Framework.Rectangle(x, y, 1, 1)
+                            : Microsoft.Xna.Framework.Rectangle.Union(area, new Microsoft.Xna.Framework.Rectangle(x, y, 1, 1));
+            game.Click(area.Center.X, area.Center.Y);
         }
 
         /// <summary>
@@ -103,15 +117,13 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// A click held for a few frames, which the gesture manager takes as a tap.
+        /// A tap on the sea. The gesture manager reads the real mouse (Mouse.GetState), which the
+        /// harness does not drive, so its tap goes straight to the handler it calls.
         /// </summary>
-        private static void Tap(GameHarness game, int x, int y)
+        private static void Tap(GameHarness game)
         {
-            game.MoveMouse(x, y);
-            game.SetLeftButton(true);
-            game.RunFrames(3);
-            game.SetLeftButton(false);
-            game.RunFrames(1);
+            Level(game).PlayerManager.GetPlayer(0).TouchInputManager.OnTapGesture(null, new Shared.Input.GestureEventArgs { X = 640, Y = 400 });
+            game.RunFrames(2);
         }
 
         [Fact]
@@ -129,11 +141,14 @@ namespace EcoFish.Tests
                 // Stage 1: a click on the edge sends the fish there.
                 Assert.Equal(InGameUI.State.Tutorial, UI(game).CurrentState);
                 game.PressKey(Keys.Enter);
+                // Touches within 0.05 s of the fish's input coming back are dropped.
+                game.RunFrames(10);
                 game.Click(1100, 4);
                 game.RunUntil(() => Stage(game) == TutorialStage.DrawNewLine, what: "stage 2");
 
                 // Stage 2: Ctrl and the arrows draw a thread that closes an area.
                 game.PressKey(Keys.Enter);
+                game.RunFrames(10);
                 game.HoldKeys(Keys.LeftControl, Keys.Down);
                 game.RunFrames(40);
                 game.ReleaseKeys(Keys.Down);
@@ -146,17 +161,19 @@ namespace EcoFish.Tests
 
                 // Stage 3: a tap while the fish swims to a clicked point stops it.
                 game.PressKey(Keys.Enter);
+                game.RunFrames(10);
                 game.Click(4, 700);
                 game.RunFrames(40);
-                Tap(game, 640, 400);
+                Tap(game);
                 game.RunUntil(() => Stage(game) == TutorialStage.CancelLine, what: "stage 4");
 
                 // Stage 4: a double tap cancels the move, which ends the tutorial.
                 game.PressKey(Keys.Enter);
+                game.RunFrames(10);
                 game.Click(900, 716);
                 game.RunFrames(40);
-                Tap(game, 640, 400);
-                Tap(game, 640, 400);
+                Tap(game);
+                Tap(game);
                 game.RunUntilScreen(Screens.NormalLevelSelect);
                 Assert.Equal(GameFinishReason.QuitThroughMenu, game.StateMachine.GameSetupInfo.GameFinishedInfo.FinishReason);
 
@@ -324,14 +341,12 @@ namespace EcoFish.Tests
         }
 
         [Fact]
-        public void WinningTheLastLevelOfAChapterShowsTheStoryAndOpensTheNextChapter()
+        public void WinningTheLastLevelOfAChapterShowsItsStoryAndUnlocksTheNextPage()
         {
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                // Levels 1-14 won with three stars: the focus goes to level 15, the chapter's last.
-                GiveStars(game, 14);
-                StartLevel(game, "normalGameButton");
+                StartLevel(game, "normalGameButton", 14);
                 Assert.Equal("Level 15", game.StateMachine.GameSetupInfo.LevelName);
                 Play(game);
 
@@ -342,7 +357,10 @@ namespace EcoFish.Tests
                     game.Click(1056, 648);
                 game.RunUntilScreen(Screens.ChapterStoryScreen);
                 Assert.Equal(1, game.StateMachine.GameSetupInfo.LevelSet);
-                Assert.True(User(game).IsChapterUnlocked(GameType.NormalGame, 1));
+                // The next chapter's story page is unlocked and saved at once.
+                UserInfo saved = new UserInfo(Shared.Input.InputType.Keyboard);
+                saved.LoadUserData();
+                Assert.True(saved.RewardsInfo.StoryPagesUnlocked[1]);
 
                 game.PressKey(Keys.Enter);
                 game.RunUntilScreen(Screens.NormalLevelSelect);

@@ -142,12 +142,21 @@ namespace EcoFish.Tests
         /// </summary>
         public void Dispose()
         {
-            if (!Exited)
-                Quit();
-            Game.Dispose();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
-            if (Directory.Exists(ConfigHome))
-                Directory.Delete(ConfigHome, true);
+            try
+            {
+                if (!Exited)
+                {
+                    Game.Quit();
+                    RunFrames(1);
+                }
+            }
+            finally
+            {
+                Game.Dispose();
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+                if (Directory.Exists(ConfigHome))
+                    Directory.Delete(ConfigHome, true);
+            }
         }
 
         #region Frames

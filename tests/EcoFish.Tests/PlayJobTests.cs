@@ -30,7 +30,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Main menu → Play → no tutorial → Adventure → story page → chapter → level 1, then Enter
+        /// Main menu → Play → no tutorial → Adventure → story page → chapter → a click on level 1, then Enter
         /// on the waiting-to-start screen.
         /// </summary>
         private static void StartLevelOne(GameHarness game)
@@ -46,7 +46,8 @@ namespace EcoFish.Tests
             game.RunUntilScreen(Screens.NormalLevelSelect);
             game.PressKey(Keys.Enter);
             game.RunUntilScreen(Screens.MapSelect);
-            game.PressKey(Keys.Enter);
+            // Level 1's button, top left of the grid.
+            game.Click(256, 216);
             game.RunUntil(() => game.GameState != null, maxFrames: 4000, what: "level loaded");
             Assert.Equal(InGameUI.State.WaitingToStart, Level(game).InGameUI.CurrentState);
             game.RunFrames(30);
