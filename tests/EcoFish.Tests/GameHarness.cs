@@ -173,7 +173,15 @@ namespace EcoFish.Tests
                 Game.RunOneFrame();
                 // The rest of one turn of MonoGame's own loop (SdlGamePlatform.RunLoop): run the
                 // graphics work that other threads (the loading worker) queued for this one.
-                RunQueuedGraphicsWork.Invoke(null, null);
+                // While a state loads, the worker queues one piece at a time: give it a few
+                // turns per frame so a level loads in fewer frames.
+                bool loading = !Exited && StateMachine != null && Loading;
+                for (int turn = 0; turn < (loading ? 20 : 1); turn++)
+                {
+                    RunQueuedGraphicsWork.Invoke(null, null);
+                    if (loading)
+                        System.Threading.Thread.Sleep(1);
+                }
             }
         }
 
