@@ -12,9 +12,22 @@ namespace EcoFish.Tests
     /// <summary>
     /// The menu (part 002): the shop's item list (jobs 23 and 24).
     /// </summary>
-    public class FrontendTests
+    public class FrontendTests : System.IDisposable
     {
         private static readonly Rectangle Window = new Rectangle(0, 0, 1280, 720);
+        private readonly float oldVolume = GUISounds.Volume;
+
+        // These lists run with no game, so no audio device: an earlier game's click sound must
+        // stay silent.
+        public FrontendTests()
+        {
+            GUISounds.Volume = 0;
+        }
+
+        public void Dispose()
+        {
+            GUISounds.Volume = oldVolume;
+        }
 
         private static ListStoreItemsControl CreateShopList(InputManager inputManager)
         {
