@@ -12,7 +12,7 @@ namespace EcoFishFrontend
     public class PostcardScreen : EcoFishScreen
     {
 		#region Constants
-        private string[] PostcardFiles = { 
+        protected string[] PostcardFiles = { 
 			"Frontend/Rewards/Postcards/Postcard01",
 			"Frontend/Rewards/Postcards/Postcard02",
 			"Frontend/Rewards/Postcards/Postcard03",
@@ -30,6 +30,10 @@ namespace EcoFishFrontend
         private Texture2D postcard;
         private ShadowTextLabel textLine1, textLine2, textLine3;
         private SpriteFont errorFont;
+        /// <summary>
+        /// Start of the text lines' localization keys, followed by the 1-based page number.
+        /// </summary>
+        protected string textIdPrefix = "ID_POSTCARD";
 		#endregion
 
 		#region Events
@@ -44,9 +48,10 @@ namespace EcoFishFrontend
 			InputManager inputManager,
 			Rectangle windowRect,
 			GameSetupInfo setupInfo,
-			SimpleBgScene backgroundScene) :
+			SimpleBgScene backgroundScene,
+			string name = "Postcard Screen") :
 			base(content, graphics, spriteBatch, inputManager, windowRect, setupInfo,
-			"Postcard Screen", backgroundScene)
+			name, backgroundScene)
         {
             // Zero activation time makes the screen respond at once when shown.
             ActivationTime = 0.0f;
@@ -92,9 +97,9 @@ namespace EcoFishFrontend
 			// ID_POSTCARD1_LINE3.
 			int levelSet1 = levelset + 1;
 			// Change level text
-			textLine1.Text = LocalizationManager.Instance["ID_POSTCARD" + levelSet1.ToString() + "_LINE1"];
-			textLine2.Text = LocalizationManager.Instance["ID_POSTCARD" + levelSet1.ToString() + "_LINE2"];
-			textLine3.Text = LocalizationManager.Instance["ID_POSTCARD" + levelSet1.ToString() + "_LINE3"];
+			textLine1.Text = LocalizationManager.Instance[textIdPrefix + levelSet1.ToString() + "_LINE1"];
+			textLine2.Text = LocalizationManager.Instance[textIdPrefix + levelSet1.ToString() + "_LINE2"];
+			textLine3.Text = LocalizationManager.Instance[textIdPrefix + levelSet1.ToString() + "_LINE3"];
 
             // load the texture
             try

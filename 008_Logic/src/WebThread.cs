@@ -324,19 +324,32 @@ namespace Logic
 
         public Point FindClosestPointOnWeb(Point pt)
         {
-            Point closest = pt;
+            Vector2 closest;
+            FindClosestThread(new Vector2(pt.X, pt.Y), out closest);
+            return new Point((int)closest.X, (int)closest.Y);
+        }
+
+        /// <summary>
+        /// The thread nearest to the position, and its point nearest to it (the position itself
+        /// when the web has no threads).
+        /// </summary>
+        private Thread FindClosestThread(Vector2 pos, out Vector2 closest)
+        {
+            closest = pos;
+            Thread closestThread = null;
             float bestDist = float.MaxValue;
             foreach (Thread t in threads)
             {
-                Point nearest;
-                float dist = t.DistanceToPoint(pt, out nearest);
+                Vector2 nearest;
+                float dist = t.DistanceToPoint(pos, out nearest);
                 if (dist < bestDist)
                 {
                     bestDist = dist;
                     closest = nearest;
+                    closestThread = t;
                 }
             }
-            return closest;
+            return closestThread;
         }
 
         /// <summary>
@@ -351,20 +364,8 @@ namespace Logic
                 return pos;
             }
 
-            Vector2 closest = pos;
-            Thread closestThread = null;
-            float bestDist = float.MaxValue;
-            foreach (Thread t in threads)
-            {
-                Vector2 nearest;
-                float dist = t.DistanceToPoint(pos, out nearest);
-                if (dist < bestDist)
-                {
-                    bestDist = dist;
-                    closest = nearest;
-                    closestThread = t;
-                }
-            }
+            Vector2 closest;
+            Thread closestThread = FindClosestThread(pos, out closest);
             if (closestThread != null)
             {
                 closest += new Vector2(closestThread.InsideDirNorm.X, closestThread.InsideDirNorm.Y);

@@ -27,14 +27,14 @@ namespace EcoFish.Tests
         /// <summary>
         /// The temporary XDG_CONFIG_HOME; the game saves into its EcoFish folder (SaveFolder).
         /// </summary>
-        public string ConfigHome { get; private set; }
+        public string ConfigHome { get { return configHome.Path; } }
 
         /// <summary>
         /// True once the game has exited (its Exiting event).
         /// </summary>
         public bool Exited { get; private set; }
 
-        private readonly string oldConfigHome;
+        private readonly TempConfigHome configHome = new TempConfigHome();
 
         public string SaveFolder
         {
@@ -96,11 +96,6 @@ namespace EcoFish.Tests
 
         public GameHarness()
         {
-            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            ConfigHome = Path.Combine(Path.GetTempPath(), "EcoFishHarness" + Guid.NewGuid().ToString("N"));
-            // ApplicationData follows XDG_CONFIG_HOME only once the folder exists.
-            Directory.CreateDirectory(ConfigHome);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", ConfigHome);
             // The data files are read as Content/... from the working folder; the test output
             // holds them and the built placeholders (EcoFish.Tests.csproj copies them).
             Directory.SetCurrentDirectory(AppContext.BaseDirectory);
@@ -153,9 +148,7 @@ namespace EcoFish.Tests
             finally
             {
                 Game.Dispose();
-                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
-                if (Directory.Exists(ConfigHome))
-                    Directory.Delete(ConfigHome, true);
+                configHome.Dispose();
             }
         }
 

@@ -14,16 +14,10 @@ namespace EcoFish.Tests
     /// </summary>
     public class GameTests : IDisposable
     {
-        private readonly string configHome;
-        private readonly string oldConfigHome;
+        private readonly TempConfigHome configHome = new TempConfigHome();
 
         public GameTests()
         {
-            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            configHome = Path.Combine(Path.GetTempPath(), "EcoFishGameTests" + Guid.NewGuid().ToString("N"));
-            // ApplicationData follows XDG_CONFIG_HOME here, and only once the folder exists.
-            Directory.CreateDirectory(configHome);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", configHome);
             LocalizationManager.Create();
             AchievementsManager.Destroy();
         }
@@ -31,9 +25,7 @@ namespace EcoFish.Tests
         public void Dispose()
         {
             AchievementsManager.Destroy();
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
-            if (Directory.Exists(configHome))
-                Directory.Delete(configHome, true);
+            configHome.Dispose();
         }
 
         private static string AchievementsPath

@@ -15,24 +15,12 @@ namespace EcoFish.Tests
     /// </summary>
     public class GraphicsTests : IDisposable
     {
-        readonly string tempFolder;
-        readonly string oldConfigHome;
-
-        public GraphicsTests()
-        {
-            tempFolder = Path.Combine(Path.GetTempPath(), "EcoFishGraphicsTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(tempFolder);
-
-            // Saves go to ApplicationData/EcoFish, which follows XDG_CONFIG_HOME here
-            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", tempFolder);
-        }
+        readonly TempConfigHome configHome = new TempConfigHome();
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            configHome.Dispose();
             GraphicsSettings.LoadGraphicsSettings();
-            Directory.Delete(tempFolder, true);
         }
 
         [Fact]
@@ -50,7 +38,7 @@ namespace EcoFish.Tests
             GraphicsSettings.Fullscreen = true;
             GraphicsSettings.GraphicsDetailLevel = GraphicsDetail.Low;
             GraphicsSettings.SaveGraphicsSettings();
-            Assert.True(File.Exists(Path.Combine(tempFolder, "EcoFish", GraphicsSettings.SettingsFilename)));
+            Assert.True(File.Exists(Path.Combine(configHome.Path, "EcoFish", GraphicsSettings.SettingsFilename)));
 
             GraphicsSettings.ScreenResolutionX = 640;
             GraphicsSettings.Fullscreen = false;

@@ -16,24 +16,12 @@ namespace EcoFish.Tests
     /// </summary>
     public class SetupInfoTests : IDisposable
     {
-        readonly string tempFolder;
-        readonly string oldConfigHome;
-
-        public SetupInfoTests()
-        {
-            tempFolder = Path.Combine(Path.GetTempPath(), "EcoFishTests_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(tempFolder);
-
-            // Saves go to ApplicationData/EcoFish, which follows XDG_CONFIG_HOME here
-            oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", tempFolder);
-        }
+        readonly TempConfigHome configHome = new TempConfigHome();
 
         public void Dispose()
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", oldConfigHome);
+            configHome.Dispose();
             LevelManager.Destroy();
-            Directory.Delete(tempFolder, true);
         }
 
         /// <summary>
@@ -52,7 +40,7 @@ namespace EcoFish.Tests
                     level.FinishingCondition = LevelFinishCondition.CoinsCollected;
                 levels.Add(level.CreateIndexCopy());
             }
-            string file = Path.Combine(tempFolder, "LevelsIndexes.xml");
+            string file = Path.Combine(configHome.Path, "LevelsIndexes.xml");
             Assert.True(GenericIO<List<LevelDesc>>.Save(levels, file));
 
             LevelManager.Destroy();
@@ -111,7 +99,7 @@ namespace EcoFish.Tests
             CreateLevels(positions, new int[0]);
 
             UserInfo user = new UserInfo(InputType.Keyboard);
-            Assert.StartsWith(tempFolder, user.SaveFolder);
+            Assert.StartsWith(configHome.Path, user.SaveFolder);
             user.LoadUserData();
             Assert.Equal(20, user.LevelRecords.Count);
             Assert.True(user.IsLevelUnlocked("Level14", GameType.NormalGame));
