@@ -164,7 +164,7 @@ namespace Graphics {
         }
 
         /// <summary>
-        /// Does nothing if any manager instance already exists, even one of the base type.
+        /// Does nothing if a manager instance already exists.
         /// </summary>
         public static void Create() {
             if (ParticleSystemDescManager.instance == null)

@@ -86,19 +86,13 @@ namespace Graphics
 
         public static void SaveGraphicsSettings()
         {
-            string file = SettingsFile;
-            string folder = Path.GetDirectoryName(file);
-            if (!Directory.Exists(folder))
-            {
-                Directory.CreateDirectory(folder);
-            }
-
             SaveInfo info = new SaveInfo();
             info.ScreenResolutionX = ScreenResolutionX;
             info.ScreenResolutionY = ScreenResolutionY;
             info.Fullscreen = Fullscreen;
             info.GraphicsDetailLevel = GraphicsDetailLevel;
-            GenericIO<SaveInfo>.Save(info, file);
+            // Save creates the folder of the file when it is missing.
+            GenericIO<SaveInfo>.Save(info, SettingsFile);
         }
 
         public class SaveInfo

@@ -50,6 +50,8 @@ namespace Shared.Input
         private KeyboardState keyboardState;
         private MouseState mouseState;
         private GamePadState[] gamePadStates = new GamePadState[NumGamePads];
+        // Filled by Update(float) each frame; gamePadStates keeps the previous frame's states
+        private GamePadState[] polledGamePadStates = new GamePadState[NumGamePads];
 
         /// <summary>
         /// Where Update(float) reads the keyboard and the mouse: the real devices, unless the
@@ -70,6 +72,11 @@ namespace Shared.Input
         public KeyboardState KeyboardState
         {
             get { return keyboardState; }
+        }
+
+        public MouseState MouseState
+        {
+            get { return mouseState; }
         }
 
         /// <summary>
@@ -96,12 +103,11 @@ namespace Shared.Input
 
         public void Update(float elapsedTime)
         {
-            GamePadState[] pads = new GamePadState[NumGamePads];
             for (int i = 0; i < NumGamePads; i++)
             {
-                pads[i] = GamePad.GetState((PlayerIndex)i);
+                polledGamePadStates[i] = GamePad.GetState((PlayerIndex)i);
             }
-            Update(elapsedTime, PollKeyboard(), PollMouse(), pads);
+            Update(elapsedTime, PollKeyboard(), PollMouse(), polledGamePadStates);
         }
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace Shared.GameStateMachine
     /// <summary>
     /// Holds the game's states and runs the active one.
     /// </summary>
-    public class GameStateMachine
+    public abstract class GameStateMachine
     {
         #region Attributes
 
@@ -37,17 +37,9 @@ namespace Shared.GameStateMachine
         }
 
         /// <summary>
-        /// Loads the content of every state.
+        /// Loads the content of the states.
         /// </summary>
-        public virtual void LoadContent(ILoadingProgressMgr loadingProgressMgr)
-        {
-            for (int i = 0; i < states.Count; i++)
-            {
-                ILoadingProgressMgr range = NestedLoadingProgressMgr.StartRange(loadingProgressMgr,
-                    100.0f * i / states.Count, 100.0f * (i + 1) / states.Count);
-                states[i].LoadContent(range);
-            }
-        }
+        public abstract void LoadContent(ILoadingProgressMgr loadingProgressMgr);
 
         /// <summary>
         /// Deactivates the active state and unloads the content of every state.
@@ -84,18 +76,7 @@ namespace Shared.GameStateMachine
         /// <summary>
         /// Deactivates the active state and activates the new one (null leaves none active).
         /// </summary>
-        public virtual void ChangeState(IGameState newActiveState, ILoadingProgressMgr loadingProgressMgr)
-        {
-            if (activeState != null)
-            {
-                activeState.Deactivate(loadingProgressMgr);
-            }
-            activeState = newActiveState;
-            if (activeState != null)
-            {
-                activeState.Activate(loadingProgressMgr);
-            }
-        }
+        public abstract void ChangeState(IGameState newActiveState, ILoadingProgressMgr loadingProgressMgr);
 
         #endregion
     }

@@ -47,16 +47,16 @@ namespace Shared.Particles
 
         // Rendering
         VertexPositionColorTexture[] vertices;
-        short[] indices;
 
         // Particles drawn by each batch call
         const int ParticlesPerDraw = 256;
 
+        // Two triangles per quad, the same for every system; a draw reads only its first quads
+        static readonly short[] indices = CreateQuadIndices(ParticlesPerDraw);
+
         #endregion
 
         #region Properties
-
-        public ParticleSystemDesc Desc { get { return desc; } }
 
         public Texture2D Texture { get { return texture; } }
 
@@ -86,8 +86,6 @@ namespace Shared.Particles
 
         public Color Tint { get; set; }
 
-        public int NumParticles { get { return numParticles; } }
-
         /// <summary>
         /// The emitting time is over and no particle is left
         /// </summary>
@@ -108,15 +106,8 @@ namespace Shared.Particles
             particles = new Particle[Math.Max(desc.MaxParticles, 0)];
             int numQuads = Math.Min(particles.Length, ParticlesPerDraw);
             vertices = new VertexPositionColorTexture[4 * numQuads];
-            indices = new short[6 * numQuads];
             for (int i = 0; i < numQuads; ++i)
             {
-                indices[6 * i + 0] = (short)(4 * i + 0);
-                indices[6 * i + 1] = (short)(4 * i + 1);
-                indices[6 * i + 2] = (short)(4 * i + 2);
-                indices[6 * i + 3] = (short)(4 * i + 1);
-                indices[6 * i + 4] = (short)(4 * i + 3);
-                indices[6 * i + 5] = (short)(4 * i + 2);
                 vertices[4 * i + 0].TextureCoordinate = new Vector2(0.0f, 0.0f);
                 vertices[4 * i + 1].TextureCoordinate = new Vector2(1.0f, 0.0f);
                 vertices[4 * i + 2].TextureCoordinate = new Vector2(0.0f, 1.0f);
@@ -200,13 +191,14 @@ namespace Shared.Particles
             MegaTextureBatch batch = manager.Batch;
             batch.Texture = texture;
 
+            Vector4 tint = Tint.ToVector4();
             int numQuads = 0;
             for (int i = 0; i < numParticles; ++i)
             {
                 float t = particles[i].age / desc.ParticlesLifeTime;
                 float halfSize = 0.5f * MathHelper.Lerp(desc.InitialSize, desc.FinalSize, t);
                 Color color = Color.Lerp(desc.InitialColor, desc.FinalColor, t);
-                color = new Color(color.ToVector4() * Tint.ToVector4());
+                color = new Color(color.ToVector4() * tint);
 
                 Vector3 pos = particles[i].pos;
                 int v = 4 * numQuads;
@@ -236,6 +228,21 @@ namespace Shared.Particles
         #endregion
 
         #region Private methods
+
+        static short[] CreateQuadIndices(int numQuads)
+        {
+            short[] quadIndices = new short[6 * numQuads];
+            for (int i = 0; i < numQuads; ++i)
+            {
+                quadIndices[6 * i + 0] = (short)(4 * i + 0);
+                quadIndices[6 * i + 1] = (short)(4 * i + 1);
+                quadIndices[6 * i + 2] = (short)(4 * i + 2);
+                quadIndices[6 * i + 3] = (short)(4 * i + 1);
+                quadIndices[6 * i + 4] = (short)(4 * i + 3);
+                quadIndices[6 * i + 5] = (short)(4 * i + 2);
+            }
+            return quadIndices;
+        }
 
         void Emit()
         {

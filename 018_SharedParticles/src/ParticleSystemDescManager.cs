@@ -2,19 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
-using Shared.Utils;
-
 namespace Shared.Particles
 {
     /// <summary>
     /// The store of particle system descriptions, looked up by name. A derived manager assigns the
     /// shared instance and may save more lists in the same file.
     /// </summary>
-    public class ParticleSystemDescManager
+    public abstract class ParticleSystemDescManager
     {
         #region Members
-
-        public const string DefaultFilename = "Content/ParticleSystemsDesc.xml";
 
         protected static ParticleSystemDescManager instance;
 
@@ -68,30 +64,16 @@ namespace Shared.Particles
 
         #region IO Functions
 
-        public virtual void Load(Type[] extraTypes)
-        {
-            Load(DefaultFilename, extraTypes);
-        }
+        public abstract void Load(Type[] extraTypes);
 
-        public virtual void Save(Type[] extraTypes)
-        {
-            Save(DefaultFilename, extraTypes);
-        }
+        public abstract void Save(Type[] extraTypes);
 
         /// <summary>
-        /// extraTypes are the derived description types the list may hold. A file that can't be
-        /// read leaves the list empty.
+        /// extraTypes are the derived description types the list may hold.
         /// </summary>
-        public virtual void Load(string filename, Type[] extraTypes)
-        {
-            List<ParticleSystemDesc> list = GenericIO<List<ParticleSystemDesc>>.Load(filename, extraTypes);
-            systems = (list != null) ? list : new List<ParticleSystemDesc>();
-        }
+        public abstract void Load(string filename, Type[] extraTypes);
 
-        public virtual void Save(string filename, Type[] extraTypes)
-        {
-            GenericIO<List<ParticleSystemDesc>>.Save(systems, filename, extraTypes);
-        }
+        public abstract void Save(string filename, Type[] extraTypes);
 
         #endregion
     }

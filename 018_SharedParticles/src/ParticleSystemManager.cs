@@ -12,7 +12,7 @@ namespace Shared.Particles
     /// Owns a list of particle systems, updates them, drops the finished ones and draws them all
     /// through one mega-texture batch, flushed once per frame.
     /// </summary>
-    public class ParticleSystemManager
+    public abstract class ParticleSystemManager
     {
         #region Level of detail
 
@@ -65,17 +65,8 @@ namespace Shared.Particles
 
         #region Properties
 
-        public GraphicsDevice Graphics { get { return graphics; } }
         public ContentManager Content { get { return content; } }
-        public BaseCamera Camera { get { return camera; } }
-        public MegaTexture MegaTexture { get { return megaTexture; } }
         public MegaTextureBatch Batch { get { return batch; } }
-        public int NumSystems { get { return systems.Count; } }
-
-        /// <summary>
-        /// Whether the manager should destroy systems when they're finished
-        /// </summary>
-        public bool DestroyFinishedSystems { get; set; }
 
         #endregion
 
@@ -89,9 +80,6 @@ namespace Shared.Particles
             this.content = content;
             this.camera = camera;
             this.megaTexture = megaTexture;
-
-            // Change this if you want to keep all systems (even finished)
-            DestroyFinishedSystems = true;
 
             // The batch builds its own BasicEffect
             batch = new MegaTextureBatch(graphics, null, megaTexture);
@@ -120,7 +108,7 @@ namespace Shared.Particles
             {
                 systems[i].Update(deltaTime);
 
-                if (!systems[i].Finished || !DestroyFinishedSystems)
+                if (!systems[i].Finished)
                 {
                     ++i;
                 }
@@ -174,13 +162,7 @@ namespace Shared.Particles
         /// <summary>
         /// Creates a particle system and adds it to the manager
         /// </summary>
-        public virtual ParticleSystem CreateParticleSystem(ParticleSystemDesc desc, Matrix transform)
-        {
-            ParticleSystem system = CacheParticleSystem(desc, transform);
-            systems.Add(system);
-
-            return system;
-        }
+        public abstract ParticleSystem CreateParticleSystem(ParticleSystemDesc desc, Matrix transform);
 
         /// <summary>
         /// Creates a particle system and doesn't add it to the manager
