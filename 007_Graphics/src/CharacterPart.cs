@@ -249,7 +249,7 @@ namespace Graphics
         /// content loader finds the file. Load errors are logged and not rethrown, so callers must
         /// handle a null texture.
         /// </summary>
-        protected Texture2D LoadTexture(string filename)
+        protected internal Texture2D LoadTexture(string filename)
         {
             if (String.IsNullOrEmpty(filename))
                 return null;
@@ -395,8 +395,7 @@ namespace Graphics
             tentacles = new CharacterTentacle[desc.Tentacles.Count];
             for (int i = 0; i < desc.Tentacles.Count; i++)
             {
-                tentacles[i] = new CharacterTentacle(desc.Tentacles[i], this, character.Graphics, 
-                    character.Content, character.BatchRender.MegaTexture);
+                tentacles[i] = new CharacterTentacle(desc.Tentacles[i], this, character.Graphics);
 
                 if (useCharacterTint)
                     tentacles[i].TintColor = character.Tint;

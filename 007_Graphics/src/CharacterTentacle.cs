@@ -1,11 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using EcoFishSetupInfo;
 using Shared.Graphics;
-using Shared.ResourceManagement;
-using Shared.Utils;
 
 namespace Graphics
 {
@@ -45,13 +42,16 @@ namespace Graphics
 
         #endregion
 
-        public CharacterTentacle(CharacterTentacleDesc desc, CharacterPart part, GraphicsDevice graphics,
-            ContentManager content, MegaTexture megaTexture)
+        /// <summary>
+        /// Textures are loaded through the part, so they come from the character's content and
+        /// join its mega texture; a missing one leaves that piece undrawn.
+        /// </summary>
+        public CharacterTentacle(CharacterTentacleDesc desc, CharacterPart part, GraphicsDevice graphics)
         {
             this.desc = desc;
 
-            texture = LoadTexture(desc.Texture, content, megaTexture);
-            lastBoneTexture = LoadTexture(desc.LastBoneTexture, content, megaTexture);
+            texture = part.LoadTexture(desc.Texture);
+            lastBoneTexture = part.LoadTexture(desc.LastBoneTexture);
 
             CreateBones(part);
             CreateVertices();
@@ -115,14 +115,7 @@ namespace Graphics
                 numTriangles = 2 * (numPoints - 1);
                 indices = new short[3 * numTriangles];
                 for (int j = 0; j < numPoints - 1; j++)
-                {
-                    indices[6 * j + 0] = (short)(2 * j);
-                    indices[6 * j + 1] = (short)(2 * j + 1);
-                    indices[6 * j + 2] = (short)(2 * j + 2);
-                    indices[6 * j + 3] = (short)(2 * j + 1);
-                    indices[6 * j + 4] = (short)(2 * j + 3);
-                    indices[6 * j + 5] = (short)(2 * j + 2);
-                }
+                    SetQuadIndices(indices, 6 * j, 2 * j);
             }
             else
             {
@@ -154,36 +147,6 @@ namespace Graphics
             indices[offset + 3] = (short)(baseVertex + 1);
             indices[offset + 4] = (short)(baseVertex + 3);
             indices[offset + 5] = (short)(baseVertex + 2);
-        }
-
-        /// <summary>
-        /// Null for an empty name or a texture that can't be loaded; the tentacle then draws
-        /// nothing.
-        /// </summary>
-        private static Texture2D LoadTexture(string filename, ContentManager content, MegaTexture megaTexture)
-        {
-            if (String.IsNullOrEmpty(filename))
-                return null;
-
-            filename = GraphicsSettings.GraphicsDetailCharacterPrefix + filename;
-
-            Texture2D texture = null;
-            try
-            {
-                if (TexturesManager.Instance != null && TexturesManager.Instance.TextureAvailable(filename))
-                    texture = TexturesManager.Instance[filename];
-                else
-                    texture = content.Load<Texture2D>(filename);
-            }
-            catch (Exception e)
-            {
-                Log.WriteLine(e.ToString());
-            }
-
-            if (texture != null)
-                megaTexture.AddTexture(texture);
-
-            return texture;
         }
 
         /// <summary>

@@ -20,7 +20,6 @@ namespace Graphics
 
         #region Members
 
-        private GraphicsDevice graphics;
         private Rectangle bounds;
         private float zoom;
         private ICanvasFXActor player;
@@ -42,7 +41,6 @@ namespace Graphics
 
         public LightFishCamera(Rectangle bounds, float zoom, GraphicsDevice graphics)
         {
-            this.graphics = graphics;
             this.bounds = bounds;
             this.zoom = (zoom > 0.0f) ? zoom : 1.0f;
 
@@ -57,7 +55,6 @@ namespace Graphics
         public void UnloadContent()
         {
             player = null;
-            graphics = null;
         }
 
         public void Update(float deltaTime)

@@ -23,7 +23,6 @@ namespace Graphics
         private float nextWaveTime;
 
         private List<Wave> waves = new List<Wave>();
-        private Stack<Wave> freeWaves = new Stack<Wave>();
 
         #endregion
 
@@ -83,14 +82,12 @@ namespace Graphics
         }
 
         /// <summary>
-        /// Starts again from the first wave; the waves alive go back to the pool.
+        /// Starts again from the first wave; the waves alive are dropped.
         /// </summary>
         public void Reset()
         {
             time = 0.0f;
             nextWaveTime = 0.0f;
-            foreach (Wave wave in waves)
-                freeWaves.Push(wave);
             waves.Clear();
         }
 
@@ -100,9 +97,7 @@ namespace Graphics
             // one does.
             while (nextWaveTime <= time && nextWaveTime < Math.Max(desc.EmitterDuration, 0.0001f))
             {
-                Wave wave = freeWaves.Count > 0 ? freeWaves.Pop() : new Wave();
-                wave.Init(this);
-                waves.Add(wave);
+                waves.Add(new Wave(this));
 
                 if (desc.EmitterGenerationFrequency > 0)
                     nextWaveTime += 1.0f / desc.EmitterGenerationFrequency;
@@ -119,10 +114,7 @@ namespace Graphics
                 waves[i].Tint = waveTint;
                 waves[i].Update(deltaTime);
                 if (waves[i].Finished)
-                {
-                    freeWaves.Push(waves[i]);
                     waves.RemoveAt(i);
-                }
             }
         }
 

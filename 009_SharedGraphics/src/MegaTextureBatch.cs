@@ -16,10 +16,6 @@ namespace Shared.Graphics
 
         protected MegaTexture megaTexture;
         protected Texture2D texture;
-        /// <summary>
-        /// Copy of the caller's vertices with remapped UVs; the caller's array is left untouched.
-        /// </summary>
-        private VertexPositionColorTexture[] remapped = new VertexPositionColorTexture[64];
 
         #endregion
 
@@ -68,16 +64,16 @@ namespace Shared.Graphics
             int startIndex,
             int primitiveCount)
         {
-            if (remapped.Length < numVertices)
+            base.DrawIndexedListTriangles(_vertices, baseVertexIndex, numVertices, _indices, startIndex, primitiveCount);
+
+            // The base appended copies of this call's vertices last (after any flush), so their
+            // UVs are remapped there and the caller's array is left untouched.
+            for (int i = vertices.Count - numVertices; i < vertices.Count; i++)
             {
-                remapped = new VertexPositionColorTexture[Math.Max(numVertices, 2 * remapped.Length)];
+                VertexPositionColorTexture vertex = vertices[i];
+                vertex.TextureCoordinate = megaTexture.TransformUV(texture, vertex.TextureCoordinate);
+                vertices[i] = vertex;
             }
-            for (int i = 0; i < numVertices; i++)
-            {
-                remapped[i] = _vertices[baseVertexIndex + i];
-                remapped[i].TextureCoordinate = megaTexture.TransformUV(texture, remapped[i].TextureCoordinate);
-            }
-            base.DrawIndexedListTriangles(remapped, 0, numVertices, _indices, startIndex, primitiveCount);
         }
 
         public override void Flush()

@@ -392,8 +392,9 @@ namespace Shared.GUI2D
         protected bool ValidInputType(InputType inputType)
         {
             bool ret = true;
-            // With the list empty and Activate(InputType.Keyboard), only Mouse is accepted. With a
-            // non-empty list, any listed type is accepted whatever Activate was given.
+            // With the list empty, only the type given to Activate is accepted (InputType.Keyboard
+            // stands for the PC keyboard and mouse). With a non-empty list, any listed type is
+            // accepted whatever Activate was given.
             if (validInputTypes.Count > 0)
             {
                 ret = false;

@@ -5,8 +5,8 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Shared.GUI2D
 {
     /// <summary>
-    /// A TextButton whose text is drawn twice: first a shadow copy shifted right and down, then
-    /// the text on top.
+    /// A TextButton with a shadow: subclasses draw the text twice, first a shadow copy in
+    /// shadowColor shifted right and down by shadowDisplacement, then the text on top.
     /// </summary>
     public class ShadowTextButton : TextButton
     {
@@ -20,17 +20,6 @@ namespace Shared.GUI2D
                                 Vector2 pos, GUILocation location)
             : base(screen, fontName, text, sizeScale, colors, pos, location)
         {
-        }
-
-        public override void Render(float elapsedInSecs)
-        {
-            if (!visible)
-                return;
-
-            float paintingScale = scale * GetScaleFactor();
-            Vector2 shadowPos = GetTextPos(paintingScale) + new Vector2(shadowDisplacement, shadowDisplacement);
-            screen.SpriteBatch.DrawString(font, text, shadowPos, shadowColor, 0, Vector2.Zero, paintingScale, SpriteEffects.None, 0);
-            base.Render(elapsedInSecs);
         }
     }
 }

@@ -5,9 +5,9 @@ using Microsoft.Xna.Framework.Graphics;
 namespace Shared.GUI2D
 {
     /// <summary>
-    /// A button drawn as text only. sizeScale and colors hold one entry per GUIButtonState (idle,
-    /// focused, pressed): Update sets Scale from the state's entry, and Render draws the text in
-    /// the state's color (gray when disabled), scaled by Scale times the window scale factor.
+    /// Base of the text buttons. sizeScale and colors hold one entry per GUIButtonState (idle,
+    /// focused, pressed): Update sets Scale from the state's entry. Drawing and the click area
+    /// are left to the subclasses.
     /// </summary>
     public class TextButton : Button
     {
@@ -30,11 +30,6 @@ namespace Shared.GUI2D
         {
             get { return text; }
             set { text = value; }
-        }
-
-        public SpriteFont Font
-        {
-            get { return font; }
         }
 
         public TextButton(Screen screen, string fontName, string text, float[] sizeScale, Color[] colors,
@@ -80,53 +75,6 @@ namespace Shared.GUI2D
             {
                 animationTimer = 0.0f;
             }
-        }
-
-        public override void Render(float elapsedInSecs)
-        {
-            if (!visible)
-                return;
-
-            Color col = (enabled ? colors[(int)buttonState] : Color.Gray);
-            float paintingScale = scale * GetScaleFactor();
-            screen.SpriteBatch.DrawString(font, text, GetTextPos(paintingScale), col, 0, Vector2.Zero, paintingScale, SpriteEffects.None, 0);
-        }
-
-        /// <summary>
-        /// The text's rectangle around the unhidden pos is the click area.
-        /// </summary>
-        public override bool PointInButton(int x, int y)
-        {
-            Vector2 measurement = scale * GetScaleFactor() * font.MeasureString(text);
-            Vector2 topLeft = GetTopLeft(pos, measurement);
-            return (x >= topLeft.X && y >= topLeft.Y &&
-                    x < topLeft.X + measurement.X && y < topLeft.Y + measurement.Y);
-        }
-
-        /// <summary>
-        /// Top left pixel of the text drawn at paintingScale, hiding offset included.
-        /// </summary>
-        protected Vector2 GetTextPos(float paintingScale)
-        {
-            Vector2 measurement = paintingScale * font.MeasureString(text);
-            return GetTopLeft(pos + hidingProportion * hidingOffset, measurement);
-        }
-
-        private Vector2 GetTopLeft(Vector2 actualPos, Vector2 measurement)
-        {
-            int x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * actualPos.X);
-            int y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * actualPos.Y);
-            switch (location)
-            {
-                case GUILocation.Center:
-                    x -= (int)(0.5f * measurement.X);
-                    y -= (int)(0.5f * measurement.Y);
-                    break;
-                case GUILocation.TopRight:
-                    x -= (int)measurement.X;
-                    break;
-            }
-            return new Vector2(x, y);
         }
     }
 }
