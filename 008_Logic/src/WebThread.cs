@@ -325,19 +325,20 @@ namespace Logic
         public Point FindClosestPointOnWeb(Point pt)
         {
             Vector2 closest;
-            FindClosestThread(new Vector2(pt.X, pt.Y), out closest);
+            FindClosestThread(new Vector2(pt.X, pt.Y), out closest, out _);
             return new Point((int)closest.X, (int)closest.Y);
         }
 
         /// <summary>
-        /// The thread nearest to the position, and its point nearest to it (the position itself
-        /// when the web has no threads).
+        /// The thread nearest to the position, its point nearest to it and their distance (the
+        /// position itself and float.MaxValue when the web has no threads). On equal distances
+        /// the first thread wins.
         /// </summary>
-        private Thread FindClosestThread(Vector2 pos, out Vector2 closest)
+        private Thread FindClosestThread(Vector2 pos, out Vector2 closest, out float bestDist)
         {
             closest = pos;
             Thread closestThread = null;
-            float bestDist = float.MaxValue;
+            bestDist = float.MaxValue;
             foreach (Thread t in threads)
             {
                 Vector2 nearest;
@@ -365,7 +366,7 @@ namespace Logic
             }
 
             Vector2 closest;
-            Thread closestThread = FindClosestThread(pos, out closest);
+            Thread closestThread = FindClosestThread(pos, out closest, out _);
             if (closestThread != null)
             {
                 closest += new Vector2(closestThread.InsideDirNorm.X, closestThread.InsideDirNorm.Y);
@@ -434,21 +435,17 @@ namespace Logic
         /// </summary>
         public bool DoesCircleIntersectWeb(Vector2 pos, float radius, out Vector2 collidePos, out Thread collideThread)
         {
-            collidePos = pos;
-            collideThread = null;
-            float bestDist = radius;
-            foreach (Thread t in threads)
+            Vector2 nearest;
+            float dist;
+            collideThread = FindClosestThread(pos, out nearest, out dist);
+            if (collideThread == null || !(dist < radius))
             {
-                Vector2 nearest;
-                float dist = t.DistanceToPoint(pos, out nearest);
-                if (dist < bestDist)
-                {
-                    bestDist = dist;
-                    collideThread = t;
-                    collidePos = nearest + new Vector2(t.InsideDirNorm.X, t.InsideDirNorm.Y) * radius;
-                }
+                collideThread = null;
+                collidePos = pos;
+                return false;
             }
-            return (collideThread != null);
+            collidePos = nearest + new Vector2(collideThread.InsideDirNorm.X, collideThread.InsideDirNorm.Y) * radius;
+            return true;
         }
         #endregion
 

@@ -1,6 +1,8 @@
 using System;
 using Microsoft.Xna.Framework;
 
+using Shared.Graphics;
+
 using EcoFishSetupInfo;
 
 namespace Logic.Enemies
@@ -39,12 +41,11 @@ namespace Logic.Enemies
                 }
 
                 // Turns towards the target, no faster than the maximum angular velocity.
-                float heading = (float)Math.Atan2(dir.Y, dir.X);
-                Vector2 toTarget = target - pos;
-                float turn = MathHelper.WrapAngle((float)Math.Atan2(toTarget.Y, toTarget.X) - heading);
+                float heading = MathUtils.ToAngle(dir);
+                float turn = MathUtils.AngleDist(MathUtils.ToAngle(target - pos), heading);
                 float maxTurn = setupInfo.BackgroundMonsterMaxAngularVelocity * deltaTime;
                 heading += MathHelper.Clamp(turn, -maxTurn, maxTurn);
-                dir = new Vector2((float)Math.Cos(heading), (float)Math.Sin(heading));
+                dir = MathUtils.ToVector(heading);
 
                 pos += dir * Speed * deltaTime;
             }
@@ -77,8 +78,7 @@ namespace Logic.Enemies
             {
                 offset = -offset;
             }
-            float angle = (float)Math.Atan2(dir.Y, dir.X) + offset;
-            target = pos + setupInfo.BackgroundMonsterNewTargetDistance * new Vector2((float)Math.Cos(angle), (float)Math.Sin(angle));
+            target = pos + setupInfo.BackgroundMonsterNewTargetDistance * MathUtils.ToVector(MathUtils.ToAngle(dir) + offset);
         }
     }
 }

@@ -37,54 +37,10 @@ namespace Logic.Enemies
                 Segment2D motionSegment = new Segment2D(pos, newPos);
 
                 // Threads being drawn are checked first: crossing one kills its player, and the
-                // enemy bounces off it.
+                // enemy bounces off it and stays where it was.
                 bool reboundOnPlayerThread = (state == State.Playing) && CheckPlayersThreads(motionSegment);
-
-                Vector2 reboundPt;
-                Thread reboundThread;
-                if (reboundOnPlayerThread)
-                {
-                    // Already bounced off the thread it crossed; it stays where it was.
-                }
-                else if (Canvas.Web.DoesSegmentCrossWeb(motionSegment, out reboundPt, out reboundThread))
-                {
-                    float t = motionSegment.GetTFromPoint(reboundPt);
-                    float len = t * motionSegment.Length;
-                    // Stops one unit short of the thread, never on or past it.
-                    if (len > 1)
-                    {
-                        len--;
-                        pos = motionSegment.GetPoint(len / motionSegment.Length);
-                    }
-                    dir = GenerateNewDirection(dir, reboundThread.IsHorizontal);
-                    RaiseReboundEvent(reboundPt, new Vector2(reboundThread.InsideDirNorm.X, reboundThread.InsideDirNorm.Y));
-                }
-                else if (Canvas.Web.DoesCircleIntersectWeb(newPos, CollisionCircleRadius, out reboundPt, out reboundThread))
-                {
-                    pos = reboundPt;
-                    dir = GenerateNewDirection(dir, reboundThread.IsHorizontal);
-                    Vector2 reboundNormal = new Vector2(reboundThread.InsideDirNorm.X, reboundThread.InsideDirNorm.Y);
-                    RaiseReboundEvent(reboundPt - reboundNormal * CollisionCircleRadius, reboundNormal);
-                }
-                else
-                {
-                    Vector2 wallPos = newPos;
-                    if (Canvas.CollideAgainstWalls(CollisionCircleRadius, pos, true, ref wallPos))
-                    {
-                        pos = wallPos;
-                        float xDelta = Math.Abs(wallPos.X - newPos.X);
-                        float yDelta = Math.Abs(wallPos.Y - newPos.Y);
-                        // The axis pushed back the most is the one facing the wall.
-                        bool horizontalWall = yDelta > xDelta;
-                        dir = GenerateNewDirection(dir, horizontalWall);
-                        Vector2 reboundNormal = horizontalWall ? new Vector2(0.0f, (wallPos.Y - newPos.Y) / yDelta) : new Vector2((wallPos.X - newPos.X) / xDelta, 0.0f);
-                        RaiseReboundEvent(pos - reboundNormal * CollisionCircleRadius, reboundNormal);
-                    }
-                    else
-                    {
-                        pos = newPos;
-                    }
-                }
+                if (!reboundOnPlayerThread)
+                    MoveWithRebounds(newPos);
 
                 if (state == State.Playing)
                 {
@@ -138,6 +94,58 @@ namespace Logic.Enemies
         #endregion
 
         #region Rebound helpers
+        /// <summary>
+        /// Moves towards newPos, rebounding off the first thing met: a web thread the motion
+        /// crosses (stopping one unit short of it), then a web thread the circle at newPos
+        /// overlaps (pushed back to touch it), then a wall.
+        /// </summary>
+        protected void MoveWithRebounds(Vector2 newPos)
+        {
+            Segment2D motionSegment = new Segment2D(pos, newPos);
+            Vector2 reboundPt;
+            Thread reboundThread;
+            if (Canvas.Web.DoesSegmentCrossWeb(motionSegment, out reboundPt, out reboundThread))
+            {
+                float t = motionSegment.GetTFromPoint(reboundPt);
+                float len = t * motionSegment.Length;
+                // Stops one unit short of the thread, never on or past it.
+                if (len > 1)
+                {
+                    len--;
+                    pos = motionSegment.GetPoint(len / motionSegment.Length);
+                }
+                dir = GenerateNewDirection(dir, reboundThread.IsHorizontal);
+                RaiseReboundEvent(reboundPt, new Vector2(reboundThread.InsideDirNorm.X, reboundThread.InsideDirNorm.Y));
+            }
+            else if (Canvas.Web.DoesCircleIntersectWeb(newPos, CollisionCircleRadius, out reboundPt, out reboundThread))
+            {
+                pos = reboundPt;
+                dir = GenerateNewDirection(dir, reboundThread.IsHorizontal);
+                Vector2 reboundNormal = new Vector2(reboundThread.InsideDirNorm.X, reboundThread.InsideDirNorm.Y);
+                // The event marks the contact on the thread, one radius back from the centre.
+                RaiseReboundEvent(reboundPt - reboundNormal * CollisionCircleRadius, reboundNormal);
+            }
+            else
+            {
+                Vector2 wallPos = newPos;
+                if (Canvas.CollideAgainstWalls(CollisionCircleRadius, pos, true, ref wallPos))
+                {
+                    pos = wallPos;
+                    float xDelta = Math.Abs(wallPos.X - newPos.X);
+                    float yDelta = Math.Abs(wallPos.Y - newPos.Y);
+                    // The axis pushed back the most is the one facing the wall.
+                    bool horizontalWall = yDelta > xDelta;
+                    dir = GenerateNewDirection(dir, horizontalWall);
+                    Vector2 reboundNormal = horizontalWall ? new Vector2(0.0f, (wallPos.Y - newPos.Y) / yDelta) : new Vector2((wallPos.X - newPos.X) / xDelta, 0.0f);
+                    RaiseReboundEvent(pos - reboundNormal * CollisionCircleRadius, reboundNormal);
+                }
+                else
+                {
+                    pos = newPos;
+                }
+            }
+        }
+
         /// <summary>
         /// Mirrors the direction on the thread (the Y part for a horizontal thread, the X part for
         /// a vertical one) and turns it by a random angle up to MaxAngleChangeOnCollision degrees,
