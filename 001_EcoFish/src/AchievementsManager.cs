@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.ComponentModel;
-using System.Threading;
 
 using Shared.AchievementsSupport;
 using EcoFish.Achievements;
@@ -56,7 +55,7 @@ namespace EcoFish
     public class AchievementsManager : Shared.AchievementsSupport.AchievementsManager
     {
         public const string AchievementsFilename = "EcoFish/Achievements.xml";
-        private volatile bool saving = false;
+        private readonly object saveLock = new object();
 
         /// <summary>
         /// The cast succeeds only when the shared instance was created by this class.
@@ -194,22 +193,15 @@ namespace EcoFish
 
 
         /// <summary>
-        /// The volatile flag makes each background save wait, polling in 1 ms steps, until a
-        /// running write clears it. Writes then follow one after another.
+        /// Each background save waits for the lock until a running write ends. Writes then follow
+        /// one after another.
         /// </summary>
         private void SaveBackgroundWorker(object sender, DoWorkEventArgs e)
         {
-            while (saving)
+            lock (saveLock)
             {
-                Thread.Sleep(1);
+                SaveToTxtFile();
             }
-
-            saving = true;
-
-            SaveToTxtFile();
-
-            saving = false;
-
         }
 
 

@@ -88,11 +88,11 @@ namespace EcoFishFrontend
             quitButton.GainFocus();
             menuButton.LoseFocus();
 
-            // Every input type from the first value up to Gamepad5 is accepted, so any pad or the
+            // Every input type from the first value up to Keyboard is accepted, so any pad or the
             // keyboard can press these buttons; this relies on InputType keeping that order.
             List<InputType> buttonsInputTypes = new List<InputType>(6);
 
-            // The bound includes Gamepad5, which adds (int)Gamepad5 + 1 entries; 6 is only the
+            // The bound includes Keyboard, which adds (int)Keyboard + 1 entries; 6 is only the
             // starting capacity.
             for (int i = 0; i <= (int)InputType.Keyboard; ++i)
             {

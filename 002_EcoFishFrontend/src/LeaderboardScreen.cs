@@ -181,11 +181,6 @@ namespace EcoFishFrontend
 				backLabel.Text = LocalizationManager.Instance["ID_PRESS_ESC_TO_GO_BACK_TO_MENU"];
 				upDownLabel.Text = LocalizationManager.Instance["ID_USE_KEYS_TO_CHANGE_LEADERBOARD"];
 			}
-			else if (inputType == InputType.Keyboard)
-			{
-				backLabel.Text = "!!!";
-				upDownLabel.Text = "???";
-			}
 			else
 			{
 				backLabel.Text = LocalizationManager.Instance["ID_PRESS_B_TO_GO_BACK_TO_MENU"];

@@ -192,7 +192,7 @@ namespace EcoFishFrontend
                 return;
 
             // The mouse wheel scrolls by one item a notch
-            int scrollWheelValue = Mouse.GetState().ScrollWheelValue;
+            int scrollWheelValue = screen.InputManager.MouseState.ScrollWheelValue;
             if (inputType == InputType.Keyboard && scrollWheelValueRead && scrollWheelValue != lastScrollWheelValue)
             {
                 scrollOffset -= itemHeight * (scrollWheelValue - lastScrollWheelValue) / 120.0f;
@@ -200,9 +200,6 @@ namespace EcoFishFrontend
             }
             lastScrollWheelValue = scrollWheelValue;
             scrollWheelValueRead = true;
-
-            foreach (StoreItem item in items)
-                item.Update(elapsedInSecs);
         }
 
         public override void Render(float elapsedInSecs)
