@@ -1,5 +1,3 @@
-using System;
-using System.IO;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using EcoFishFrontend;
@@ -21,34 +19,9 @@ namespace EcoFish.Tests
     /// </summary>
     public class FlowJobTests
     {
-        private static UserInfo User(GameHarness game)
-        {
-            return game.StateMachine.GameSetupInfo.User;
-        }
-
-        private static EcoFishGame.EcoFishGame Level(GameHarness game)
-        {
-            return game.GameState.Game;
-        }
-
         private static InGameUI UI(GameHarness game)
         {
-            return game.GameState.Game.InGameUI;
-        }
-
-        /// <summary>
-        /// Gives the profile stars (3 on levels 1..count of the normal list, with a score) and
-        /// unlocks what they open, as wins would.
-        /// </summary>
-        private static void GiveStars(GameHarness game, int count)
-        {
-            for (int i = 0; i < count; i++)
-            {
-                LevelUserRecords record = User(game).GetLevelInfo(LevelManager.Instance.NormalGameLevels[i].Name);
-                record.BestScoreNormal = 60000;
-                record.StarsNormal = 3;
-            }
-            User(game).UnlockLevelsAccordingToStars(false);
+            return game.Level.InGameUI;
         }
 
         /// <summary>
@@ -57,13 +30,7 @@ namespace EcoFish.Tests
         /// </summary>
         private static void StartLevel(GameHarness game, string modeButton, int level = 0)
         {
-            game.ClickButton("playButton");
-            if (!User(game).HasPlayedTutorial)
-            {
-                game.RunUntilScreen(Screens.StartTutorialScreen);
-                game.ClickButton("noButton");
-            }
-            game.RunUntilScreen(Screens.GameModeScreen);
+            game.GoToGameModes();
             game.ClickButton(modeButton);
             Screens picker = modeButton == "coinsButton" ? Screens.CoinsLevelSelect : Screens.NormalLevelSelect;
             // Adventure shows the first story page once, before its chapter picker.
@@ -82,19 +49,13 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Clicks the middle of the map's level button (its hit area, sampled every 4 pixels).
+        /// Clicks the middle of the map's level button.
         /// </summary>
         private static void ClickLevelButton(GameHarness game, int level)
         {
             LevelButton[] buttons = (LevelButton[])typeof(MapSelectScreen)
                 .GetField("levelButtons", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Screen);
-            Microsoft.Xna.Framework.Rectangle area = Microsoft.Xna.Framework.Rectangle.Empty;
-            for (int y = 0; y < 720; y += 4)
-                for (int x = 0; x < 1280; x += 4)
-                    if (buttons[level].PointInButton(x, y))
-                        area = area == Microsoft.Xna.Framework.Rectangle.Empty ? new Microsoft.Xna.Framework.Rectangle(x, y, 1, 1)
-                            : Microsoft.Xna.Framework.Rectangle.Union(area, new Microsoft.Xna.Framework.Rectangle(x, y, 1, 1));
-            game.Click(area.Center.X, area.Center.Y);
+            game.ClickButton(buttons[level], "level button " + level);
         }
 
         /// <summary>
@@ -122,7 +83,7 @@ namespace EcoFish.Tests
         /// </summary>
         private static void Tap(GameHarness game)
         {
-            Level(game).PlayerManager.GetPlayer(0).TouchInputManager.OnTapGesture(null, new Shared.Input.GestureEventArgs { X = 640, Y = 400 });
+            game.Level.PlayerManager.GetPlayer(0).TouchInputManager.OnTapGesture(null, new Shared.Input.GestureEventArgs { X = 640, Y = 400 });
             game.RunFrames(2);
         }
 
@@ -193,8 +154,8 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                GiveStars(game, 34);
-                Assert.True(User(game).IsChapterUnlocked(GameType.TimeTrial, 0));
+                game.GiveStars(34);
+                Assert.True(game.User.IsChapterUnlocked(GameType.TimeTrial, 0));
 
                 LevelDesc level = LevelManager.Instance.NormalGameLevels[0];
                 int targetTime = level.TargetTime;
@@ -203,11 +164,11 @@ namespace EcoFish.Tests
                 try
                 {
                     StartLevel(game, "timeTrialButton");
-                    Assert.Equal(GameType.TimeTrial, Level(game).GameType);
+                    Assert.Equal(GameType.TimeTrial, game.Level.GameType);
                     Play(game);
-                    float timeLeft = Level(game).TimeLeft;
+                    float timeLeft = game.Level.TimeLeft;
                     game.RunFrames(30);
-                    Assert.True(Level(game).TimeLeft < timeLeft);
+                    Assert.True(game.Level.TimeLeft < timeLeft);
                     game.RunUntil(() => UI(game).LoseScreen.Active, what: "lose screen");
                     Assert.Equal(GameFinishReason.PlayerLoses, game.StateMachine.GameSetupInfo.GameFinishedInfo.FinishReason);
                 }
@@ -224,17 +185,17 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                GiveStars(game, 17);
+                game.GiveStars(17);
                 StartLevel(game, "coinsButton");
-                Assert.Equal(GameType.CoinsGame, Level(game).GameType);
+                Assert.Equal(GameType.CoinsGame, game.Level.GameType);
 
                 // Job 12: the level's tips come first, then the waiting-to-start screen.
                 Assert.Equal(InGameUI.State.HelpScreen, UI(game).CurrentState);
                 Play(game);
 
                 // The fish collects the coins it touches; the last one wins the level.
-                EnemiesManager enemies = Level(game).EnemiesManager;
-                Player player = Level(game).PlayerManager.GetPlayer(0);
+                EnemiesManager enemies = game.Level.EnemiesManager;
+                Player player = game.Level.PlayerManager.GetPlayer(0);
                 for (int i = 0; i < enemies.NumEnemies; i++)
                 {
                     BaseEnemy coin = enemies.GetEnemy(i);
@@ -242,7 +203,7 @@ namespace EcoFish.Tests
                         player.AddKillScore(true, coin.KillEnemy());
                 }
                 game.RunUntil(() => UI(game).WinScreen.Active, what: "win screen");
-                Assert.True(User(game).GetLevelInfo("Treasure 1").BestScoreCoinsGame > 0);
+                Assert.True(game.User.GetLevelInfo("Treasure 1").BestScoreCoinsGame > 0);
             }
         }
 
@@ -258,15 +219,15 @@ namespace EcoFish.Tests
                 game.PressKey(Keys.Escape);
                 Assert.Equal(InGameUI.State.Paused, UI(game).CurrentState);
                 Assert.True(UI(game).PauseScreen.Active);
-                float elapsed = Level(game).TimeElapsed;
+                float elapsed = game.Level.TimeElapsed;
                 game.RunFrames(30);
-                Assert.Equal(elapsed, Level(game).TimeElapsed);
+                Assert.Equal(elapsed, game.Level.TimeElapsed);
 
                 game.RunUntil(() => UI(game).PauseScreen.State == Shared.GUI2D.Screen.ScreenState.Normal, what: "pause screen shown");
                 game.Click(1024, 360);
                 Assert.Equal(InGameUI.State.Playing, UI(game).CurrentState);
                 game.RunFrames(30);
-                Assert.True(Level(game).TimeElapsed > elapsed);
+                Assert.True(game.Level.TimeElapsed > elapsed);
             }
         }
 
@@ -278,12 +239,12 @@ namespace EcoFish.Tests
                 game.GoToMainMenu();
                 StartLevel(game, "normalGameButton");
                 Play(game);
-                EcoFishGame.EcoFishGame first = Level(game);
+                EcoFishGame.EcoFishGame first = game.Level;
 
                 game.PressKey(Keys.Escape);
                 game.RunUntil(() => UI(game).PauseScreen.State == Shared.GUI2D.Screen.ScreenState.Normal, what: "pause screen shown");
                 game.Click(640, 360);
-                game.RunUntil(() => game.GameState != null && Level(game) != first, what: "level reloaded");
+                game.RunUntil(() => game.GameState != null && game.Level != first, what: "level reloaded");
                 Assert.Equal("Level 1", game.StateMachine.GameSetupInfo.LevelName);
                 Assert.Equal(InGameUI.State.WaitingToStart, UI(game).CurrentState);
             }
@@ -303,7 +264,7 @@ namespace EcoFish.Tests
                 game.Click(256, 360);
                 game.RunUntilScreen(Screens.MainMenu);
                 Assert.Equal(ScreenAfterGame.MainMenu, game.StateMachine.GameSetupInfo.GameFinishedInfo.ScreenAfterGame);
-                Assert.Equal(0, User(game).GetLevelInfo("Level 1").BestScoreNormal);
+                Assert.Equal(0, game.User.GetLevelInfo("Level 1").BestScoreNormal);
             }
         }
 
@@ -377,8 +338,8 @@ namespace EcoFish.Tests
                 Play(game);
 
                 // Each life ends as when an enemy hits the fish.
-                Player player = Level(game).PlayerManager.GetPlayer(0);
-                BaseEnemy enemy = Level(game).EnemiesManager.GetEnemy(0);
+                Player player = game.Level.PlayerManager.GetPlayer(0);
+                BaseEnemy enemy = game.Level.EnemiesManager.GetEnemy(0);
                 game.RunUntil(() =>
                 {
                     if (player.CurrentState == Player.State.Playing)
@@ -390,7 +351,7 @@ namespace EcoFish.Tests
                 game.RunFrames(5);
                 game.Click(320, 648);
                 game.RunUntilScreen(Screens.NormalLevelSelect);
-                Assert.Equal(0, User(game).GetLevelInfo("Level 1").BestScoreNormal);
+                Assert.Equal(0, game.User.GetLevelInfo("Level 1").BestScoreNormal);
             }
         }
 

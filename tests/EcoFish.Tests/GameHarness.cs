@@ -6,6 +6,7 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using EcoFishFrontend;
 using EcoFishGame;
+using EcoFishSetupInfo;
 using Xunit;
 
 namespace EcoFish.Tests
@@ -27,18 +28,24 @@ namespace EcoFish.Tests
         /// <summary>
         /// The temporary XDG_CONFIG_HOME; the game saves into its EcoFish folder (SaveFolder).
         /// </summary>
-        public string ConfigHome { get { return configHome.Path; } }
+        public TempConfigHome ConfigHome { get; } = new TempConfigHome();
 
         /// <summary>
         /// True once the game has exited (its Exiting event).
         /// </summary>
         public bool Exited { get; private set; }
 
-        private readonly TempConfigHome configHome = new TempConfigHome();
-
         public string SaveFolder
         {
-            get { return Path.Combine(ConfigHome, "EcoFish"); }
+            get { return Path.Combine(ConfigHome.Path, "EcoFish"); }
+        }
+
+        /// <summary>
+        /// The path of a save file of the game (e.g. UserInfo.LevelsInfoFilename).
+        /// </summary>
+        public string SavePath(string file)
+        {
+            return Path.Combine(SaveFolder, file);
         }
 
         public EcoFishStateMachine StateMachine
@@ -81,6 +88,22 @@ namespace EcoFish.Tests
         public EcoFishScreen Screen
         {
             get { return Frontend == null ? null : Frontend.ActiveScreen; }
+        }
+
+        /// <summary>
+        /// The profile (null until the menu has loaded it).
+        /// </summary>
+        public UserInfo User
+        {
+            get { return StateMachine.GameSetupInfo.User; }
+        }
+
+        /// <summary>
+        /// The level being played (the game state's game).
+        /// </summary>
+        public EcoFishGame.EcoFishGame Level
+        {
+            get { return GameState.Game; }
         }
 
         // The keyboard and mouse the game polls each frame, in place of the real devices.
@@ -148,7 +171,7 @@ namespace EcoFish.Tests
             finally
             {
                 Game.Dispose();
-                configHome.Dispose();
+                ConfigHome.Dispose();
             }
         }
 
@@ -210,6 +233,36 @@ namespace EcoFish.Tests
             RunUntilScreen(EcoFishFrontendState.ScreenTypes.CompanyLogoScreen);
             PressKey(Keys.Enter);
             RunUntilScreen(EcoFishFrontendState.ScreenTypes.MainMenu);
+        }
+
+        /// <summary>
+        /// Main menu Play; a first run offers the tutorial first, answered No.
+        /// </summary>
+        public void GoToGameModes()
+        {
+            ClickButton("playButton");
+            RunUntilScreen(EcoFishFrontendState.ScreenTypes.StartTutorialScreen);
+            ClickButton("noButton");
+            RunUntilScreen(EcoFishFrontendState.ScreenTypes.GameModeScreen);
+        }
+
+        #endregion
+
+        #region Profile
+
+        /// <summary>
+        /// Gives the profile stars (3 on levels 1..count of the normal list, with a score) and
+        /// unlocks what they open, as wins would.
+        /// </summary>
+        public void GiveStars(int count)
+        {
+            for (int i = 0; i < count; i++)
+            {
+                LevelUserRecords record = User.GetLevelInfo(LevelManager.Instance.NormalGameLevels[i].Name);
+                record.BestScoreNormal = 60000;
+                record.StarsNormal = 3;
+            }
+            User.UnlockLevelsAccordingToStars(false);
         }
 
         #endregion
@@ -282,15 +335,23 @@ namespace EcoFish.Tests
         /// </summary>
         public void ClickButton(string buttonField)
         {
-            Shared.GUI2D.Button button = (Shared.GUI2D.Button)Screen.GetType()
-                .GetField(buttonField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Screen);
+            ClickButton((Shared.GUI2D.Button)Screen.GetType()
+                .GetField(buttonField, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Screen),
+                buttonField);
+        }
+
+        /// <summary>
+        /// Clicks the middle of a button (e.g. a map's LevelButton); name is for the failure message.
+        /// </summary>
+        public void ClickButton(Shared.GUI2D.Button button, string name = "The button")
+        {
             // The button's hit area, found by sampling the window every 4 pixels.
             Rectangle area = Rectangle.Empty;
             for (int y = 0; y < 720; y += 4)
                 for (int x = 0; x < 1280; x += 4)
                     if (button.PointInButton(x, y))
                         area = area == Rectangle.Empty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(area, new Rectangle(x, y, 1, 1));
-            Assert.True(area != Rectangle.Empty, buttonField + " is not in the window");
+            Assert.True(area != Rectangle.Empty, name + " is not in the window");
             Click(area.Center.X, area.Center.Y);
         }
 

@@ -1,9 +1,5 @@
 using System;
-using System.Collections.Generic;
-using System.IO;
-using System.Threading;
 using Shared.Localization;
-using Shared.Utils;
 using Xunit;
 
 namespace EcoFish.Tests
@@ -28,30 +24,6 @@ namespace EcoFish.Tests
             configHome.Dispose();
         }
 
-        private static string AchievementsPath
-        {
-            get
-            {
-                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData),
-                                    AchievementsManager.AchievementsFilename);
-            }
-        }
-
-        /// <summary>
-        /// Waits for the background save to write the list holding the given type.
-        /// </summary>
-        private static bool WaitForSavedAchievement(AchievementType type)
-        {
-            for (int i = 0; i < 200; ++i)
-            {
-                List<AchievementType> saved = GenericIO<List<AchievementType>>.Load(AchievementsPath);
-                if (saved != null && saved.Contains(type))
-                    return true;
-                Thread.Sleep(25);
-            }
-            return false;
-        }
-
         [Fact]
         public void EarnedAchievementIsSavedAndLoadedBackOnTheNextStart()
         {
@@ -64,7 +36,7 @@ namespace EcoFish.Tests
             // Earning an award marks it and raises AchievementAchieved, which reaches the manager.
             manager[AchievementType.TutorialFinished].IsAchieved = true;
             manager.OnAchievementAchieved(manager[AchievementType.TutorialFinished]);
-            Assert.True(WaitForSavedAchievement(AchievementType.TutorialFinished));
+            Assert.True(configHome.WaitForSavedAchievements(saved => saved.Contains(AchievementType.TutorialFinished)));
 
             // Next start: the new manager reads the file in its constructor.
             AchievementsManager.Destroy();

@@ -16,25 +16,9 @@ namespace EcoFish.Tests
     public class MenuJobTests
     {
         #region Helpers
-        private static UserInfo User(GameHarness game)
-        {
-            return game.StateMachine.GameSetupInfo.User;
-        }
-
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
-        }
-
-        /// <summary>
-        /// Main menu Play; a first run offers the tutorial first, answered No.
-        /// </summary>
-        private static void GoToGameModes(GameHarness game)
-        {
-            game.ClickButton("playButton");
-            game.RunUntilScreen(Screens.StartTutorialScreen);
-            game.ClickButton("noButton");
-            game.RunUntilScreen(Screens.GameModeScreen);
         }
 
         /// <summary>
@@ -63,7 +47,7 @@ namespace EcoFish.Tests
 
         private static string SavedLevelsInfo(GameHarness game)
         {
-            return File.ReadAllText(Path.Combine(game.SaveFolder, UserInfo.LevelsInfoFilename));
+            return File.ReadAllText(game.SavePath(UserInfo.LevelsInfoFilename));
         }
         #endregion
 
@@ -79,7 +63,7 @@ namespace EcoFish.Tests
                 game.RunFrames(3 * 60);
                 Assert.Equal((int)Screens.CompanyLogoScreen, game.Frontend.ActiveScreenIndex);
                 game.RunUntilScreen(Screens.MainMenu, 3 * 60);
-                Assert.NotNull(User(game));
+                Assert.NotNull(game.User);
             }
         }
 
@@ -94,7 +78,7 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                UserInfo user = User(game);
+                UserInfo user = game.User;
                 Assert.All(LevelManager.Instance.NormalGameLevels, level => Assert.NotNull(user.ProgressionInfo.GetLevelInfo(level.Name)));
                 Assert.Equal(0, user.EconomyInfo.Credits);
                 // Test setup: doubloons as a won level would give them
@@ -105,9 +89,9 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 Directory.CreateDirectory(game.SaveFolder);
-                File.WriteAllText(Path.Combine(game.SaveFolder, UserInfo.LevelsInfoFilename), levelsInfo);
+                File.WriteAllText(game.SavePath(UserInfo.LevelsInfoFilename), levelsInfo);
                 game.GoToMainMenu();
-                Assert.Equal(250, User(game).EconomyInfo.Credits);
+                Assert.Equal(250, game.User.EconomyInfo.Credits);
             }
         }
 
@@ -121,14 +105,14 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                UserInfo before = User(game);
+                UserInfo before = game.User;
                 EcoFishScreen[] screens = Field<EcoFishScreen[]>(game.Frontend, "screens");
                 MethodInfo changeScreen = typeof(EcoFishFrontendState).GetMethod("ChangeScreen", BindingFlags.Instance | BindingFlags.NonPublic);
                 changeScreen.Invoke(game.Frontend, new object[] { screens[(int)Screens.InitialScreen] });
                 game.RunUntilScreen(Screens.InitialScreen);
                 game.PressKey(Keys.Enter);
                 game.RunUntilScreen(Screens.MainMenu);
-                Assert.NotSame(before, User(game));
+                Assert.NotSame(before, game.User);
 
                 changeScreen.Invoke(game.Frontend, new object[] { screens[(int)Screens.InitialScreen] });
                 game.RunUntilScreen(Screens.InitialScreen);
@@ -157,7 +141,7 @@ namespace EcoFish.Tests
                 game.RunUntilScreen(Screens.ConfirmQuit);
                 game.ClickButton("yesButton");
                 game.RunUntil(() => game.Exited, 5, "the game exits");
-                Assert.True(File.Exists(Path.Combine(game.SaveFolder, UserInfo.LevelsInfoFilename)));
+                Assert.True(File.Exists(game.SavePath(UserInfo.LevelsInfoFilename)));
             }
         }
 
@@ -171,7 +155,7 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                GoToGameModes(game);
+                game.GoToGameModes();
                 ShadowTextLabel label = Field<ShadowTextLabel>(game.Screen, "unlockedLabel");
                 game.ClickButton("timeTrialButton");
                 Assert.True(label.Visible);
@@ -182,10 +166,7 @@ namespace EcoFish.Tests
                 Assert.Equal((int)Screens.GameModeScreen, game.Frontend.ActiveScreenIndex);
 
                 // Test setup: 17 levels won with 3 stars, then the unlock the menu runs on loading
-                UserInfo user = User(game);
-                for (int i = 0; i < 17; i++)
-                    user.ProgressionInfo.GetLevelInfo(LevelManager.Instance.NormalGameLevels[i].Name).StarsNormal = 3;
-                user.ProgressionInfo.UnlockLevelsAccordingToStars(false);
+                game.GiveStars(17);
                 game.ClickButton("timeTrialButton");
                 game.RunFrames(30);
                 Assert.Equal((int)Screens.GameModeScreen, game.Frontend.ActiveScreenIndex);
@@ -205,16 +186,16 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                User(game).EconomyInfo.Credits = 150;
+                game.User.EconomyInfo.Credits = 150;
                 GoToShop(game, "shopCharactersButton", Screens.ShopItemsScreen);
                 ShadowTextLabel balance = (ShadowTextLabel)typeof(EcoFishScreen)
                     .GetField("creditsLabel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Screen);
                 Assert.Equal("150", balance.Text);
 
                 BuyEntry(game, 0);
-                Assert.Equal(50, User(game).EconomyInfo.Credits);
+                Assert.Equal(50, game.User.EconomyInfo.Credits);
                 Assert.Equal("50", balance.Text);
-                Assert.True(User(game).EconomyInfo.IsCharacterPurchased("ID_SKIN_1"));
+                Assert.True(game.User.EconomyInfo.IsCharacterPurchased("ID_SKIN_1"));
                 Assert.Contains("<string>ID_SKIN_1</string>", SavedLevelsInfo(game));
             }
         }
@@ -228,7 +209,7 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                UserInfo user = User(game);
+                UserInfo user = game.User;
                 user.EconomyInfo.Credits = 40;
                 GoToShop(game, "shopItemsButton", Screens.ShopItemsScreen);
                 BuyEntry(game, 0);
@@ -261,8 +242,8 @@ namespace EcoFish.Tests
                 Assert.False(Field<Button>(game.Screen, "likeOnFacebookButton").Visible);
                 game.Click(640, 72);
                 game.RunFrames(5);
-                Assert.Equal(0, User(game).EconomyInfo.Credits);
-                Assert.False(User(game).EconomyInfo.LikedUsOnFacebookAlready);
+                Assert.Equal(0, game.User.EconomyInfo.Credits);
+                Assert.False(game.User.EconomyInfo.LikedUsOnFacebookAlready);
             }
         }
 
@@ -276,7 +257,7 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
-                UserInfo user = User(game);
+                UserInfo user = game.User;
                 // Test setup: a skin and a hat bought earlier
                 user.EconomyInfo.CharactersPurchased.Add("ID_SKIN_1");
                 user.EconomyInfo.ItemsPurchased.Add("ID_HAT_1");

@@ -1,9 +1,5 @@
-using System;
 using System.Collections;
-using System.Collections.Generic;
-using System.IO;
 using System.Reflection;
-using System.Threading;
 using Microsoft.Xna.Framework.Input;
 using EcoFishFrontend;
 using EcoFishSetupInfo;
@@ -21,25 +17,6 @@ namespace EcoFish.Tests
     /// </summary>
     public class OptionsExtrasJobTests
     {
-        private static UserInfo User(GameHarness game)
-        {
-            return game.StateMachine.GameSetupInfo.User;
-        }
-
-        private static string SavePath(GameHarness game, string file)
-        {
-            return Path.Combine(game.SaveFolder, file);
-        }
-
-        private static GameHarness StartAtMainMenu()
-        {
-            GameHarness game = new GameHarness();
-            game.RunUntilScreen(Screens.CompanyLogoScreen);
-            game.PressKey(Keys.Enter);
-            game.RunUntilScreen(Screens.MainMenu);
-            return game;
-        }
-
         private static void Open(GameHarness game, int x, int y, Screens screen)
         {
             game.Click(x, y);
@@ -68,8 +45,9 @@ namespace EcoFish.Tests
         [Fact]
         public void ChangingTheVolumesInOptionsAppliesThemAndSavesThemToOptionsXml()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
+                game.GoToMainMenu();
                 OpenOptions(game);
                 // Defaults: music 50, effects 100.
                 game.Click(RightArrow, MusicRow);
@@ -79,7 +57,7 @@ namespace EcoFish.Tests
 
                 game.PressKey(Keys.Escape);
                 game.RunUntilScreen(Screens.MainMenu);
-                OptionsInfo saved = GenericIO<OptionsInfo>.Load(SavePath(game, UserInfo.OptionsFilename));
+                OptionsInfo saved = GenericIO<OptionsInfo>.Load(game.SavePath(UserInfo.OptionsFilename));
                 Assert.Equal(75, saved.MusicVolume);
                 Assert.Equal(75, saved.FXVolume);
             }
@@ -88,16 +66,17 @@ namespace EcoFish.Tests
         [Fact]
         public void ChoosingNeverForTipsIsSavedAndHidesTheTips()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
+                game.GoToMainMenu();
                 OpenOptions(game);
                 // Never, While relevant (the default), Always: one step left is Never.
                 game.Click(LeftArrow, TipsRow);
                 game.PressKey(Keys.Escape);
                 game.RunUntilScreen(Screens.MainMenu);
 
-                Assert.Equal(TipsShowingOptions.Never, GenericIO<OptionsInfo>.Load(SavePath(game, UserInfo.OptionsFilename)).TipsShowing);
-                UserInfo user = User(game);
+                Assert.Equal(TipsShowingOptions.Never, GenericIO<OptionsInfo>.Load(game.SavePath(UserInfo.OptionsFilename)).TipsShowing);
+                UserInfo user = game.User;
                 Assert.False(user.ShowTipsOnLevel(user.LevelRecords[0].LevelName, GameType.NormalGame));
             }
         }
@@ -109,8 +88,9 @@ namespace EcoFish.Tests
         [Fact]
         public void ChangingTheResolutionSavesGraphicsSettingsAndShowsTheRestartMessage()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
+                game.GoToMainMenu();
                 OpenOptions(game);
                 // 1280x720 -> 1024x768, then another option.
                 game.Click(LeftArrow, ResolutionRow);
@@ -118,7 +98,7 @@ namespace EcoFish.Tests
                 game.PressKey(Keys.Escape);
                 game.RunUntilScreen(Screens.GraphicsSettingsChangedMsg);
 
-                GraphicsSettings.SaveInfo saved = GenericIO<GraphicsSettings.SaveInfo>.Load(SavePath(game, GraphicsSettings.SettingsFilename));
+                GraphicsSettings.SaveInfo saved = GenericIO<GraphicsSettings.SaveInfo>.Load(game.SavePath(GraphicsSettings.SettingsFilename));
                 Assert.Equal(1024, saved.ScreenResolutionX);
                 Assert.Equal(768, saved.ScreenResolutionY);
 
@@ -131,10 +111,11 @@ namespace EcoFish.Tests
         [Fact]
         public void ResetProgressClearsRecordsRewardsAndAchievementsAndSavesThem()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
+                game.GoToMainMenu();
                 // Test setup: a played level, a reward and an achievement.
-                UserInfo user = User(game);
+                UserInfo user = game.User;
                 user.LevelRecords[0].BestScoreNormal = 500;
                 user.LevelRecords[0].StarsNormal = 3;
                 user.RewardsInfo.PostcardsUnlocked[0] = true;
@@ -146,26 +127,23 @@ namespace EcoFish.Tests
                 Open(game, 640, 505, Screens.ConfirmResetProgressScreen);
                 Open(game, 383, 432, Screens.MainMenu);
 
-                UserProgressionInfo saved = GenericIO<UserProgressionInfo>.Load(SavePath(game, UserInfo.LevelsInfoFilename));
+                UserProgressionInfo saved = GenericIO<UserProgressionInfo>.Load(game.SavePath(UserInfo.LevelsInfoFilename));
                 Assert.Equal(0, saved.LevelRecords[0].BestScoreNormal);
                 Assert.Equal(0, saved.LevelRecords[0].StarsNormal);
                 Assert.False(saved.RewardsInfo.PostcardsUnlocked[0]);
                 Assert.False(achievements[global::EcoFish.AchievementType.ScreenCleared].IsAchieved);
                 // The cleared achievements are saved too, so the reset outlasts a restart.
-                Assert.True(WaitFor(() =>
-                {
-                    List<global::EcoFish.AchievementType> list = LoadAchievements(game);
-                    return list != null && list.Count == 0;
-                }));
+                Assert.True(game.ConfigHome.WaitForSavedAchievements(list => list.Count == 0));
             }
         }
 
         [Fact]
         public void StoryPagesOpenWhenUnlockedAndStayShutWhenLocked()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
-                User(game).RewardsInfo.StoryPagesUnlocked[1] = true;
+                game.GoToMainMenu();
+                game.User.RewardsInfo.StoryPagesUnlocked[1] = true;
                 OpenExtras(game, 256, 378, Screens.StoryRewardsScreen);
 
                 // Chapter 3 (0.6, 0.35) is locked: the page stays shut.
@@ -182,9 +160,10 @@ namespace EcoFish.Tests
         [Fact]
         public void EnemyInfoPageOpensAndReturns()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
-                User(game).RewardsInfo.EnemiesInfoUnlocked[0] = true;
+                game.GoToMainMenu();
+                game.User.RewardsInfo.EnemiesInfoUnlocked[0] = true;
                 OpenExtras(game, 512, 306, Screens.EnemyInfoRewardsScreen);
                 // First enemy (0.4, 0.1).
                 Open(game, 512, 72, Screens.EnemyInfoPageScreen);
@@ -196,9 +175,10 @@ namespace EcoFish.Tests
         [Fact]
         public void PostcardOpensAndReturns()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
-                User(game).RewardsInfo.PostcardsUnlocked[0] = true;
+                game.GoToMainMenu();
+                game.User.RewardsInfo.PostcardsUnlocked[0] = true;
                 OpenExtras(game, 768, 306, Screens.PostcardsRewardsScreen);
                 // First postcard (0.25, 0.525).
                 Open(game, 320, 378, Screens.PostcardScreen);
@@ -210,8 +190,9 @@ namespace EcoFish.Tests
         [Fact]
         public void CreditsRollAndEscapeGoesBackToTheMenu()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
+                game.GoToMainMenu();
                 OpenExtras(game, 1024, 378, Screens.CreditsScreen);
                 game.RunFrames(60);
                 game.PressKey(Keys.Escape);
@@ -222,8 +203,9 @@ namespace EcoFish.Tests
         [Fact]
         public void AchievementEarnedInTheTutorialShowsItsNotificationAndIsKept()
         {
-            using (GameHarness game = StartAtMainMenu())
+            using (GameHarness game = new GameHarness())
             {
+                game.GoToMainMenu();
                 global::EcoFish.AchievementsManager achievements = global::EcoFish.AchievementsManager.AchievementsMgrInstance;
                 achievements[global::EcoFish.AchievementType.TutorialFinished].IsAchieved = false;
 
@@ -244,28 +226,8 @@ namespace EcoFish.Tests
                 IList shown = (IList)typeof(NotificationsLayer).GetField("notifications", BindingFlags.Instance | BindingFlags.NonPublic)
                     .GetValue(NotificationsLayer.Instance);
                 Assert.NotEmpty(shown);
-                Assert.True(WaitFor(() =>
-                {
-                    List<global::EcoFish.AchievementType> list = LoadAchievements(game);
-                    return list != null && list.Contains(global::EcoFish.AchievementType.TutorialFinished);
-                }));
+                Assert.True(game.ConfigHome.WaitForSavedAchievements(list => list.Contains(global::EcoFish.AchievementType.TutorialFinished)));
             }
-        }
-
-        private static List<global::EcoFish.AchievementType> LoadAchievements(GameHarness game)
-        {
-            return GenericIO<List<global::EcoFish.AchievementType>>.Load(
-                Path.Combine(game.ConfigHome, global::EcoFish.AchievementsManager.AchievementsFilename));
-        }
-
-        /// <summary>
-        /// Achievements are saved on a background worker.
-        /// </summary>
-        private static bool WaitFor(Func<bool> done)
-        {
-            for (int i = 0; i < 200 && !done(); i++)
-                Thread.Sleep(25);
-            return done();
         }
     }
 }

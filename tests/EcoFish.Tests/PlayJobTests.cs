@@ -14,19 +14,14 @@ namespace EcoFish.Tests
     /// </summary>
     public class PlayJobTests
     {
-        private static EcoFishGame.EcoFishGame Level(GameHarness game)
-        {
-            return game.GameState.Game;
-        }
-
         private static Player Fish(GameHarness game)
         {
-            return Level(game).PlayerManager.GetPlayer(0);
+            return game.Level.PlayerManager.GetPlayer(0);
         }
 
         private static float Covered(GameHarness game)
         {
-            return (float)Level(game).Canvas.CoveredArea / Level(game).Canvas.TotalArea;
+            return (float)game.Level.Canvas.CoveredArea / game.Level.Canvas.TotalArea;
         }
 
         /// <summary>
@@ -36,10 +31,7 @@ namespace EcoFish.Tests
         private static void StartLevelOne(GameHarness game)
         {
             game.GoToMainMenu();
-            game.ClickButton("playButton");
-            game.RunUntilScreen(Screens.StartTutorialScreen);
-            game.ClickButton("noButton");
-            game.RunUntilScreen(Screens.GameModeScreen);
+            game.GoToGameModes();
             game.ClickButton("normalGameButton");
             game.RunUntilScreen(Screens.ChapterStoryScreen);
             game.PressKey(Keys.Enter);
@@ -49,10 +41,10 @@ namespace EcoFish.Tests
             // Level 1's button, top left of the grid.
             game.Click(256, 216);
             game.RunUntil(() => game.GameState != null, maxFrames: 4000, what: "level loaded");
-            Assert.Equal(InGameUI.State.WaitingToStart, Level(game).InGameUI.CurrentState);
+            Assert.Equal(InGameUI.State.WaitingToStart, game.Level.InGameUI.CurrentState);
             game.RunFrames(30);
             game.PressKey(Keys.Enter);
-            Assert.Equal(InGameUI.State.Playing, Level(game).InGameUI.CurrentState);
+            Assert.Equal(InGameUI.State.Playing, game.Level.InGameUI.CurrentState);
             game.RunUntil(() => Fish(game).CurrentState == Player.State.Playing, what: "enemies in");
         }
 
@@ -62,7 +54,7 @@ namespace EcoFish.Tests
             using (GameHarness game = new GameHarness())
             {
                 StartLevelOne(game);
-                BaseEnemy pingPong = Level(game).EnemiesManager.GetEnemy(0);
+                BaseEnemy pingPong = game.Level.EnemiesManager.GetEnemy(0);
 
                 // Along the top border to x = 50, then Control and Down draw a thread to the
                 // bottom border: the right side (450 wide, with the enemy) is the smaller one.
@@ -72,8 +64,8 @@ namespace EcoFish.Tests
                 game.HoldKeys(Keys.LeftControl, Keys.Down);
                 game.RunFrames(60);
                 Assert.True(Fish(game).CreatingThread);
-                Assert.Equal(0, Level(game).Canvas.CoveredArea);
-                game.RunUntil(() => Level(game).Canvas.CoveredArea > 0, maxFrames: 300, what: "area closed");
+                Assert.Equal(0, game.Level.Canvas.CoveredArea);
+                game.RunUntil(() => game.Level.Canvas.CoveredArea > 0, maxFrames: 300, what: "area closed");
                 game.ReleaseKeys(Keys.LeftControl, Keys.Down);
                 Assert.False(Fish(game).CreatingThread);
                 Assert.InRange(Covered(game), 0.44f, 0.46f);
@@ -86,7 +78,7 @@ namespace EcoFish.Tests
                 game.RunUntil(() => Fish(game).Pos.X <= -230, what: "fish at x -230");
                 game.ReleaseKeys(Keys.Left);
                 game.HoldKeys(Keys.LeftControl, Keys.Up);
-                game.RunUntil(() => Level(game).InGameUI.WinScreen.Active, maxFrames: 300, what: "win screen");
+                game.RunUntil(() => game.Level.InGameUI.WinScreen.Active, maxFrames: 300, what: "win screen");
                 game.ReleaseKeys(Keys.LeftControl, Keys.Up);
                 Assert.True(Covered(game) >= 0.7f);
             }
@@ -114,7 +106,7 @@ namespace EcoFish.Tests
                     game.RunFrames(5);
                 }
                 game.SetLeftButton(false);
-                game.RunUntil(() => Level(game).Canvas.CoveredArea > 0, maxFrames: 600, what: "area closed");
+                game.RunUntil(() => game.Level.Canvas.CoveredArea > 0, maxFrames: 600, what: "area closed");
                 Assert.False(Fish(game).CreatingThread);
             }
         }

@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using Microsoft.Xna.Framework.Input;
 using EcoFishFrontend;
@@ -27,20 +26,20 @@ namespace EcoFish.Tests
                 Assert.Equal(100f, game.LoadingScreen.ProgressManager.FinishPercentage);
 
                 Assert.IsType<CompanyLogoScreen>(game.Screen);
-                Assert.Null(game.StateMachine.GameSetupInfo.User);
+                Assert.Null(game.User);
                 game.RunUntilScreen(EcoFishFrontendState.ScreenTypes.CompanyLogoScreen);
                 game.PressKey(Keys.Enter);
                 // The key starts the change at once; the logo alone would stay for 4 seconds.
                 Assert.NotEqual(Screen.ScreenState.Normal, game.Screen.State);
                 game.RunUntilScreen(EcoFishFrontendState.ScreenTypes.MainMenu);
 
-                UserInfo user = game.StateMachine.GameSetupInfo.User;
+                UserInfo user = game.User;
                 Assert.Equal("User", user.Name);
                 Assert.False(user.HasPlayedTutorial);
 
                 game.Quit();
-                Assert.True(File.Exists(Path.Combine(game.SaveFolder, UserInfo.OptionsFilename)));
-                Assert.True(File.Exists(Path.Combine(game.SaveFolder, UserInfo.LevelsInfoFilename)));
+                Assert.True(File.Exists(game.SavePath(UserInfo.OptionsFilename)));
+                Assert.True(File.Exists(game.SavePath(UserInfo.LevelsInfoFilename)));
             }
         }
     }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Threading;
+using Shared.Utils;
 
 namespace EcoFish.Tests
 {
@@ -18,6 +21,23 @@ namespace EcoFish.Tests
         {
             Directory.CreateDirectory(Path);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path);
+        }
+
+        /// <summary>
+        /// Waits (up to 200 x 25 ms) for the achievements list saved on a background worker to
+        /// satisfy done; false if it never does.
+        /// </summary>
+        public bool WaitForSavedAchievements(Func<List<AchievementType>, bool> done)
+        {
+            string file = System.IO.Path.Combine(Path, AchievementsManager.AchievementsFilename);
+            for (int i = 0; i < 200; ++i)
+            {
+                List<AchievementType> saved = GenericIO<List<AchievementType>>.Load(file);
+                if (saved != null && done(saved))
+                    return true;
+                Thread.Sleep(25);
+            }
+            return false;
         }
 
         public void Dispose()
