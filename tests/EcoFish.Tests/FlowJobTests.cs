@@ -193,18 +193,46 @@ namespace EcoFish.Tests
                 Assert.Equal(InGameUI.State.HelpScreen, UI(game).CurrentState);
                 Play(game);
 
-                // The fish collects the coins it touches; the last one wins the level.
+                // Five coins, alive from the start: (200, 100), (300, -60), (0, 160), (-200, 120)
+                // and (-300, -40). The fish takes those its threads enclose or it swims through.
                 EnemiesManager enemies = game.Level.EnemiesManager;
-                Player player = game.Level.PlayerManager.GetPlayer(0);
-                for (int i = 0; i < enemies.NumEnemies; i++)
-                {
-                    BaseEnemy coin = enemies.GetEnemy(i);
-                    if (coin.Type == EnemyType.Collectable && !coin.Dead)
-                        player.AddKillScore(true, coin.KillEnemy());
-                }
+                Player fish = game.Level.PlayerManager.GetPlayer(0);
+                game.RunUntil(() => fish.CurrentState == Player.State.Playing, what: "enemies in");
+                Assert.Equal(5, enemies.NumCollectables);
+                Assert.Equal(5, enemies.NumCollectablesAlive);
+
+                // Down from x = 50: the smaller right side, with two coins, is enclosed.
+                DrawThread(game, fish, Keys.Right, 50, Keys.Down);
+                Assert.Equal(3, enemies.NumCollectablesAlive);
+                // Up from x = 0 and down from x = -200: the fish swims through a coin each time.
+                DrawThread(game, fish, Keys.Left, 0, Keys.Up);
+                DrawThread(game, fish, Keys.Left, -200, Keys.Down);
+                Assert.Equal(1, enemies.NumCollectablesAlive);
+                Assert.Equal(InGameUI.State.Playing, UI(game).CurrentState);
+
+                // Up from x = -300, through the last coin.
+                game.HoldKeys(Keys.Left);
+                game.RunUntil(() => fish.Pos.X <= -300, what: "fish at x -300");
+                game.ReleaseKeys(Keys.Left);
+                game.HoldKeys(Keys.LeftControl, Keys.Up);
                 game.RunUntil(() => UI(game).WinScreen.Active, what: "win screen");
                 Assert.True(game.User.GetLevelInfo("Treasure 1").BestScoreCoinsGame > 0);
             }
+        }
+
+        /// <summary>
+        /// Swims along the border with alongKey to x, then draws a thread with Control and
+        /// acrossKey until it closes an area.
+        /// </summary>
+        private static void DrawThread(GameHarness game, Player fish, Keys alongKey, float x, Keys acrossKey)
+        {
+            game.HoldKeys(alongKey);
+            game.RunUntil(() => alongKey == Keys.Right ? fish.Pos.X >= x : fish.Pos.X <= x, what: "fish at x " + x);
+            game.ReleaseKeys(alongKey);
+            int covered = game.Level.Canvas.CoveredArea;
+            game.HoldKeys(Keys.LeftControl, acrossKey);
+            game.RunUntil(() => game.Level.Canvas.CoveredArea > covered, maxFrames: 300, what: "area closed");
+            game.ReleaseKeys(Keys.LeftControl, acrossKey);
         }
 
         [Fact]

@@ -16,6 +16,8 @@ namespace Logic.Enemies
         public Collectable(EnemiesManager manager, EnemyInstance instanceInfo)
             : base(manager, instanceInfo)
         {
+            // Not brought in by the manager as active enemies are: alive from the start of play.
+            state = State.Playing;
         }
 
         public override void Update(float deltaTime)
