@@ -202,18 +202,16 @@ namespace EcoFish.Tests
                 Assert.Equal(5, enemies.NumCollectablesAlive);
 
                 // Down from x = 50: the smaller right side, with two coins, is enclosed.
-                DrawThread(game, fish, Keys.Right, 50, Keys.Down);
+                DrawThread(game, Keys.Right, 50, Keys.Down);
                 Assert.Equal(3, enemies.NumCollectablesAlive);
                 // Up from x = 0 and down from x = -200: the fish swims through a coin each time.
-                DrawThread(game, fish, Keys.Left, 0, Keys.Up);
-                DrawThread(game, fish, Keys.Left, -200, Keys.Down);
+                DrawThread(game, Keys.Left, 0, Keys.Up);
+                DrawThread(game, Keys.Left, -200, Keys.Down);
                 Assert.Equal(1, enemies.NumCollectablesAlive);
                 Assert.Equal(InGameUI.State.Playing, UI(game).CurrentState);
 
                 // Up from x = -300, through the last coin.
-                game.HoldKeys(Keys.Left);
-                game.RunUntil(() => fish.Pos.X <= -300, what: "fish at x -300");
-                game.ReleaseKeys(Keys.Left);
+                game.SwimTo(Keys.Left, -300);
                 game.HoldKeys(Keys.LeftControl, Keys.Up);
                 game.RunUntil(() => UI(game).WinScreen.Active, what: "win screen");
                 Assert.True(game.User.GetLevelInfo("Treasure 1").BestScoreCoinsGame > 0);
@@ -224,11 +222,9 @@ namespace EcoFish.Tests
         /// Swims along the border with alongKey to x, then draws a thread with Control and
         /// acrossKey until it closes an area.
         /// </summary>
-        private static void DrawThread(GameHarness game, Player fish, Keys alongKey, float x, Keys acrossKey)
+        private static void DrawThread(GameHarness game, Keys alongKey, float x, Keys acrossKey)
         {
-            game.HoldKeys(alongKey);
-            game.RunUntil(() => alongKey == Keys.Right ? fish.Pos.X >= x : fish.Pos.X <= x, what: "fish at x " + x);
-            game.ReleaseKeys(alongKey);
+            game.SwimTo(alongKey, x);
             int covered = game.Level.Canvas.CoveredArea;
             game.HoldKeys(Keys.LeftControl, acrossKey);
             game.RunUntil(() => game.Level.Canvas.CoveredArea > covered, maxFrames: 300, what: "area closed");

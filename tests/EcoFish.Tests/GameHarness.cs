@@ -298,6 +298,17 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
+        /// Holds Left or Right until the level's fish has swum along a thread to x.
+        /// </summary>
+        public void SwimTo(Keys key, float x)
+        {
+            Logic.Player fish = Level.PlayerManager.GetPlayer(0);
+            HoldKeys(key);
+            RunUntil(() => key == Keys.Right ? fish.Pos.X >= x : fish.Pos.X <= x, what: "fish at x " + x);
+            ReleaseKeys(key);
+        }
+
+        /// <summary>
         /// Moves the pointer (window coordinates, 1280x720) and runs one frame (hover).
         /// </summary>
         public void MoveMouse(int x, int y)

@@ -58,9 +58,7 @@ namespace EcoFish.Tests
 
                 // Along the top border to x = 50, then Control and Down draw a thread to the
                 // bottom border: the right side (450 wide, with the enemy) is the smaller one.
-                game.HoldKeys(Keys.Right);
-                game.RunUntil(() => Fish(game).Pos.X >= 50, what: "fish at x 50");
-                game.ReleaseKeys(Keys.Right);
+                game.SwimTo(Keys.Right, 50);
                 game.HoldKeys(Keys.LeftControl, Keys.Down);
                 game.RunFrames(60);
                 Assert.True(Fish(game).CreatingThread);
@@ -74,9 +72,7 @@ namespace EcoFish.Tests
                 Assert.Equal(3, Fish(game).LivesLeft);
 
                 // Along the bottom to x = -230 and up: the left 270 of the 550 left is covered too.
-                game.HoldKeys(Keys.Left);
-                game.RunUntil(() => Fish(game).Pos.X <= -230, what: "fish at x -230");
-                game.ReleaseKeys(Keys.Left);
+                game.SwimTo(Keys.Left, -230);
                 game.HoldKeys(Keys.LeftControl, Keys.Up);
                 game.RunUntil(() => game.Level.InGameUI.WinScreen.Active, maxFrames: 300, what: "win screen");
                 game.ReleaseKeys(Keys.LeftControl, Keys.Up);
