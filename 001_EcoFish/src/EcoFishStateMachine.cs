@@ -345,6 +345,8 @@ namespace EcoFish
             // Handlers are removed so a reused worker would not fire them twice.
             worker.DoWork -= ActivateNewState;
             worker.RunWorkerCompleted -= NewStateFinishedActivating;
+            if (e != null && e.Error != null)
+                throw new InvalidOperationException("State activation failed.", e.Error);
             loading = false;
 
             // Game start is announced only after activation has completed, so the game is set up
@@ -378,6 +380,8 @@ namespace EcoFish
             loadingScreen.Deactivate();
             worker.DoWork -= LoadStatesResources;
             worker.RunWorkerCompleted -= FinishedLoadingStatesResources;
+            if (e.Error != null)
+                throw new InvalidOperationException("Loading the state resources failed.", e.Error);
 
             // The first state change after the initial load always goes to the menu.
             ChangeState(menuState, loadingProgressMgr);
