@@ -737,7 +737,7 @@ namespace EcoFishFrontend
                 if (SignedInGamer.SignedInGamers.Count > 0)
                 {
                     SignedInGamer signedInGamer = SignedInGamer.SignedInGamers[PlayerIndex.One];
-                    setupInfo.User.Name = signedInGamer.DisplayName;
+                    setupInfo.User.Name = (signedInGamer != null) ? signedInGamer.DisplayName : "User";
                 }
                 else
                 {
