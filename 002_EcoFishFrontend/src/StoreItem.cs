@@ -204,7 +204,7 @@ namespace EcoFishFrontend
             // Text scales with window width against an 800-pixel reference, so a 1600-pixel-wide
             // window gives scale 2.
             scale= screen.WindowRect.Width / 800.0f;
-            Vector2 textPos= CalcTextPos(rect, topLeft, botRight, 2 * iconRect.X + iconRect.Width, scale);
+            Vector2 textPos= CalcTextPos(rect, topLeft, botRight, 2 * (iconRect.X - rect.X) + iconRect.Width, scale);
 
             // Render text with shadow
 
