@@ -429,14 +429,19 @@ namespace EcoFishGame
             finishedUpdatingCanvas    = false;
             finishedUpdatingParticles = false;
 
-            // Unlike the single-threaded path, the canvas runs here at the same time as enemies
-            // rather than after them.
+            // As in the single-threaded path, the canvas runs after players and enemies have
+            // finished updating.
             ParallelUtils.AddTask(UpdatePlayerAndEnemies, 0);
-            ParallelUtils.AddTask(UpdateCanvas, 1);
             ParallelUtils.AddTask(UpdateParticles, 2);
 
             // Do the camera update in the main thread.
             camera.Update(deltaTime);
+
+            while (!finishedUpdatingEnemies)
+            {
+                System.Threading.Thread.Sleep(0);
+            }
+            ParallelUtils.AddTask(UpdateCanvas, 1);
 
             // Wait until the secondary thread worked its way.
             while ((!finishedUpdatingEnemies) || 
@@ -450,9 +455,8 @@ namespace EcoFishGame
 
             // Again, Non-safe threaded routines should be done here.
             playerManager.AsyncUpdate(deltaTime);
-            // Enemies get the unscaled deltaTime here, while the single-threaded path gives them
-            // the power-up scaled time.
-            enemiesManager.AsyncUpdate(deltaTime);
+            // Enemies get the power-up scaled time, as in the single-threaded path.
+            enemiesManager.AsyncUpdate(deltaTime * enemiesManager.SlowDownPowerUpTimeMultiplier);
             canvas.AsyncUpdate(deltaTime);
 
             // NOTE: all updates checking enemies (lines, endpoints, ...) HAVE TO BE after the enemies and portions update!
