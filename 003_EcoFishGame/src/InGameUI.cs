@@ -133,9 +133,9 @@ namespace EcoFishGame
             PresentationParameters pp = game.Graphics.PresentationParameters;
             Rectangle rect = new Rectangle( 0, 0, pp.BackBufferWidth, pp.BackBufferHeight );
 
-            // The HUD target is a fixed 1280x720. PresentHUDRenderTarget stretches it to the
+            // The HUD target matches the back buffer size. PresentHUDRenderTarget stretches it to the
             // setup's render target size.
-            this.hudRenderTarget = new RenderTarget2D( this.Graphics, 1280, 720, false, this.Graphics.PresentationParameters.BackBufferFormat, this.Graphics.PresentationParameters.DepthStencilFormat );
+            this.hudRenderTarget = new RenderTarget2D( this.Graphics, rect.Width, rect.Height, false, this.Graphics.PresentationParameters.BackBufferFormat, this.Graphics.PresentationParameters.DepthStencilFormat );
 
             this.spriteBatch = new SpriteBatch( this.Graphics );
             this.pauseScreen = new PauseScreen( game.SetupInfo, spriteBatch, rect );
@@ -1271,7 +1271,7 @@ namespace EcoFishGame
 
         public void PresentHUDRenderTarget()
         {
-            // Draws the 1280x720 HUD target scaled to the size taken from SetupInfo.
+            // Draws the HUD target scaled to the size taken from SetupInfo.
             int width = game.SetupInfo.RenderTargetWidth;
             int height = game.SetupInfo.RenderTargetHeight;
 
