@@ -1,4 +1,5 @@
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using EcoFishFrontend;
 using EcoFishGame;
@@ -99,17 +100,28 @@ namespace EcoFish.Tests
                 game.RunUntil(() => game.GameState != null, what: "tutorial loaded");
                 Assert.True(game.StateMachine.GameSetupInfo.IsTutorial);
 
-                // Stage 1: a click on the edge sends the fish there.
+                // Stage 1: left idle past its time, its tips show again; then a click on the edge
+                // sends the fish there.
                 Assert.Equal(InGameUI.State.Tutorial, UI(game).CurrentState);
+                game.PressKey(Keys.Enter);
+                Assert.Equal(InGameUI.State.Playing, UI(game).CurrentState);
+                game.RunUntil(() => UI(game).CurrentState == InGameUI.State.Tutorial, 1500, "stage 1 shown again");
+                Assert.Equal(TutorialStage.TapToMove, Stage(game));
                 game.PressKey(Keys.Enter);
                 // Touches within 0.05 s of the fish's input coming back are dropped.
                 game.RunFrames(10);
                 game.Click(1100, 4);
                 game.RunUntil(() => Stage(game) == TutorialStage.DrawNewLine, what: "stage 2");
 
-                // Stage 2: Ctrl and the arrows draw a thread that closes an area.
+                // Stage 2: swimming to a clicked point does not end it; Ctrl and the arrows draw a
+                // thread that closes an area.
                 game.PressKey(Keys.Enter);
                 game.RunFrames(10);
+                Vector2 start = game.Level.PlayerManager.GetPlayer(0).ActorPos;
+                game.Click(1100, 4);
+                game.RunFrames(120);
+                Assert.Equal(TutorialStage.DrawNewLine, Stage(game));
+                Assert.True(Vector2.Distance(start, game.Level.PlayerManager.GetPlayer(0).ActorPos) > 100);
                 game.HoldKeys(Keys.LeftControl, Keys.Down);
                 game.RunFrames(40);
                 game.ReleaseKeys(Keys.Down);

@@ -93,6 +93,7 @@ namespace EcoFishGame.Tutorial
             }
             else if (MustShowTutorialScreenAgain())
             {
+                CleanUp();
                 PrepareForCurrentStage();
             }
 
