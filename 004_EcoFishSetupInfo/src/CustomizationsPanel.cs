@@ -42,11 +42,11 @@ namespace EcoFishSetupInfo
         public List<ItemShoppingInfo> ItemsInfo { get; set; }
 
         /// <summary>
-        /// CreditsInfo is not set here, so until it is assigned GetCreditsShoppingInfo throws on a
-        /// null list.
+        /// All three lists start empty.
         /// </summary>
         public ShoppingItemsInfo()
         {
+            CreditsInfo = new List<CreditsShoppingInfo>();
             CharactersInfo = new List<CharacterShoppingInfo>();
             ItemsInfo = new List<ItemShoppingInfo>();
         }
