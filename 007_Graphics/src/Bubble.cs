@@ -67,10 +67,9 @@ namespace Graphics
                 // away.
                 if (growingTime <= 0)
                     return maxRadiusSize;
-                // The radius is not clamped, so it keeps growing past max in the MaxSize and
-                // Exploding phases. For example, with a growing time of 2 and time at 3, the
-                // radius is 1.5 × max.
-                float radius = (this.time / growingTime) * maxRadiusSize;
+                // The radius is clamped at max, so it holds at full size in the MaxSize and
+                // Exploding phases.
+                float radius = MathHelper.Min(this.time / growingTime, 1f) * maxRadiusSize;
                 return radius;
             }
         }
@@ -106,7 +105,7 @@ namespace Graphics
             // bottom-left and bottom-right.
             this.indices = new short[] { 
                 0, 1, 2,
-                1, 2, 3
+                2, 1, 3
             };
         }
 
