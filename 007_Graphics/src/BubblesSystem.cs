@@ -214,8 +214,8 @@ namespace Graphics
 
         /// <summary>
         /// Only the growing time is counted here, even though a bubble stays alive through its
-        /// max-size and exploding phases too. If the pool is smaller than the live count, an active
-        /// bubble gets reset and reused.
+        /// max-size and exploding phases too. If the pool is smaller than the live count, it grows
+        /// on demand.
         /// </summary>
         private void CreateCachedBubbles()
         {
@@ -306,13 +306,21 @@ namespace Graphics
         }
 
         /// <summary>
-        /// Pure round-robin allocation. The next slot is returned whether or not its bubble has
-        /// finished.
+        /// Round-robin allocation that skips bubbles still active. When every slot is in use, a
+        /// new bubble is appended to the pool.
         /// </summary>
         private Bubble GetNextFreeCachedBubble()
         {
-            Bubble res = this.cachedBubbles[this.nextCachedBubble];
-            this.nextCachedBubble = (this.nextCachedBubble + 1) % this.cachedBubbles.Length;
+            for (int i = 0; i < this.cachedBubbles.Length; i++)
+            {
+                Bubble candidate = this.cachedBubbles[this.nextCachedBubble];
+                this.nextCachedBubble = (this.nextCachedBubble + 1) % this.cachedBubbles.Length;
+                if (!this.bubbles.Contains(candidate))
+                    return candidate;
+            }
+            Bubble res = new Bubble(Vector3.Zero, this);
+            Array.Resize(ref this.cachedBubbles, this.cachedBubbles.Length + 1);
+            this.cachedBubbles[this.cachedBubbles.Length - 1] = res;
             return res;
         }
 
