@@ -56,6 +56,10 @@ namespace Graphics
 			this.blendState.AlphaSourceBlend = Blend.One;
 			this.blendState.ColorSourceBlend = Blend.One;
 			this.InitGraphics();
+			this.vertices[0].Color = topColor;
+			this.vertices[1].Color = topColor;
+			this.vertices[2].Color = bottomColor;
+			this.vertices[3].Color = bottomColor;
 		}
 
 		/// <summary>
