@@ -59,8 +59,8 @@ namespace Graphics
 		/// </summary>
 		public Color Tint
 		{
-			get { return particleSystem.Tint; }
-			set { particleSystem.Tint = value; }
+			get { return particleSystem != null ? particleSystem.Tint : desc.Tint; }
+			set { if (particleSystem != null) particleSystem.Tint = value; }
 		}
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Graphics
             // Create the particle system
             Shared.Particles.ParticleSystemDesc psd = Shared.Particles.ParticleSystemDescManager.Instance.GetParticleSystemDesc(desc.ParticleSystemName);
             // When the name is not found, no system is created and particleSystem stays null;
-            // later methods use it without checking.
+            // later methods skip it in that case.
             if (psd != null)
             {
                 particleSystem = mgr.CreateParticleSystem(psd, Transform);
@@ -104,6 +104,11 @@ namespace Graphics
         {
             // Restarts at the bone's current transform and registers the system again if the
             // manager had dropped it, for example after it finished.
+            if (particleSystem == null)
+            {
+                return;
+            }
+
             particleSystem.Restart(Transform);
 
             if (!mgr.ExistsParticleSystem(particleSystem))
@@ -114,6 +119,10 @@ namespace Graphics
 
         public void Update(float deltaTime)
         {
+            if (particleSystem == null)
+            {
+                return;
+            }
             // Update the system's world if it's attached to the player
             if (desc.AttachToPlayer)
             {
@@ -131,7 +140,10 @@ namespace Graphics
 
         public void DebugRender(DrawHelper drawer)
         {
-            drawer.DrawLine(bone.Pos, particleSystem.EmitterPos, Color.LightGreen);
+            if (particleSystem != null)
+            {
+                drawer.DrawLine(bone.Pos, particleSystem.EmitterPos, Color.LightGreen);
+            }
         }
 
         #endregion
