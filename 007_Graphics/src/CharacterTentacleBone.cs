@@ -50,8 +50,8 @@ namespace Graphics
 			this.velocity = new Vector3(0.0f, 0.0f, 0.0f);
 			this.damping = 0.0f;
 
-			// Uses parent * local here, but Update and UpdateIK use local * parent.
-			this.worldTrans = parent.Transform * localTransform;
+			// Uses local * parent, the same order as Update and UpdateIK.
+			this.worldTrans = localTransform * parent.Transform;
 			this.right = worldTrans.Up;
 
 			this.interpolatedPoints = new Vector3[NumSplineDivisionsPerBone];
