@@ -139,11 +139,11 @@ namespace Graphics {
                 waveSystems = new List<WaveSystemDesc>();
                 return;
             }
-            // Lists are taken from the loaded object as they are; a list missing from the file may
-            // come back null.
+            // Lists are taken from the loaded object as they are; a matrix or wave list missing
+            // from the file is replaced by an empty one.
             systems = info.particleSystems;
-            matrices = info.matrices;
-            waveSystems = info.waveSystems;
+            matrices = info.matrices ?? new List<MatrixDesc>();
+            waveSystems = info.waveSystems ?? new List<WaveSystemDesc>();
         }
 
         /// <summary>
