@@ -370,9 +370,10 @@ namespace Logic
             // Poner todo el área sin cubrir
             uncoveredArea = totalArea;
 
-            // Reset always rebuilds the default rectangle web, even if the level started with a
-            // custom outline.
-            web = new WebThread(this);
+            // Reset rebuilds the level's first web: the custom outline if the level has one,
+            // otherwise the default rectangle.
+            List<Thread> initialThreads = GenerateInitialThreads();
+            web = (initialThreads != null && initialThreads.Count >= 4) ? new WebThread(this, initialThreads) : new WebThread(this);
 
             // Generar nuevo poligono del web
             uncoveredAreaPolygon.GeneratePolygonForWeb(this, uncoveredAreaMask);
