@@ -243,7 +243,7 @@ namespace Logic
             // Elimina los threads de la lista para en caso de exito agregar el que contenga la posicion final. 
             Thread th = threads[0];
             // The thread list is rebuilt with the thread where the walk ends. If Next runs out,
-            // the list may be left empty.
+            // the walk stops at the end of the last thread.
             this.threads.Clear();
 
             while (remainderDist > 0 && th != null)
@@ -265,7 +265,7 @@ namespace Logic
                 else if (front == remainderDist)
                 {
                     threads.Add(th);
-                    threads.Add(th.Next);
+                    if (th.Next != null) threads.Add(th.Next);
 
                     pos = th.EndPoint;
                     remainderDist = 0;
@@ -273,8 +273,13 @@ namespace Logic
                 }
                 else
                 {
-                    // Steps onto the next thread's start. A null Next would throw here before the
-                    // loop condition is checked.
+                    // Steps onto the next thread's start, or stops at the end of the last thread.
+                    if (th.Next == null)
+                    {
+                        threads.Add(th);
+                        pos = th.EndPoint;
+                        break;
+                    }
                     th = th.Next;
                     remainderDist -= front;
                     pos = th.StartPoint;
@@ -318,7 +323,7 @@ namespace Logic
                 else if (back == remainderDist)
                 {
                     threads.Add(th);
-                    threads.Add(th.Prev);
+                    if (th.Prev != null) threads.Add(th.Prev);
 
                     pos = th.StartPoint;
                     remainderDist = 0;
@@ -326,8 +331,14 @@ namespace Logic
                 }
                 else
                 {
-                    // A null Prev would throw here when the distance goes past the start of the
-                    // first thread.
+                    // Steps onto the previous thread's end, or stops at the start of the first
+                    // thread.
+                    if (th.Prev == null)
+                    {
+                        threads.Add(th);
+                        pos = th.StartPoint;
+                        break;
+                    }
                     th = th.Prev;
                     remainderDist -= back;
                     pos = th.EndPoint;
