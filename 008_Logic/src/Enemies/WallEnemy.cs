@@ -293,7 +293,8 @@ namespace Logic.Enemies
             if (GeometryUtils2D.DoIntersect(segment, segTop, out intersection) ||
                 GeometryUtils2D.DoIntersect(segment, segLeft, out intersection) ||
                 GeometryUtils2D.DoIntersect(segment, segRight, out intersection) ||
-                GeometryUtils2D.DoIntersect(segment, segBottom, out intersection))
+                GeometryUtils2D.DoIntersect(segment, segBottom, out intersection) ||
+                (segment.P0.X >= Left && segment.P0.X <= Right && segment.P0.Y >= Top && segment.P0.Y <= Bottom))
             {
                 return 0.0f;
             }
