@@ -210,13 +210,13 @@ namespace Logic
                     }
                 }
 
-                // This throws if CreateEnemy returned null for this entry.
-                bool isActive = BaseEnemy.IsActiveEnemy(enemies[enemyCounter]);
+                // A null slot left by CreateEnemy for this entry is skipped here.
+                bool isActive = enemies[enemyCounter] != null && BaseEnemy.IsActiveEnemy(enemies[enemyCounter]);
                 if (isActive)
                 {
                     numEnemiesAtStart++;
                 }
-                if (enemies[enemyCounter].Type == EnemyType.Collectable)
+                if (enemies[enemyCounter] != null && enemies[enemyCounter].Type == EnemyType.Collectable)
                 {
                     numCollectables++;
                 }
@@ -237,8 +237,8 @@ namespace Logic
             // used.
             numActiveEnemies = numEnemiesAtStart;
 
-            // This must run after the power-ups and line killers are in the array, and it throws
-            // on a null slot.
+            // This must run after the power-ups and line killers are in the array; null slots
+            // are skipped.
             GenerateListOfEnemiesToCreate();
             GenerateListTypesOfEnemies();
 
@@ -470,7 +470,7 @@ namespace Logic
             for (int i = 0; i < enemies.Length; ++i)
             {
                 BaseEnemy enemy = enemies[i];
-                if (BaseEnemy.IsActiveEnemy(enemy))
+                if (enemy != null && BaseEnemy.IsActiveEnemy(enemy))
                 {
                     enemiesNotYetCreated.Add(enemy);
                     enemy.CurrState = BaseEnemy.State.Dead;
@@ -486,6 +486,10 @@ namespace Logic
         {
             for (int i = 0; i < enemies.Length; ++i)
             {
+                if (enemies[i] == null)
+                {
+                    continue;
+                }
 				if (BaseEnemy.IsPickUpItem(enemies[i]))
                 {
 					listPickUps.Add(enemies[i]);
