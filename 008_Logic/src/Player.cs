@@ -1277,14 +1277,13 @@ namespace Logic
                 float dp = Vector2.Dot(v1, v2);
 
                 // A negative dot product means the step went past the path node, so the player
-                // snaps onto the node. An open line's end snaps with it, which assumes
-                // createdThreads is not empty while creatingNewThread is set.
+                // snaps onto the node. An open line's end snaps with it, when there is one.
                 if (dp < 0)
                 {
                     posAfter = dest;
                     point.pos = path.Nodes[0].Pos;
 
-                    if (creatingNewThread)
+                    if (creatingNewThread && createdThreads.Count > 0)
                     {
                         createdThreads[createdThreads.Count - 1].EndPoint = point.pos;
                     }
@@ -1300,6 +1299,8 @@ namespace Logic
             Thread lastThread = LastThread;
             Point web;
             bool intersects = false;
+            if (lastThread == null)
+                return false;
             if (createdThreads.Count == 1)
             {
                 // A one-thread line starts on the web, so its first unit is skipped before
