@@ -845,9 +845,15 @@ namespace Logic
                 {
                     Log.WriteLine("Tap is close to a thread: " + threadPos.X + ", " + threadPos.Y);
 
+                    PlayerPath previousPath = currPath;
+                    currPath = null;
                     CreatePathThroughThread(new Point((int)threadPos.X, (int)threadPos.Y));
 
-                    if (currPath != null)
+                    if (currPath == null)
+                    {
+                        currPath = previousPath;
+                    }
+                    else
                     {
                         // The flag makes the player create threads and lets a following drag
                         // append points. On release, UpdateCreatingThread turns it back into
