@@ -283,13 +283,13 @@ namespace Shared.Graphics
 
         /// <summary>
         /// Builds one sector-sized texture with a 1-pixel transparent border and an opaque white
-        /// inside. Later calls only report whether it is still registered.
+        /// inside. Later calls register it again if it is no longer registered.
         /// </summary>
         private bool AddPlainColorTexture()
         {
             if (plainColorTexture != null)
             {
-                return ValidTexture(plainColorTexture);
+                return AddTexture(plainColorTexture);
             }
             plainColorTexture = new Texture2D( graphics, sectorSize, sectorSize );
             Color[] textureData = new Color[sectorSize * sectorSize];
