@@ -128,7 +128,7 @@ namespace Shared.Graphics
             Vector3 right = Vector3.Cross(direction, up);
             right.Normalize();
             center += (width / 2) * right;
-            center += (height / 2) * up;
+            center -= (height / 2) * up;
             return center;
         }
 
