@@ -101,8 +101,10 @@ namespace Shared.GUI2D
             {
                 case GUILocation.TopLeft:
 
-                    int bx = screen.WindowRect.X + (int)(Math.Round(screen.WindowRect.Width * pos.X));
-                    int by = screen.WindowRect.Y + (int)(Math.Round(screen.WindowRect.Height * pos.Y));
+                    // The background is centered on the middle of the text, as in Render.
+                    Vector2 textSize = scale * scaleFactor * font.MeasureString(text);
+                    int bx = screen.WindowRect.X + (int)(Math.Round(screen.WindowRect.Width * pos.X)) + (int)(0.5f * textSize.X) - measurementX / 2;
+                    int by = screen.WindowRect.Y + (int)(Math.Round(screen.WindowRect.Height * pos.Y)) + (int)(0.5f * textSize.Y) - measurementY / 2;
 
                     return (x >= bx &&
                             y >= by &&
