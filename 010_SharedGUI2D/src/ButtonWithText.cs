@@ -176,8 +176,8 @@ namespace Shared.GUI2D
 			Vector2 textSize = font.MeasureString( text );
 
 			// Again we need to substract half the size of the text and correct the scale factor
-			finalScale = textScale;
-			// The text uses only textScale, not the button's resolution scale factor.
+			finalScale = textScale * scalefactor;
+			// The text uses textScale together with the button's resolution scale factor.
 			textSize *= finalScale;
 			realTextSize -= 0.5f * textSize;
 
