@@ -368,11 +368,13 @@ namespace Shared.GUI2D {
             }
            
             // If the selected item index has changed, and the callback is not null, pass it to it!
-            if (newIndex != selectedItemIndex && ListElementSelectedEvent != null) {
+            if (newIndex != selectedItemIndex) {
                 GUISounds.Play(selectionSound);
                 // Handlers read SelectedItemIndex, so it must be set before the event is raised.
                 selectedItemIndex = newIndex; // Update item list BEFORE calling the callback
-                ListElementSelectedEvent(this, null);
+                if (ListElementSelectedEvent != null) {
+                    ListElementSelectedEvent(this, null);
+                }
             }
         }
 
