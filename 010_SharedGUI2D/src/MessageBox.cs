@@ -265,8 +265,8 @@ namespace Shared.GUI2D
 					string[] okbutton = 
 					{
 						"FrontEnd/Buttons/Ok_Normal",
-						"FrontEnd/FrontEnd/Buttons/Ok_Focused",
-						"FrontEnd/FrontEnd/Buttons/Ok_Pressed",
+						"FrontEnd/Buttons/Ok_Focused",
+						"FrontEnd/Buttons/Ok_Pressed",
 					};
 					// A single button sits at the horizontal centre at 40% of the height. The
 					// two-button layouts place the pair at 35% and 65% of the width.
