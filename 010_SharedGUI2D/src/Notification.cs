@@ -252,7 +252,8 @@ namespace Shared.GUI2D
 		    // calculate minimum x size
 		    textHeight = separationYInPixels;
 		    float line1Height = 0.0f;
-		    Vector2 line1FontSize = font.MeasureString(line1);
+		    // Measured at the same window-width scale that Render applies to the text.
+		    Vector2 line1FontSize = font.MeasureString(line1) * (layer.WindowRect.Width / 1280.0f);
 		    {
 				realSize.X = Math.Max(realSize.X, line1FontSize.X);
 				line1Height = (float)Math.Max(line1Height, line1FontSize.Y);
@@ -341,7 +342,7 @@ namespace Shared.GUI2D
 		    	string line1Splitted, line2;
 		    	SplitText( out line1Splitted, out line2 );
 				// Draw centered text in two lines adding the vertical size of the font
-				float textY1 = rect.Y + 0.5f * rect.Height - textScale * line1FontSize.Y;
+				float textY1 = rect.Y + 0.5f * rect.Height - line1FontSize.Y;
 				float textY2 = rect.Y + 0.5f * rect.Height;
 				spriteBatch.DrawString( layer.Font, line1Splitted, new Vector2(textX, textY1), colorWithAlpha, 0.0f, Vector2.Zero, localTextScale, SpriteEffects.None, 0.0f );
 				spriteBatch.DrawString( layer.Font, line2, new Vector2(textX, textY2), colorWithAlpha, 0.0f, Vector2.Zero, localTextScale, SpriteEffects.None, 0.0f );
@@ -349,7 +350,7 @@ namespace Shared.GUI2D
 		    else
 		    {
 				// Draw centered text
-				float textY = rect.Y + 0.5f * rect.Height - 0.5f * textScale * line1FontSize.Y;
+				float textY = rect.Y + 0.5f * rect.Height - 0.5f * line1FontSize.Y;
 				spriteBatch.DrawString(layer.Font, line1, new Vector2(textX, textY), colorWithAlpha, 0.0f, Vector2.Zero, localTextScale, SpriteEffects.None, 0.0f);
 			}
 		}
