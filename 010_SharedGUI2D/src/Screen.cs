@@ -529,9 +529,9 @@ namespace Shared.GUI2D
       
         public virtual void OnMouseUpdateEvent(object sender, MouseEventArgs args)
         {
-            // The bounds check only applies while active; an inactive screen gets every event,
-            // which lets a fading-out screen keep receiving input.
-            if (active && !PosInScreen(args.X, args.Y))
+            // Events are only forwarded while the screen is active and the pointer is inside
+            // the window; a fading-out or inactive screen ignores them.
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             // call mouse event for each control
@@ -543,7 +543,7 @@ namespace Shared.GUI2D
 
         public virtual void OnLeftMouseButtonPressedEvent(object sender, MouseEventArgs args)
         {
-            if (active && !PosInScreen(args.X, args.Y))
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             foreach (IControl control in controls)
@@ -554,7 +554,7 @@ namespace Shared.GUI2D
 
         public virtual void OnLeftMouseButtonReleasedEvent(object sender, MouseEventArgs args)
         {
-            if (active && !PosInScreen(args.X, args.Y))
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             foreach (IControl control in controls)
@@ -565,7 +565,7 @@ namespace Shared.GUI2D
 
         public virtual void OnRightMouseButtonPressedEvent(object sender, MouseEventArgs args)
         {
-            if (active && !PosInScreen(args.X, args.Y))
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             foreach (IControl control in controls)
@@ -576,7 +576,7 @@ namespace Shared.GUI2D
 
         public virtual void OnRightMouseButtonReleasedEvent(object sender, MouseEventArgs args)
         {
-            if (active && !PosInScreen(args.X, args.Y))
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             foreach (IControl control in controls)
@@ -587,7 +587,7 @@ namespace Shared.GUI2D
 
         public virtual void OnMiddleMouseButtonPressedEvent(object sender, MouseEventArgs args)
         {
-            if (active && !PosInScreen(args.X, args.Y))
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             foreach (IControl control in controls)
@@ -598,7 +598,7 @@ namespace Shared.GUI2D
 
         public virtual void OnMiddleMouseButtonReleasedEvent(object sender, MouseEventArgs args)
         {
-            if (active && !PosInScreen(args.X, args.Y))
+            if (!active || !PosInScreen(args.X, args.Y))
                 return;
 
             foreach (IControl control in controls)
