@@ -252,14 +252,15 @@ namespace Shared.GUI2D
             {
                 case Keys.Back:
                     {
-                        // Backspace removes the character before the cursor; the cursor index is
-                        // not reduced here.
+                        // Backspace removes the character before the cursor and moves the cursor
+                        // back by one.
                         if (cursorPos > 0)
                         {
                             string beforeCursor = text.Substring(0, cursorPos - 1);
                             string afterCursor = text.Substring(cursorPos);
 
                             text = beforeCursor + afterCursor;
+                            cursorPos--;
                         }
 
                         hasBeenProcessed = true;
@@ -322,6 +323,8 @@ namespace Shared.GUI2D
 
                 if (ch != 0)
                 {
+                    if (ch == '\r') ch = '\n';
+
                     // A newline is accepted only when multiline is set.
                     if (multiline || ch != '\n')
                     {
