@@ -55,15 +55,17 @@ namespace Shared.GUI2D
             // decrement time
             if (active && !paused)
             {                
-                timeRemaining -= elapsedInSecs;
-                // Clamped to 0. The event fires only on a frame where time drops below zero, so at
-                // exactly 0 it waits one more frame, and after that it does not fire again because
-                // 0 is not below 0.
-                if (timeRemaining < 0)
+                // Clamped to 0. The event fires only on the frame where time reaches zero, and
+                // after that it does not fire again because a timer at 0 is no longer decremented.
+                if (timeRemaining > 0)
                 {
-                    timeRemaining = 0;
-                    if (TimerReachedZeroEvent != null)
-                        TimerReachedZeroEvent(this, null);                    
+                    timeRemaining -= elapsedInSecs;
+                    if (timeRemaining <= 0)
+                    {
+                        timeRemaining = 0;
+                        if (TimerReachedZeroEvent != null)
+                            TimerReachedZeroEvent(this, null);
+                    }
                 }
 
                 UpdateTimerText();
