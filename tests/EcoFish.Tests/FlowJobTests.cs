@@ -12,11 +12,11 @@ using Screens = EcoFishFrontend.EcoFishFrontendState.ScreenTypes;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Jobs 7, 9, 10, 12, 15-21 played in the running game (GameHarness): the tutorial, the modes,
-    /// tips, pause, restart, quit, winning and losing, and the game-to-menu hand-off.
-    /// In-game screens are not menu screens, so their buttons are clicked at their places in the
-    /// 1280x720 window: pause Back (0.2, 0.5), Restart (0.5, 0.5), Resume (0.8, 0.5); lose Back
-    /// (0.25, 0.9); win Back (0.175, 0.9), Next (0.825, 0.9).
+    /// Played in the running game (GameHarness): the tutorial, the modes, tips, pause, restart,
+    /// quit, winning and losing, and the game-to-menu hand-off. In-game screens are not menu
+    /// screens, so their buttons are clicked at their places in the 1280x720 window: pause Back
+    /// (0.2, 0.5), Restart (0.5, 0.5), Resume (0.8, 0.5); lose Back (0.25, 0.9); win Back
+    /// (0.175, 0.9), Next (0.825, 0.9).
     /// </summary>
     public class FlowJobTests
     {
@@ -201,7 +201,7 @@ namespace EcoFish.Tests
                 StartLevel(game, "coinsButton");
                 Assert.Equal(GameType.CoinsGame, game.Level.GameType);
 
-                // Job 12: the level's tips come first, then the waiting-to-start screen.
+                // The level's tips come first, then the waiting-to-start screen.
                 Assert.Equal(InGameUI.State.HelpScreen, UI(game).CurrentState);
                 Play(game);
 
@@ -319,7 +319,7 @@ namespace EcoFish.Tests
                 GameFinishedInfo info = game.StateMachine.GameSetupInfo.GameFinishedInfo;
                 Assert.Equal(GameFinishReason.PlayerWins, info.FinishReason);
 
-                // Job 18: the record, stars and doubloons are saved in LevelsInfo.xml.
+                // The record, stars and doubloons are saved in LevelsInfo.xml.
                 UserInfo saved = new UserInfo(Shared.Input.InputType.Keyboard);
                 saved.LoadUserData();
                 LevelUserRecords record = saved.GetLevelInfo("Level 1");
@@ -327,7 +327,7 @@ namespace EcoFish.Tests
                 Assert.Equal(info.NumStars, record.StarsNormal);
                 Assert.Equal(UserInfo.GetCreditsFromScore(info.PlayerScore), saved.EconomyInfo.Credits);
 
-                // Job 19: Next (Enter) loads the following level of the list.
+                // Next (Enter) loads the following level of the list.
                 game.RunFrames(5);
                 game.PressKey(Keys.Enter);
                 if (game.GameState != null && UI(game).WinScreen.Active)

@@ -10,7 +10,7 @@ using Xunit;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// The menu (part 002): the shop's item list (jobs 23 and 24).
+    /// The menu: the shop's item list.
     /// </summary>
     public class FrontendTests : System.IDisposable
     {

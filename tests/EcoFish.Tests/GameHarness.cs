@@ -358,8 +358,8 @@ namespace EcoFish.Tests
         {
             // The button's hit area, found by sampling the window every 4 pixels.
             Rectangle area = Rectangle.Empty;
-            for (int y = 0; y < 720; y += 4)
-                for (int x = 0; x < 1280; x += 4)
+            for (int y = 0; y < global::Graphics.GraphicsSettings.DefaultScreenResolutionY; y += 4)
+                for (int x = 0; x < global::Graphics.GraphicsSettings.DefaultScreenResolutionX; x += 4)
                     if (button.PointInButton(x, y))
                         area = area == Rectangle.Empty ? new Rectangle(x, y, 1, 1) : Rectangle.Union(area, new Rectangle(x, y, 1, 1));
             Assert.True(area != Rectangle.Empty, name + " is not in the window");

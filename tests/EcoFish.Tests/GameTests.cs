@@ -5,7 +5,7 @@ using Xunit;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Achievements (job 35): an award earned in play is written to Achievements.xml and comes
+    /// Achievements: an award earned in play is written to Achievements.xml and comes
     /// back when the game starts again.
     /// </summary>
     public class GameTests : IDisposable

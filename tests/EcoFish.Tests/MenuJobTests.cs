@@ -11,7 +11,7 @@ using Screens = EcoFishFrontend.EcoFishFrontendState.ScreenTypes;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Menu jobs 2-6 and 22-26, played in the running game (GameHarness).
+    /// The menus, played in the running game (GameHarness).
     /// </summary>
     public class MenuJobTests
     {
@@ -52,7 +52,7 @@ namespace EcoFish.Tests
         #endregion
 
         /// <summary>
-        /// Job 2: left alone, the logo goes on to the main menu after its 4 seconds.
+        /// Left alone, the logo goes on to the main menu after its 4 seconds.
         /// </summary>
         [Fact]
         public void CompanyLogoGoesToTheMainMenuByItself()
@@ -68,7 +68,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 3: the first start creates the profile, with a record for every level, and saves it
+        /// The first start creates the profile, with a record for every level, and saves it
         /// on quitting; the next start loads it.
         /// </summary>
         [Fact]
@@ -96,7 +96,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 4: "Press Start" (shown only after a sign-in change, which never comes here): Enter
+        /// "Press Start" (shown only after a sign-in change, which never comes here): Enter
         /// loads the profile again and goes to the main menu; Esc asks to quit.
         /// </summary>
         [Fact]
@@ -123,7 +123,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 5: Esc on the main menu asks to quit; No goes back to the menu; Yes ends the game,
+        /// Esc on the main menu asks to quit; No goes back to the menu; Yes ends the game,
         /// which saves the profile.
         /// </summary>
         [Fact]
@@ -146,7 +146,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 6: with no stars Time Trial (100) and Treasure Hunt (50) show the stars they need
+        /// With no stars Time Trial (100) and Treasure Hunt (50) show the stars they need
         /// and stay shut; with 50 stars Treasure Hunt opens its level select.
         /// </summary>
         [Fact]
@@ -177,7 +177,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Jobs 22 and 23: the shop shows the balance; Yes on a character, with enough doubloons,
+        /// The shop shows the balance; Yes on a character, with enough doubloons,
         /// takes its price, owns it (the entry is shut) and saves.
         /// </summary>
         [Fact]
@@ -201,7 +201,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 24: an item is refused with too few doubloons, and bought with enough.
+        /// An item is refused with too few doubloons, and bought with enough.
         /// </summary>
         [Fact]
         public void ShopRefusesAnItemWithTooFewDoubloonsAndBuysItWithEnough()
@@ -225,7 +225,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 25: real money and the Facebook bonus stay stubs: the shop has no credits button,
+        /// Real money and the Facebook bonus stay stubs: the shop has no credits button,
         /// and the like button is hidden, so a click where it sits gives nothing.
         /// </summary>
         [Fact]
@@ -248,7 +248,7 @@ namespace EcoFish.Tests
         }
 
         /// <summary>
-        /// Job 26: Configure player cycles through the owned skin and hat; the choice is the
+        /// Configure player cycles through the owned skin and hat; the choice is the
         /// config the game's player is built from, saved with the profile when the menu is left.
         /// </summary>
         [Fact]

@@ -12,7 +12,7 @@ using Screens = EcoFishFrontend.EcoFishFrontendState.ScreenTypes;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Jobs 27-35 played in the running game: options, reset progress, the Extras pages and an
+    /// Played in the running game: options, reset progress, the Extras pages and an
     /// achievement earned in play. Clicks are at the controls' places in the 1280x720 window.
     /// </summary>
     public class OptionsExtrasJobTests

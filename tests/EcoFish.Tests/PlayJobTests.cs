@@ -8,7 +8,7 @@ using Screens = EcoFishFrontend.EcoFishFrontendState.ScreenTypes;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Jobs 13 and 14 played in the running game (GameHarness): level 1 of the first chapter
+    /// Played in the running game (GameHarness): level 1 of the first chapter
     /// (a 1000x562 canvas, the fish starting at the middle of the top border, one Ping Pong at
     /// (200, 100) heading down-right). The fish swims 3 units per 1/60 s frame.
     /// </summary>

@@ -8,12 +8,12 @@ using Xunit;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Session jobs, played in the running game (GameHarness).
+    /// The start-up session, played in the running game (GameHarness).
     /// </summary>
     public class SessionJobTests
     {
         /// <summary>
-        /// Jobs 1-3: launch → the loading bar runs to 100% → the company logo → a key skips it →
+        /// Launch → the loading bar runs to 100% → the company logo → a key skips it →
         /// the main menu, with the profile "User" set up; quitting saves it.
         /// </summary>
         [Fact]

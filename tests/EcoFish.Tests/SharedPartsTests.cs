@@ -8,7 +8,7 @@ using Xunit;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Rules of the shared parts 009 (MathUtils) and 011 (LocalizationManager).
+    /// Rules of the shared MathUtils and LocalizationManager.
     /// </summary>
     public class SharedPartsTests
     {
