@@ -67,13 +67,13 @@ namespace Shared.GUI2D
             // The background is scaled 1.3 times the text scale, so it extends beyond the text.
             float paintingScaleBack = scale * scaleFactor * 1.3f;
             // Middle of the drawn text; the background is centered on it for both location types.
-            Vector2 bounds = new Vector2(x + 0.5f * paintingScale * measurement.X,
-                                         y + 0.5f * paintingScale * measurement.Y);
+            Vector2 textCenter = new Vector2(x + 0.5f * paintingScale * measurement.X,
+                                             y + 0.5f * paintingScale * measurement.Y);
             // backgroundSize is a fraction of the window: 0.2 at scale 1 and factor 1 on an
             // 800-wide window gives 0.2*1.3*800 = 208 pixels.
             Vector2 backgroundBounds = new Vector2(paintingScaleBack*backgroundSize.X*screen.WindowRect.Width,
                                                   paintingScaleBack*backgroundSize.Y*screen.WindowRect.Height);
-            Vector2 backBoundLeft = bounds - 0.5f * backgroundBounds;
+            Vector2 backBoundLeft = textCenter - 0.5f * backgroundBounds;
             Rectangle backRect = new Rectangle((int)(backBoundLeft.X), (int)(backBoundLeft.Y),
                                                (int)(backgroundBounds.X), (int)(backgroundBounds.Y));
             
@@ -89,13 +89,13 @@ namespace Shared.GUI2D
         {
             // The hit test uses the unhidden pos and the background size, not the text size, so
             // the clickable area is the 1.3-scaled background.
-            Vector2 measurement = scale * backgroundSize;
+            Vector2 hitSize = scale * backgroundSize;
 
             float scaleFactor = GetScaleFactor();
-            measurement *= scaleFactor * 1.3f;
+            hitSize *= scaleFactor * 1.3f;
 
-            int measurementX = (int)(measurement.X * screen.WindowRect.Width);
-            int measurementY = (int)(measurement.Y * screen.WindowRect.Height);
+            int hitWidth = (int)(hitSize.X * screen.WindowRect.Width);
+            int hitHeight = (int)(hitSize.Y * screen.WindowRect.Height);
 
             switch (location)
             {
@@ -103,13 +103,13 @@ namespace Shared.GUI2D
 
                     // The background is centered on the middle of the text, as in Render.
                     Vector2 textSize = scale * scaleFactor * font.MeasureString(text);
-                    int bx = screen.WindowRect.X + (int)(Math.Round(screen.WindowRect.Width * pos.X)) + (int)(0.5f * textSize.X) - measurementX / 2;
-                    int by = screen.WindowRect.Y + (int)(Math.Round(screen.WindowRect.Height * pos.Y)) + (int)(0.5f * textSize.Y) - measurementY / 2;
+                    int bx = screen.WindowRect.X + (int)(Math.Round(screen.WindowRect.Width * pos.X)) + (int)(0.5f * textSize.X) - hitWidth / 2;
+                    int by = screen.WindowRect.Y + (int)(Math.Round(screen.WindowRect.Height * pos.Y)) + (int)(0.5f * textSize.Y) - hitHeight / 2;
 
                     return (x >= bx &&
                             y >= by &&
-                            x - bx < measurementX &&
-                            y - by < measurementY);
+                            x - bx < hitWidth &&
+                            y - by < hitHeight);
                
                case GUILocation.Center:
 
@@ -117,10 +117,10 @@ namespace Shared.GUI2D
                     int byCenter = screen.WindowRect.Y + (int)(Math.Round(screen.WindowRect.Height * pos.Y));
 
                     // Integer halving shrinks odd widths by a pixel on the right edge.
-                    return (x >= bxCenter - measurementX / 2 &&
-                            y >= byCenter - measurementY / 2 &&
-                            x < bxCenter + measurementX / 2 &&
-                            y < byCenter + measurementY / 2);
+                    return (x >= bxCenter - hitWidth / 2 &&
+                            y >= byCenter - hitHeight / 2 &&
+                            x < bxCenter + hitWidth / 2 &&
+                            y < byCenter + hitHeight / 2);
             }
 
             return false;

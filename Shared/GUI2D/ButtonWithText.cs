@@ -146,31 +146,31 @@ namespace Shared.GUI2D
 			Vector2	realPos = pos + hidingProportion * hidingOffset;
 			// pos is in 0-1 screen space, and the hiding offset is added first so the text slides
 			// together with the button.
-			float	desiredWidth = screen.WindowRect.Width;
-			float	desiredHeight = screen.WindowRect.Height;
+			float	windowWidth = screen.WindowRect.Width;
+			float	windowHeight = screen.WindowRect.Height;
 			switch( location )
 			{
 				case GUILocation.TopLeft:
 					{
-						realPos = new Vector2( desiredWidth * realPos.X, desiredHeight * realPos.Y );
+						realPos = new Vector2( windowWidth * realPos.X, windowHeight * realPos.Y );
 					}
 					break;
 				case GUILocation.TopRight:
 					{
-						realPos = new Vector2( desiredWidth * realPos.X - imgSize.X, desiredHeight * realPos.Y );
+						realPos = new Vector2( windowWidth * realPos.X - imgSize.X, windowHeight * realPos.Y );
 					}
 					break;
 				case GUILocation.Center:
 					{
 						// Example: a 1280-wide window, pos.X 0.5 and an image 300 wide give a left
 						// edge of 640 - 150 = 490.
-						realPos = new Vector2( desiredWidth * realPos.X - 0.5f * imgSize.X, desiredHeight * realPos.Y - 0.5f * imgSize.Y );
+						realPos = new Vector2( windowWidth * realPos.X - 0.5f * imgSize.X, windowHeight * realPos.Y - 0.5f * imgSize.Y );
 					}
 					break;
 			}
 
 			// Calculate the center of the text
-			Vector2 realTextSize = new Vector2( realPos.X + textLocalPos.X * imgSize.X, realPos.Y + textLocalPos.Y * imgSize.Y );
+			Vector2 textPos = new Vector2( realPos.X + textLocalPos.X * imgSize.X, realPos.Y + textLocalPos.Y * imgSize.Y );
 
 			// A text with color depending on if the button is focused or not
 			Vector2 textSize = font.MeasureString( text );
@@ -179,16 +179,16 @@ namespace Shared.GUI2D
 			finalScale = textScale * scalefactor;
 			// The text uses textScale together with the button's resolution scale factor.
 			textSize *= finalScale;
-			realTextSize -= 0.5f * textSize;
+			textPos -= 0.5f * textSize;
 
 			// Shadow text
 			if( shadowDisplacement != 0 )
 			{
 				// The shadow is drawn first, offset down and right, so the main text covers it.
-				screen.SpriteBatch.DrawString( font, text, new Vector2( realTextSize.X + shadowDisplacement, realTextSize.Y + shadowDisplacement ), shadowTextColor, 0.0f, Vector2.Zero, finalScale, SpriteEffects.None, 0.0f );
+				screen.SpriteBatch.DrawString( font, text, new Vector2( textPos.X + shadowDisplacement, textPos.Y + shadowDisplacement ), shadowTextColor, 0.0f, Vector2.Zero, finalScale, SpriteEffects.None, 0.0f );
 			}
 			// Normal text display
-			screen.SpriteBatch.DrawString( font, text, realTextSize, textColor, 0.0f, Vector2.Zero, finalScale, SpriteEffects.None, 0.0f );
+			screen.SpriteBatch.DrawString( font, text, textPos, textColor, 0.0f, Vector2.Zero, finalScale, SpriteEffects.None, 0.0f );
 		}
 	} // class ButtonWithText
 }

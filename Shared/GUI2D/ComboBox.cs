@@ -317,19 +317,19 @@ namespace Shared.GUI2D
             Vector2 hiding_pos = pos;
             hiding_pos += hidingProportion * hidingOffset;
 
-            int i = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X);
-            int j = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y);
+            int x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X);
+            int y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y);
 
             Rectangle rect;
 
             // if no size is given to use (at least positive values), we use the image to do so
             if (size.X <= 0 || size.Y <= 0)
             {
-                rect = new Rectangle(i, j, backImage.Width, backImage.Height);
+                rect = new Rectangle(x, y, backImage.Width, backImage.Height);
             }
             else // if size is defined, we use it
             {
-                rect = new Rectangle(i, j, (int)Math.Round(screen.WindowRect.Width * size.X), (int)Math.Round(screen.WindowRect.Height * size.Y));
+                rect = new Rectangle(x, y, (int)Math.Round(screen.WindowRect.Width * size.X), (int)Math.Round(screen.WindowRect.Height * size.Y));
             }
 
             // background

@@ -130,7 +130,7 @@ namespace Shared.GUI2D
             Vector2 hiding_pos = pos;
             hiding_pos += hidingProportion * hidingOffset;
 
-            int i, j, width, height;
+            int x, y, width, height;
 
             // automatic image size?
             if (size.X <= 0 || size.Y <= 0)
@@ -161,28 +161,28 @@ namespace Shared.GUI2D
             switch (location)
             {
                 case GUILocation.TopLeft:
-                    i = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X);
-                    j = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y);
+                    x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X);
+                    y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y);
                     break;
 
                 case GUILocation.Center:
-                    i = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X) - width / 2;
-                    j = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y) - height / 2;
+                    x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X) - width / 2;
+                    y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y) - height / 2;
                     break;
 
                 case GUILocation.TopRight:
-                    i = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X) - width;
-                    j = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y);
+                    x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * hiding_pos.X) - width;
+                    y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * hiding_pos.Y);
                     break;
 
                 default: // not implemented
                     // Any other location places the rectangle at (-1, -1), one pixel off the
                     // top-left of the screen.
-                    i = j = -1;
+                    x = y = -1;
                     break;
             }
 
-            var rect = new Rectangle(i, j, width, height);
+            var rect = new Rectangle(x, y, width, height);
 
             // draw it
             screen.SpriteBatch.Draw(texture, rect, tint);

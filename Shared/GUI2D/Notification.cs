@@ -374,25 +374,25 @@ namespace Shared.GUI2D
 			int closestDistance = (midLength + 1);
 			// The starting distance is midLength + 1, so any space in the string beats it. With no
 			// space, l1 keeps the whole text and l2 stays empty.
-			int iClosestDistance = -1;
+			int closestSpaceIndex = -1;
 			for( int i = 0; i < line1.Length; ++i )
 			{
 				if( ' ' == line1[i] )
 				{
 					if( Math.Abs( i - midLength ) < closestDistance )
 					{
-						iClosestDistance = i;
+						closestSpaceIndex = i;
 						closestDistance = Math.Abs( i - midLength );
 					}
 				}
 			}
 			
-			if( iClosestDistance >= 0 )
+			if( closestSpaceIndex >= 0 )
 			{
 				// The original string with no longer the original space character that now has gone to the second chain
-				l1 = line1.Substring( 0, iClosestDistance );
+				l1 = line1.Substring( 0, closestSpaceIndex );
 				// The second line without the space character
-				l2 = line1.Substring( iClosestDistance + 1 );
+				l2 = line1.Substring( closestSpaceIndex + 1 );
 			}
 		}
 

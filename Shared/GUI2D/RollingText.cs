@@ -117,14 +117,14 @@ namespace Shared.GUI2D {
         }
 
         public override void Render(float elapsedInSecs) {
-            Vector2 screenPos, screenSize;
-            GetControlRect(pos, size, location, out screenPos, out screenSize);
+            Vector2 topLeft, bottomRight;
+            GetControlRect(pos, size, location, out topLeft, out bottomRight);
 
             // Line i sits i line heights behind the first, so lines further down the list reach
             // the visible area later.
             float rollPos = rollingPosition;
             for (int i = 0; i < text.Count; i++) {
-                DrawLineAtPos(text[i], rollPos, screenPos);
+                DrawLineAtPos(text[i], rollPos, topLeft);
                 rollPos -= lineHeight;
             }
         }
@@ -220,13 +220,13 @@ namespace Shared.GUI2D {
             // X Position
             float x = topLeft.X;
             if (centerText) {
-                float pixelSize = font.MeasureString(line).X;
-                pixelSize /= screen.WindowRect.Width;
+                float lineWidth = font.MeasureString(line).X;
+                lineWidth /= screen.WindowRect.Width;
                 float scale = fontScale;
                 float factor = GetScaleFactor();
                 scale *= factor;
-                pixelSize *= scale;
-                x = topLeft.X + 0.5f * size.X - 0.5f * pixelSize;
+                lineWidth *= scale;
+                x = topLeft.X + 0.5f * size.X - 0.5f * lineWidth;
             }
             return x;
         }

@@ -164,19 +164,19 @@ namespace Shared.GUI2D
 
         public override void Render(float elapsedInSecs)
         {
-            int i = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X);
-            int j = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
+            int x = screen.WindowRect.X + (int)Math.Round(screen.WindowRect.Width * pos.X);
+            int y = screen.WindowRect.Y + (int)Math.Round(screen.WindowRect.Height * pos.Y);
             int w = (int) Math.Round(screen.WindowRect.Width*size.X);
             int h = (int) Math.Round(screen.WindowRect.Height*size.Y);
             
             screen.SpriteBatch.Draw(background,
-                                    new Rectangle(i, j, w, h),
+                                    new Rectangle(x, y, w, h),
                                     backgroundCol);
 
             // The text is inset 5 pixels right and 2 down from the box corner; it is not clipped
             // to the box.
             screen.SpriteBatch.DrawString(font, text,
-                                          new Vector2(i + 5, j + 2),
+                                          new Vector2(x + 5, y + 2),
                                           textCol);
 
             // draw cursor
@@ -185,9 +185,9 @@ namespace Shared.GUI2D
                 // The cursor goes after the width of the text before it; cursorPos must be within
                 // 0..text.Length or Substring throws.
                 var subStr = text.Substring(0, cursorPos);
-                var textIDims = font.MeasureString(subStr);
+                var textBeforeCursorSize = font.MeasureString(subStr);
 
-                screen.SpriteBatch.DrawString(font, "|", new Vector2(i + textIDims.X, j), textCol);
+                screen.SpriteBatch.DrawString(font, "|", new Vector2(x + textBeforeCursorSize.X, y), textCol);
 
             }
         }

@@ -60,12 +60,9 @@ namespace Shared.Graphics
             return angleInDeg * (PI / 180.0f);
         }
 
-        /// <summary>
-        /// Despite the parameter name, the input is in radians.
-        /// </summary>
-        public static float Rad2Deg(float angleInDeg)
+        public static float Rad2Deg(float angleInRad)
         {
-            return angleInDeg * (180.0f / PI);
+            return angleInRad * (180.0f / PI);
         }
 
         /// <summary>

@@ -146,11 +146,11 @@ namespace Shared.Localization
 			{
 				// Each data row is split on tabs; a row shorter than the chosen column yields an
 				// empty value rather than an error.
-				firstLine = reader.ReadLine();
+				string line = reader.ReadLine();
 			
 				string idStr;
 				string valueStr;
-				GetStrValue(firstLine, index, out idStr, out valueStr);
+				GetStrValue(line, index, out idStr, out valueStr);
 
 				if (! String.IsNullOrEmpty(idStr))
 				{
@@ -242,11 +242,11 @@ namespace Shared.Localization
 
 		private int GetLanguageIndex(Language language, string firstLine)
 		{
-			string[] infoLine = firstLine.Split('\t');
+			string[] headerColumns = firstLine.Split('\t');
 
-			for (int i=0; i<infoLine.Length; ++i)
+			for (int i=0; i<headerColumns.Length; ++i)
 			{
-				if (infoLine[i].ToLower() == language.ToString().ToLower())
+				if (headerColumns[i].ToLower() == language.ToString().ToLower())
 				{
 					return i;
 				}
@@ -259,8 +259,8 @@ namespace Shared.Localization
 
 		private void GetStrValue(string line, int index, out string idStr, out string valueStr)
 		{
-			string[] eachLine = line.Split('\t');
-			if (eachLine.Length <= 0)
+			string[] columns = line.Split('\t');
+			if (columns.Length <= 0)
 			{
 				idStr    = "";
 				valueStr = "";
@@ -269,11 +269,11 @@ namespace Shared.Localization
 			}
 
 
-			idStr = eachLine[0];
+			idStr = columns[0];
 
-			if (index < eachLine.Length)
+			if (index < columns.Length)
 			{
-				valueStr = eachLine[index];
+				valueStr = columns[index];
 			}
 			else
 			{
