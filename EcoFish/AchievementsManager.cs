@@ -179,7 +179,7 @@ namespace EcoFish
 
         public void Load()
         {
-            LoadFromTxtFile();
+            LoadFromXmlFile();
             AchievementsReady = true;
         }
 
@@ -200,7 +200,7 @@ namespace EcoFish
         {
             lock (saveLock)
             {
-                SaveToTxtFile();
+                SaveToXmlFile();
             }
         }
 
@@ -209,7 +209,7 @@ namespace EcoFish
         /// Stores only the types currently achieved, in ApplicationData under
         /// "EcoFish/Achievements.xml". An empty list means nothing has been earned.
         /// </summary>
-        private void SaveToTxtFile()
+        private void SaveToXmlFile()
         {
             List<AchievementType> achievedList = new List<AchievementType>();
 
@@ -231,7 +231,7 @@ namespace EcoFish
 
 
 
-        private void LoadFromTxtFile()
+        private void LoadFromXmlFile()
         {
             string path = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.Create);
             path = Path.Combine(path, AchievementsFilename);

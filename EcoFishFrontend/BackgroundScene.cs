@@ -141,16 +141,15 @@ namespace EcoFishFrontend
 			
 			// Create the camera
 			const float ZoomFactor = 0.75f;
-			// Despite the names, these hold the full level size. The camera rectangle is centred
-			// on the origin and covers ZoomFactor of the level, so a 1000 x 600 level gives a
-			// rectangle at (-375, -225) sized 750 x 450.
-			float halfWidth = (float)setupInfo.Level.Width;
-			float halfHeight = (float)setupInfo.Level.Height;
+			// The camera rectangle is centred on the origin and covers ZoomFactor of the level,
+			// so a 1000 x 600 level gives a rectangle at (-375, -225) sized 750 x 450.
+			float levelWidth = (float)setupInfo.Level.Width;
+			float levelHeight = (float)setupInfo.Level.Height;
 			Rectangle cameraBounds = new Rectangle(
-				(int)(-(ZoomFactor * 0.5f) * halfWidth), 
-				(int)(-(ZoomFactor * 0.5f) * halfHeight), 
-				(int)(ZoomFactor * halfWidth), 
-				(int)(ZoomFactor * halfHeight));
+				(int)(-(ZoomFactor * 0.5f) * levelWidth), 
+				(int)(-(ZoomFactor * 0.5f) * levelHeight), 
+				(int)(ZoomFactor * levelWidth), 
+				(int)(ZoomFactor * levelHeight));
 			camera = new LightFishCamera(cameraBounds, 1.0f, setupInfo.Graphics);
 			camera.Center = new Vector3(0, 0, 0);
 			

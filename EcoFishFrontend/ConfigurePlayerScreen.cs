@@ -57,54 +57,54 @@ namespace EcoFishFrontend
 
             AddDoubloonsToScreen();
 
-            var backgroundColors = new float[] { 1, 1, 1 };
+            var buttonScales = new float[] { 1, 1, 1 };
             var fontColors = new Color[] { Color.White, new Color(255, 150, 64), new Color(255, 150, 64) };
-            var tbl = new ShadowTextLabel(this, "Fonts/FrontendBigFont",
+            var titleLabel = new ShadowTextLabel(this, "Fonts/FrontendBigFont",
                 LocalizationManager.Instance["ID_CONFIG_PLAYER"],
                 Color.White, Color.Black, 2, new Vector2(0.5f, 0.1f), GUILocation.Center);
-            base.AddControl(tbl);
+            base.AddControl(titleLabel);
             var charLabel = new ShadowTextLabel(this, fontName,
                 LocalizationManager.Instance["ID_CHARACTER"] + ":",
                 Color.White, Color.Black, 2, new Vector2(0.4f, 0.25f), GUILocation.TopRight);
             base.AddControl(charLabel);
             characterButton = new BackgroundShadowTextButton(this, fontName, LocalizationManager.Instance["ID_DEFAULT"],
-                backgroundColors, fontColors, new Vector2(0.775f, 0.275f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
+                buttonScales, fontColors, new Vector2(0.775f, 0.275f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
             base.AddControl(characterButton);
             var hatLabel = new ShadowTextLabel(this, fontName,
                 LocalizationManager.Instance["ID_HAT"] + ":",
                 Color.White, Color.Black, 2, new Vector2(0.4f, 0.40f), GUILocation.TopRight);
             base.AddControl(hatLabel);
             hatButton = new BackgroundShadowTextButton(this, fontName, LocalizationManager.Instance["ID_NONE"],
-                backgroundColors, fontColors, new Vector2(0.775f, 0.425f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
+                buttonScales, fontColors, new Vector2(0.775f, 0.425f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
             base.AddControl(hatButton);
             var faceItemLabel = new ShadowTextLabel(this, fontName,
                 LocalizationManager.Instance["ID_FACE_ITEM"] + ":",
                 Color.White, Color.Black, 2, new Vector2(0.4f, 0.55f), GUILocation.TopRight);
             base.AddControl(faceItemLabel);
             faceButton = new BackgroundShadowTextButton(this, fontName, LocalizationManager.Instance["ID_NONE"],
-                backgroundColors, fontColors, new Vector2(0.775f, 0.575f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
+                buttonScales, fontColors, new Vector2(0.775f, 0.575f), "Frontend/Buttons/ItemMenu", new Vector2(0.275f, 0.06f), GUILocation.Center);
             base.AddControl(faceButton);
 
-            string[] names = { "Frontend/Buttons/MainMenu/IconoStore", 
+            string[] storeButtonTextures = { "Frontend/Buttons/MainMenu/IconoStore", 
                     "Frontend/Buttons/MainMenu/IconoStorePressed",
                     "Frontend/Buttons/MainMenu/IconoStorePressed" };
-            storeButton = new ButtonWithText(this, names, new Vector2(0.75f, 0.85f), LocalizationManager.Instance["ID_SHOP"],
+            storeButton = new ButtonWithText(this, storeButtonTextures, new Vector2(0.75f, 0.85f), LocalizationManager.Instance["ID_SHOP"],
                 new Vector2(0.50f, 1.025f), "Fonts/FrontendMediumFont", GUILocation.Center);
             storeButton.Scale = ButtonsScale;
             storeButton.TextScale = 0.8f;
             storeButton.ShadowTextDisplacement = 1;
             base.AddControl(storeButton);
 
-            string[] names2 = { "Frontend/Buttons/iconoAtras", 
+            string[] backButtonTextures = { "Frontend/Buttons/iconoAtras", 
                     "Frontend/Buttons/iconoAtrasPressed",
                     "Frontend/Buttons/iconoAtrasPressed" };
-            backButton = new Button(this, names2, new Vector2(0.25f, 0.85f), GUILocation.Center);
+            backButton = new Button(this, backButtonTextures, new Vector2(0.25f, 0.85f), GUILocation.Center);
             backButton.Scale = 0.7f;
             base.AddControl(backButton);
 
             // Each control slides off by its own offset while the screen hides, in screen-size
             // units.
-            tbl.HidingOffset = new Vector2(0.0f, -1.2f);
+            titleLabel.HidingOffset = new Vector2(0.0f, -1.2f);
             storeButton.HidingOffset = new Vector2(1.0f, 0.0f);
             charLabel.HidingOffset = new Vector2(0.0f, -1.0f);
             characterButton.HidingOffset = new Vector2(0.0f, -1.0f);
@@ -285,12 +285,12 @@ namespace EcoFishFrontend
             {
                 // An exception here would be way-acceptable.
                 string characterName = economy.CharactersPurchased[i];
-                CharacterRenderDesc var;
+                CharacterRenderDesc skinDesc;
                 // A purchased name with no matching skin is skipped instead of throwing, so it
                 // never appears in the list.
-                if (playerSetupInfo.Skins.TryGetValue(characterName, out var) == true)
+                if (playerSetupInfo.Skins.TryGetValue(characterName, out skinDesc) == true)
                 {
-                    PairStringCharRenderDesc newPair = new PairStringCharRenderDesc(characterName, var);
+                    PairStringCharRenderDesc newPair = new PairStringCharRenderDesc(characterName, skinDesc);
                     ownedCharacters.Add(newPair);
                 }
             }

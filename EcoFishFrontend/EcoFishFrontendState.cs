@@ -323,27 +323,27 @@ namespace EcoFishFrontend
             setupInfo.RenderTargetHeight = 720;
 
             // Always show the company logo unless the user came here from the game level select
-            int levelToShow = forceStartScreenIndex;
-            if (levelToShow < 0)
+            int startScreenIndex = forceStartScreenIndex;
+            if (startScreenIndex < 0)
             {
                 switch (setupInfo.GameFinishedInfo.ScreenAfterGame)
                 {
                     case ScreenAfterGame.InitialScreen:
-                        levelToShow = (int)EcoFishFrontendState.ScreenTypes.InitialScreen;
+                        startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.InitialScreen;
                         break;
                     case ScreenAfterGame.MainMenu:
-                        levelToShow = (int)EcoFishFrontendState.ScreenTypes.MainMenu;
+                        startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.MainMenu;
                         break;
                     case ScreenAfterGame.LevelSection:
                         {
                             if (setupInfo.GameType == GameType.CoinsGame)
-                                levelToShow = (int)EcoFishFrontendState.ScreenTypes.CoinsLevelSelect;
+                                startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.CoinsLevelSelect;
                             else
-                                levelToShow = (int)EcoFishFrontendState.ScreenTypes.NormalLevelSelect;
+                                startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.NormalLevelSelect;
                         }
                         break;
                     case ScreenAfterGame.ChapterFinishedScreen:
-                        levelToShow = (int)EcoFishFrontendState.ScreenTypes.ChapterStoryScreen;
+                        startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.ChapterStoryScreen;
                         // LevelSet is increased before the reward is unlocked and saved, so the
                         // reward id is the new level set value. For example, winning in level set
                         // 2 unlocks reward 3.
@@ -353,23 +353,23 @@ namespace EcoFishFrontend
                         // The records are saved right away, so the unlocked chapter is kept even
                         // if the player quits before Deactivate saves the user data.
                         setupInfo.User.SaveLevelRecords();
-                        ChapterStoryScreen chapterStoryScreen = screens[(int)levelToShow] as ChapterStoryScreen;
+                        ChapterStoryScreen chapterStoryScreen = screens[(int)startScreenIndex] as ChapterStoryScreen;
                         // After a chapter is won, its story screen leads into normal level select.
                         chapterStoryScreen.NextScreen = ScreenTypes.NormalLevelSelect;
                         break;
                     case ScreenAfterGame.SurvivalChapterFinishedScreen:
-                        levelToShow = (int)EcoFishFrontendState.ScreenTypes.SurvivalChapterFinishedScreen;
+                        startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.SurvivalChapterFinishedScreen;
                         break;
                     // A first launch, and any outcome not listed here, falls through to the
                     // company logo.
                     default:
-                        levelToShow = (int)EcoFishFrontendState.ScreenTypes.CompanyLogoScreen;
+                        startScreenIndex = (int)EcoFishFrontendState.ScreenTypes.CompanyLogoScreen;
                         break;
                 }
             }
             // No screen is active at this point, so ChangeScreen switches immediately without
             // waiting for a deactivation.
-            ChangeScreen(screens[levelToShow]);
+            ChangeScreen(screens[startScreenIndex]);
             // The forced index is used only once, and later activations go back to the
             // outcome-based choice.
             forceStartScreenIndex = -1;        //Reset this value to the default

@@ -217,9 +217,9 @@ namespace EcoFishFrontend
 
         private void ShowLevelLockedFeedback()
         {
-            int levelIndex = levelSelector.SelectionIndex;
-            // Stars needed grow by 25 per level index. Index 0 needs 0 and index 3 needs 75.
-            int requiredStars = levelIndex * 25;
+            int chapterIndex = levelSelector.SelectionIndex;
+            // Stars needed grow by 25 per chapter index. Index 0 needs 0 and index 3 needs 75.
+            int requiredStars = chapterIndex * 25;
 
             levelLockedLabel.Text = requiredStars.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
             levelLockedLabel.Enabled = true;
@@ -238,8 +238,8 @@ namespace EcoFishFrontend
             if(State == ScreenState.Activating)
                 return;
 
-            int levelid = levelSelector.SelectionIndex;
-            bool unlocked = setupInfo.User.IsChapterUnlocked(setupInfo.GameType, levelid);
+            int chapterIndex = levelSelector.SelectionIndex;
+            bool unlocked = setupInfo.User.IsChapterUnlocked(setupInfo.GameType, chapterIndex);
 
             if (unlocked)
             {

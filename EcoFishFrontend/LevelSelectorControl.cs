@@ -317,10 +317,10 @@ namespace EcoFishFrontend
 				}
 				// Spring force 8 per unit of distance minus a damping term equal to the velocity,
 				// e.g. 2 sets away at rest gives 16.
-				float alpha = 100 * 0.08f * direction - movementVel; // (F = -k*x - c*v)
+				float springForce = 100 * 0.08f * direction - movementVel; // (F = -k*x - c*v)
 				// Acceleration factor is 7, so from rest two sets away one 1/60 s frame adds about
 				// 1.87 to the velocity.
-				movementVel += 70f * 0.1f /*m*/ * alpha * elapsedInSecs; // (v = dx / dt)
+				movementVel += 70f * 0.1f /*m*/ * springForce * elapsedInSecs; // (v = dx / dt)
 				// Caps the slide at 10 level sets per second so a long wrap from last to first
 				// does not overshoot wildly.
 				movementVel = MathHelper.Clamp(movementVel, -MaxMovementVelocity, MaxMovementVelocity);
@@ -619,17 +619,17 @@ namespace EcoFishFrontend
 			// where the center is
 			float buttonWidth = size.X * screen.WindowRect.Width;
 			float buttonHeight = buttonWidth;
-			float dx1 = center.X * screen.WindowRect.Width - 0.5f * buttonWidth;
-			float dy1 = center.Y * screen.WindowRect.Height - 0.5f * buttonHeight;
-			float dx2 = dx1 + buttonWidth;
-			float dy2 = dy1 + buttonHeight;
+			float left = center.X * screen.WindowRect.Width - 0.5f * buttonWidth;
+			float top = center.Y * screen.WindowRect.Height - 0.5f * buttonHeight;
+			float right = left + buttonWidth;
+			float bottom = top + buttonHeight;
 
 			Vector2 clickedPos = new Vector2((float)args.X, (float)args.Y);
 			// Taps count only inside the vertical band of the central image; outside it, only the
 			// outer 20% on either side change the selection.
-			if (clickedPos.Y >= dy1 && clickedPos.Y <= dy2)
+			if (clickedPos.Y >= top && clickedPos.Y <= bottom)
 			{
-				if (clickedPos.X >= dx1 && clickedPos.X <= dx2)
+				if (clickedPos.X >= left && clickedPos.X <= right)
 				{
 					if (LevelSelectedEvent != null)
 						LevelSelectedEvent(this, null);

@@ -71,10 +71,10 @@ namespace EcoFishFrontend
             float[] textScales = new float[3] { 0.75f, 1.25f, 1f };
             this.levelButtons = new LevelButton[NumButtonsPerSet];
             float x0 = 0.20f, dx = 0.15f;
-            float numCols = 3;
+            float numRows = 3;
             float y0 = 0.30f;
             // Rows are 0.4 / 2 = 0.2 apart, so the three rows sit at y = 0.30, 0.50 and 0.70.
-            float dy = 0.4f/(numCols-1);
+            float dy = 0.4f/(numRows-1);
             // Grid center is the middle button (column 2, row 1) at (0.50, 0.50).
             Vector2 levelButtonsCenter = new Vector2(x0 + 2*dx, y0 + 1*dy);
             for (int i = 0; i < this.levelButtons.Length; i++)
@@ -218,13 +218,13 @@ namespace EcoFishFrontend
             
             // render panel
             this.SpriteBatch.Begin();
-            Texture2D plainText = PlainColorTexture.PlainTexture;
+            Texture2D plainTexture = PlainColorTexture.PlainTexture;
 
             // Panel covers 78% by 65% of the window, starting at (11%, 17.5%), behind the level
             // grid.
             Rectangle rc = new Rectangle((int)(0.11f * this.WindowRect.Width), (int)(0.175f * this.WindowRect.Height),
                 (int)(0.78f * this.WindowRect.Width), (int)(0.65f * this.WindowRect.Height));
-            this.SpriteBatch.Draw(plainText, rc, new Color(0.1f, 0.16f, 0.37f, 0.75f));
+            this.SpriteBatch.Draw(plainTexture, rc, new Color(0.1f, 0.16f, 0.37f, 0.75f));
 
             this.SpriteBatch.End();            
         }
@@ -289,12 +289,11 @@ namespace EcoFishFrontend
                 this.levelButtons[i].Visible = true;
                 this.levelButtons[i].Enabled = this.setupInfo.User.IsLevelUnlocked(level.Name, this.setupInfo.GameType);
 
-                int stars, numStars;
-                // Called with the button index; the method adds the set offset itself. The first
-                // out value is the best score, so the rating shows only once the level has a
-                // score.
-                GetBestScoreLevel(i, out stars, out numStars);
-                this.levelButtons[i].ShowRating = stars>0;
+                int bestScore, numStars;
+                // Called with the button index; the method adds the set offset itself. The rating
+                // shows only once the level has a score.
+                GetBestScoreLevel(i, out bestScore, out numStars);
+                this.levelButtons[i].ShowRating = bestScore>0;
                 this.levelButtons[i].NumStars = numStars;
             }
 

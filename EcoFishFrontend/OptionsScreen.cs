@@ -41,8 +41,8 @@ namespace EcoFishFrontend
             title.HidingOffset = new Vector2(0.0f, -0.5f);
 
             //Reset progress button colors
-            float[] rgba = { 1.0f, 1.25f, 1.10f };
-            Color[] shadowRGBA =
+            float[] buttonScales = { 1.0f, 1.25f, 1.10f };
+            Color[] buttonColors =
 			{
 				Color.White,
 				new Color(255, 150, 64),
@@ -173,7 +173,7 @@ namespace EcoFishFrontend
 			resetProgressButton = new BackgroundShadowTextButton(
 				this, fontPath,
                 LocalizationManager.Instance["ID_RESET_PROGRESS"],
-                rgba, shadowRGBA,
+                buttonScales, buttonColors,
                 new Vector2(0.5f, height),
                 "Frontend/Buttons/ItemMenu",
 				new Vector2(0.25f, interline), GUILocation.Center);

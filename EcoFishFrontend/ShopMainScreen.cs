@@ -125,18 +125,18 @@ namespace EcoFishFrontend
             base.Activate(inputType);
 
             // Restore focus to last widget selected
-            bool gainedFocus = true;
-            for (int i = 0; i < Controls.Count && gainedFocus != false; ++i)
+            bool noControlFocused = true;
+            for (int i = 0; i < Controls.Count && noControlFocused != false; ++i)
             {
                 if (Controls[i].Focus == true)
                 {
-                    gainedFocus = false;
+                    noControlFocused = false;
                     Controls[i].GainFocus();
                 }
             }
 
             // If there was not any widget with focus
-            if (gainedFocus == true)
+            if (noControlFocused == true)
             {
                 shopCharactersButton.GainFocus();
             }

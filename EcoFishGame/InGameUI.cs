@@ -91,7 +91,7 @@ namespace EcoFishGame
         private StringBuilder scoreStr = new StringBuilder( 16 );
         private StringBuilder scoreMultStr = new StringBuilder( 8 );
         private StringBuilder timeStr = new StringBuilder( 8 );
-        private StringBuilder areaStr = new StringBuilder( 16 );
+        private StringBuilder progressCountStr = new StringBuilder( 16 );
         private StringBuilder livesStr = new StringBuilder( 8 );
 
         private Canvas Canvas { get { return game.Canvas; } }
@@ -1023,16 +1023,16 @@ namespace EcoFishGame
                 scoreMultStr.Length = 0;
                 scoreMultStr.AppendFormat( "+{0:0.00}", multIncrement );
 
-                int listHeightTop = (int)( HUDPosY * winScreen.WindowRect.Height );
-                int listXLeft = (int)( ScoreMultLeftPosX * winScreen.WindowRect.Width );
+                int hudTop = (int)( HUDPosY * winScreen.WindowRect.Height );
+                int textLeft = (int)( ScoreMultLeftPosX * winScreen.WindowRect.Width );
                 int listXRight = (int)( ScoreRightPosX * winScreen.WindowRect.Width );
 
                 string newMultIncMsg = scoreMultStr.ToString();
                 Vector2 measures = hudFont.MeasureString( newMultIncMsg );
 
-                MultiplierIncNotification mig = new MultiplierIncNotification( newMultIncMsg, Color.Yellow,
-                                                            new Vector2( listXLeft, listHeightTop + measures.Y ) );
-                multiplierIncs.Add( mig );
+                MultiplierIncNotification notification = new MultiplierIncNotification( newMultIncMsg, Color.Yellow,
+                                                            new Vector2( textLeft, hudTop + measures.Y ) );
+                multiplierIncs.Add( notification );
             }
             lastMultiplier = currMultiplier;
         }
@@ -1057,22 +1057,22 @@ namespace EcoFishGame
 
         private void RenderScore( int playerIndex )
         {
-            int listHeightTop = (int)( HUDPosY * winScreen.WindowRect.Height );
+            int hudTop = (int)( HUDPosY * winScreen.WindowRect.Height );
             float screenWidth = winScreen.WindowRect.Width;
 
             Player player = game.PlayerManager.GetPlayer( playerIndex );
 
             scoreMultStr.Length = 0;
             scoreMultStr.AppendFormat( "x{0:0.00}", player.ScoreMultiplier );
-            int listXLeft = (int)( ScoreMultLeftPosX * screenWidth );
-            spriteBatch.DrawString( hudFont, scoreMultStr, new Vector2( listXLeft, listHeightTop ), Color.White );
+            int textLeft = (int)( ScoreMultLeftPosX * screenWidth );
+            spriteBatch.DrawString( hudFont, scoreMultStr, new Vector2( textLeft, hudTop ), Color.White );
 
             scoreStr.Length = 0;
             StringUtils.AppendInt( ref scoreStr, player.Score );
             Vector2 measures = hudFont.MeasureString( scoreStr );
 
-            listXLeft = (int)( ScoreRightPosX * screenWidth - measures.X );
-            spriteBatch.DrawString( hudFont, scoreStr, new Vector2( listXLeft, listHeightTop ), Color.White );
+            textLeft = (int)( ScoreRightPosX * screenWidth - measures.X );
+            spriteBatch.DrawString( hudFont, scoreStr, new Vector2( textLeft, hudTop ), Color.White );
         }
 
         private void RenderTime()
@@ -1116,20 +1116,20 @@ namespace EcoFishGame
             StringUtils.AppendInt( ref timeStr, minutesLow );
             StringUtils.AppendInt( ref timeStr, seconds );
 
-            int listHeightTop = (int)( HUDPosY * winScreen.WindowRect.Height );
+            int hudTop = (int)( HUDPosY * winScreen.WindowRect.Height );
             // The label is centred using its measured width.
             Vector2 measures = hudFont.MeasureString( timeStr ); //time must have the longest possible string
-            int listXLeft = (int)( winScreen.WindowRect.Width * 0.5f - 0.5f * measures.X );
-            spriteBatch.DrawString( hudFont, timeStr, new Vector2( listXLeft, listHeightTop ), color );
+            int textLeft = (int)( winScreen.WindowRect.Width * 0.5f - 0.5f * measures.X );
+            spriteBatch.DrawString( hudFont, timeStr, new Vector2( textLeft, hudTop ), color );
         }
 
         private void RenderLivesLeft( int playerIndex )
         {
-            int listHeightTop = (int)( HUDPosY * winScreen.WindowRect.Height );
-            int listXLeft = (int)( LifesLeftPosX * winScreen.WindowRect.Width );
+            int hudTop = (int)( HUDPosY * winScreen.WindowRect.Height );
+            int textLeft = (int)( LifesLeftPosX * winScreen.WindowRect.Width );
             int size = (int)Math.Round( FishHeadSize * winScreen.WindowRect.Width );
             // The icon is raised 2 pixels to line up with the text baseline.
-            spriteBatch.Draw( fishHead, new Rectangle( listXLeft, listHeightTop - 2, size, size ), Color.White );
+            spriteBatch.Draw( fishHead, new Rectangle( textLeft, hudTop - 2, size, size ), Color.White );
 
             Player player = game.PlayerManager.GetPlayer( playerIndex );
             livesStr.Length = 0;
@@ -1137,9 +1137,9 @@ namespace EcoFishGame
             StringUtils.AppendInt( ref livesStr, player.LivesLeft );
 
             // The count text starts right after the icon.
-            listXLeft += size;
+            textLeft += size;
 
-            spriteBatch.DrawString( hudFont, livesStr, new Vector2( listXLeft, listHeightTop ), Color.White );
+            spriteBatch.DrawString( hudFont, livesStr, new Vector2( textLeft, hudTop ), Color.White );
         }
 
         private void RenderProgress()
@@ -1212,14 +1212,14 @@ namespace EcoFishGame
             //numEnemiesKilled will always be less or equal to 9
             char c = (char)( '0' + numEnemiesKilled );
 
-            areaStr.Length = 0;
-            areaStr.Append( c );
-            areaStr.Append( '/' );
-            areaStr.Append( totalEnemiesAtStart );
+            progressCountStr.Length = 0;
+            progressCountStr.Append( c );
+            progressCountStr.Append( '/' );
+            progressCountStr.Append( totalEnemiesAtStart );
 
-            spriteBatch.DrawString( this.hudFont, areaStr, new Vector2( numEnemiesLeftToKillLeft, numEnemiesLeftToKillHeight ), Color.White );
+            spriteBatch.DrawString( this.hudFont, progressCountStr, new Vector2( numEnemiesLeftToKillLeft, numEnemiesLeftToKillHeight ), Color.White );
 
-            numEnemiesLeftToKillLeft += (int)hudFont.MeasureString( areaStr ).X;
+            numEnemiesLeftToKillLeft += (int)hudFont.MeasureString( progressCountStr ).X;
         }
 
         private void RenderTargetEnemyIcon()
@@ -1250,14 +1250,14 @@ namespace EcoFishGame
             //numCoinsCollected will always be less or equal to 9
             char c = (char)( '0' + numCoinsCollected );
 
-            areaStr.Length = 0;
-            areaStr.Append( c );
-            areaStr.Append( '/' );
-            areaStr.Append( totalCoins );
+            progressCountStr.Length = 0;
+            progressCountStr.Append( c );
+            progressCountStr.Append( '/' );
+            progressCountStr.Append( totalCoins );
 
-            spriteBatch.DrawString( this.hudFont, areaStr, new Vector2( numCoinsLeftToCollectLeft, numCoinsLeftToCollectHeight ), Color.White );
+            spriteBatch.DrawString( this.hudFont, progressCountStr, new Vector2( numCoinsLeftToCollectLeft, numCoinsLeftToCollectHeight ), Color.White );
 
-            numCoinsLeftToCollectLeft += (int)hudFont.MeasureString( areaStr ).X;
+            numCoinsLeftToCollectLeft += (int)hudFont.MeasureString( progressCountStr ).X;
         }
 
         private void RenderMultiplierNotifications()

@@ -329,10 +329,10 @@ namespace EcoFishGame
                 // The step is proportional to frame time, so the fade takes about
                 // TimeToReachTargetBackgroundAlpha seconds. At 60 fps each frame adds 0.0167 *
                 // 0.35 / 2 ≈ 0.0029 alpha.
-                float bgPerMS = elapsedInSecs * TargetBackgroundAlpha / TimeToReachTargetBackgroundAlpha;
+                float alphaStep = elapsedInSecs * TargetBackgroundAlpha / TimeToReachTargetBackgroundAlpha;
                 Vector4 v = this.BackgroundImageColorMask.ToVector4();
                 // Min keeps the alpha from overshooting TargetBackgroundAlpha on a long frame.
-                v.W = Math.Min(TargetBackgroundAlpha, v.W + bgPerMS);
+                v.W = Math.Min(TargetBackgroundAlpha, v.W + alphaStep);
                 this.BackgroundImageColorMask = new Color(v);
             }
 
@@ -366,19 +366,19 @@ namespace EcoFishGame
 
 	            // Stars 0 to 2 take their textures from the first three entries of the returned
 	            // array.
-	            bool[] lstarsEnabled = EcoFishSetupInfo.GameConstants.ConvertRatingToStars(NumStars);
+	            bool[] starsEnabled = EcoFishSetupInfo.GameConstants.ConvertRatingToStars(NumStars);
 
-	            if (lstarsEnabled[0])
+	            if (starsEnabled[0])
 	            	ratingLabels[0].Texture = starFull;
 	            else
 	            	ratingLabels[0].Texture = starEmpty;
 
-	            if (lstarsEnabled[1])
+	            if (starsEnabled[1])
 	            	ratingLabels[1].Texture = starFull;
 	            else
 	            	ratingLabels[1].Texture = starEmpty;
 
-	            if (lstarsEnabled[2])
+	            if (starsEnabled[2])
 	            	ratingLabels[2].Texture = starFull;
 	            else
 	            	ratingLabels[2].Texture = starEmpty;

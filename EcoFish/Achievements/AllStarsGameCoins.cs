@@ -59,19 +59,19 @@ namespace EcoFish.Achievements
                 return;
             
             UserInfo userInfo = manager.Game.UserInfo;
-            bool allOneStars = true;
+            bool allThreeStars = true;
 
             LevelManager levelMgr = LevelManager.Instance;
             // Stops at the first coins level short of three stars; an empty coins list leaves the
             // flag true.
-            for (int i = 0; i < levelMgr.CoinsGameLevels.Count && allOneStars != false; ++i)
+            for (int i = 0; i < levelMgr.CoinsGameLevels.Count && allThreeStars != false; ++i)
             {
                 LevelUserRecords record = userInfo.GetLevelInfo(levelMgr.CoinsGameLevels[i].Name);
                 // Requires a positive coins best score as well as exactly three stars.
-                allOneStars = record.BestScoreCoinsGame > 0 && record.StarsCoinsGame == 3;
+                allThreeStars = record.BestScoreCoinsGame > 0 && record.StarsCoinsGame == 3;
             }
 
-            if (allOneStars)
+            if (allThreeStars)
                 Achieved();
         }
     }

@@ -56,20 +56,20 @@ namespace EcoFish.Achievements
                 return;
             
             UserInfo userInfo = manager.Game.UserInfo;
-            bool allOneStars = true;
+            bool allThreeStars = true;
 
             LevelManager levelMgr = LevelManager.Instance;
             // The loop stops at the first level that fails, so the flag ends true only if every
             // normal level passed; an empty list also leaves it true.
-            for (int i = 0; i < levelMgr.NormalGameLevels.Count && allOneStars != false; ++i)
+            for (int i = 0; i < levelMgr.NormalGameLevels.Count && allThreeStars != false; ++i)
             {
                 LevelUserRecords record = userInfo.GetLevelInfo(levelMgr.NormalGameLevels[i].Name);
                 // A level counts only with a recorded best score above zero and exactly three
                 // stars.
-                allOneStars = record.BestScoreNormal > 0 && record.StarsNormal == 3;
+                allThreeStars = record.BestScoreNormal > 0 && record.StarsNormal == 3;
             }
 
-            if (allOneStars)
+            if (allThreeStars)
                 Achieved();
         }
     }

@@ -70,14 +70,14 @@ namespace EcoFish.Achievements
             }
 
             int numEnemies = 0;
-            EnemiesManager em = manager.Game.EnemiesManager;
+            EnemiesManager enemiesManager = manager.Game.EnemiesManager;
             // Only active, living enemies count; dead or inactive slots in the manager are
             // skipped.
-            for (int i = 0; i < em.NumEnemies; i++)
+            for (int i = 0; i < enemiesManager.NumEnemies; i++)
             {
-                BaseEnemy b = em.GetEnemy(i);
-                bool active = BaseEnemy.IsActiveEnemy(b);
-                if (active && !b.Dead)
+                BaseEnemy enemy = enemiesManager.GetEnemy(i);
+                bool active = BaseEnemy.IsActiveEnemy(enemy);
+                if (active && !enemy.Dead)
                 {
                     numEnemies++;
                 }
