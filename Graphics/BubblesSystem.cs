@@ -285,9 +285,9 @@ namespace Graphics
             // Try with 10 pos
             for (int i = 0; i < 10; i++)
             {
-                int xx = this.rect.X + (int)((float)rand.NextDouble() * this.rect.Width);
-                int yy = this.rect.Y + (int)((float)rand.NextDouble() * this.rect.Height);
-                Vector3 potentialPos = new Vector3(xx, yy, 0);
+                int spawnX = this.rect.X + (int)((float)rand.NextDouble() * this.rect.Width);
+                int spawnY = this.rect.Y + (int)((float)rand.NextDouble() * this.rect.Height);
+                Vector3 potentialPos = new Vector3(spawnX, spawnY, 0);
                 float closestDistSq = float.MaxValue;
                 // FInd closest active bubble that could affect the chosen position
                 for (int j = 0; j < this.bubbles.Count; j++)

@@ -80,10 +80,10 @@ namespace Graphics
 
             // Create the transform for the local part as a combination of translation and rotation
             // We assume no scale is set
-            float rotX = MathHelper.ToRadians(desc.Rotation);
+            float rotZ = MathHelper.ToRadians(desc.Rotation);
             // Rotation is given in degrees and applied around Z only; since only rotation and
             // translation are used, there is no scale.
-            localTransform = Matrix.CreateRotationZ(rotX);
+            localTransform = Matrix.CreateRotationZ(rotZ);
             localTransform.Translation = desc.Offset;
 
             // Create the particle system

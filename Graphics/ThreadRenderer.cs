@@ -170,31 +170,31 @@ namespace Graphics {
             Vector3 dir = end - ini;
 
             // Check if the tangent (end - ini) has almost no Y component
-            bool isVertical = Math.Abs(dir.Y) < 0.00001f;
+            bool isHorizontal = Math.Abs(dir.Y) < 0.00001f;
 
             // Using the tangent as a reference axis, calculate the position of the thread's
             // vertices relative to the thread's origin
-            float p0 = isVertical ?
+            float p0 = isHorizontal ?
                 vertices[0].Position.X - ini.X :
                 vertices[0].Position.Y - ini.Y;
 
             // Each value is the vertex offset from ini along Y, or along X when the segment is
             // flat in Y.
-            float p1 = isVertical ?
+            float p1 = isHorizontal ?
                 vertices[1].Position.X - ini.X :
                 vertices[1].Position.Y - ini.Y;
 
-            float p2 = isVertical ?
+            float p2 = isHorizontal ?
                 vertices[2].Position.X - ini.X :
                 vertices[2].Position.Y - ini.Y;
 
-            float p3 = isVertical ?
+            float p3 = isHorizontal ?
                 vertices[3].Position.X - ini.X :
                 vertices[3].Position.Y - ini.Y;
 
             // Check the sign of the reference axis we're using for positions. Select
             // the corresponding sign based on the comparison
-            float posSign = isVertical ?
+            float posSign = isHorizontal ?
                 dir.X :
                 dir.Y;
 

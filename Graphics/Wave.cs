@@ -111,16 +111,16 @@ namespace Graphics
             {
                 // Wraps so the last segment joins back to vertex 0 and closes the ring.
                 short j = (short)((i + 1) % Wave.NumDivisions);
-                short iSmaller = (short)(Wave.NumDivisions + i);
-                short jSmaller = (short)(Wave.NumDivisions + j);
+                short iOuter = (short)(Wave.NumDivisions + i);
+                short jOuter = (short)(Wave.NumDivisions + j);
                 // Each segment is one quad made from two triangles, which is 6 indices per
                 // division.
                 indexes[6 * i] = i;
-                indexes[6 * i + 1] = iSmaller;
+                indexes[6 * i + 1] = iOuter;
                 indexes[6 * i + 2] = j;
                 indexes[6 * i + 3] = j;
-                indexes[6 * i + 4] = iSmaller;
-                indexes[6 * i + 5] = jSmaller;
+                indexes[6 * i + 4] = iOuter;
+                indexes[6 * i + 5] = jOuter;
             }
         }
         public void Update(float deltaTime)

@@ -499,8 +499,8 @@ namespace Logic
         {
             // Walls, mines, power-ups, collectables, line killers, background actors and null all
             // count as not active.
-            bool isActiveEnemy = (enemy == null || enemy is WallEnemy || enemy is MineEnemy || enemy is PowerUp || enemy is Collectable || enemy is LineKillerEnemy || enemy.IsBackgroundActor);
-            return !isActiveEnemy;
+            bool isInactive = (enemy == null || enemy is WallEnemy || enemy is MineEnemy || enemy is PowerUp || enemy is Collectable || enemy is LineKillerEnemy || enemy.IsBackgroundActor);
+            return !isInactive;
         }
 
         public static bool IsPickUpItem(BaseEnemy enemy)

@@ -793,22 +793,22 @@ namespace Logic
             {
                 if (collideAgainstLava || walls[i].Type != EnemyType.Lava)
                 {
-                    Vector2 collisionNormal;
-                    if (walls[i].IsCircleOverlapping(pos, radius, out collisionNormal))
+                    Vector2 pushedOutPos;
+                    if (walls[i].IsCircleOverlapping(pos, radius, out pushedOutPos))
                     {
                         collisionFound = true;
                         // Comprobar si estamos colisionando con la posición anterior tb
-                        Vector2 collisionNormalIni;
+                        Vector2 pushedOutPosFromIni;
                         // If the previous position was already overlapping, the result from that
                         // position wins instead of the new one.
-                        if (!walls[i].IsCircleOverlapping(iniPos, radius, out collisionNormalIni))
+                        if (!walls[i].IsCircleOverlapping(iniPos, radius, out pushedOutPosFromIni))
                         {
-                            pos = collisionNormal;
+                            pos = pushedOutPos;
                         }
                         else
                         {
                             // Discard
-                            pos = collisionNormalIni;
+                            pos = pushedOutPosFromIni;
                         }
                     }
                  }
@@ -822,8 +822,8 @@ namespace Logic
             float slowDownFactor = 1.0f;
             for (int i = 0; i < slowDownAreas.Count; ++i)
             {
-                Vector2 collisionNormal;
-                if (!slowDownAreas[i].Dead && slowDownAreas[i].IsCircleOverlapping(pos, radius, out collisionNormal))
+                Vector2 pushedOutPos;
+                if (!slowDownAreas[i].Dead && slowDownAreas[i].IsCircleOverlapping(pos, radius, out pushedOutPos))
                 {
                     if (isPlayer && slowDownAreas[i].SlowDownPlayers ||
                         !isPlayer && slowDownAreas[i].SlowDownEnemies)

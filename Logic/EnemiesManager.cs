@@ -816,8 +816,8 @@ namespace Logic
             {
                 // Divided by the multiplier, so the power-up's own clock runs at real time while
                 // enemies slow down: delta 0.016 at 0.25 adds 0.064.
-                float enemyDeltaTime = deltaTime / SlowDownPowerUpTimeMultiplier;
-                elapsedSlowDownTime += enemyDeltaTime;
+                float realDeltaTime = deltaTime / SlowDownPowerUpTimeMultiplier;
+                elapsedSlowDownTime += realDeltaTime;
                 // When the time is up, this turns off the fade-out branch of
                 // SlowDownPowerUpTimeMultiplier, which then returns 1 at once.
                 slowDownActive = elapsedSlowDownTime < targetSlowDownTime;

@@ -17,8 +17,6 @@ using Shared.Input;
 using Point = Microsoft.Xna.Framework.Point;
 using Vector2 = Microsoft.Xna.Framework.Vector2;
 
-using Device = Microsoft.Xna.Framework.Input.GamePad;
-
 using ECOS = EcoFishSetupInfo;
 using PSD = Shared.Particles.ParticleSystemDesc;
 using PSDM = Shared.Particles.ParticleSystemDescManager;
@@ -374,14 +372,14 @@ namespace Logic
             allowUndoing = setupInfo.AllowUndoing;
             collisionCircleRadius = setupInfo.CollisionCircleRadius;
 
-            ECOS.SurvivalSetupInfo gt = manager.GameSetupInfo.SurvivalInfo;
-            if (manager.GameSetupInfo.GameType == EcoFishSetupInfo.GameType.Survival && gt != null)
+            ECOS.SurvivalSetupInfo survivalInfo = manager.GameSetupInfo.SurvivalInfo;
+            if (manager.GameSetupInfo.GameType == EcoFishSetupInfo.GameType.Survival && survivalInfo != null)
             {
                 // Survival setups override the default lives only with a positive count. A value
                 // of 0 or less leaves the default.
-                if (gt.NumLivesLeft > 0)
+                if (survivalInfo.NumLivesLeft > 0)
                 {
-                    livesLeft = gt.NumLivesLeft;
+                    livesLeft = survivalInfo.NumLivesLeft;
                 }
 
             }
@@ -850,9 +848,9 @@ namespace Logic
 
             // Anything above half-strength input (0.25 squared length) counts as running for the
             // animation.
-            bool sa = inputs.movDirection.LengthSquared() > 0.25f;
+            bool speedUp = inputs.movDirection.LengthSquared() > 0.25f;
 
-            character.SetAnimationSpeedUp(sa);
+            character.SetAnimationSpeedUp(speedUp);
 
             CheckPlayerPosIsValid();
         }
@@ -1297,7 +1295,7 @@ namespace Logic
         bool CheckIfCreatedThreadIntersectsWeb()
         {
             Thread lastThread = LastThread;
-            Point web;
+            Point webPt;
             bool intersects = false;
             if (lastThread == null)
                 return false;
@@ -1312,20 +1310,20 @@ namespace Logic
                     // start of (10,5) with direction (1,0) tests from (11,5).
                     Point p = new Point(lastThread.StartPoint.X + lastThread.DirNorm.X, lastThread.StartPoint.Y + lastThread.DirNorm.Y);
                     Thread t = new Thread(lastThread.Canvas, p, lastThread.EndPoint);
-                    intersects = lastThread.Canvas.Web.IntersectsWeb(t, out web);
+                    intersects = lastThread.Canvas.Web.IntersectsWeb(t, out webPt);
                     if (intersects)
                     {
-                        lastThread.EndPoint = web;
+                        lastThread.EndPoint = webPt;
                     }
                 }
 
             }
             else
             {
-                intersects = Canvas.Web.IntersectsWeb(lastThread, out web);
+                intersects = Canvas.Web.IntersectsWeb(lastThread, out webPt);
                 if (intersects)
                 {
-                    lastThread.EndPoint = web;
+                    lastThread.EndPoint = webPt;
                 }
             }
 
@@ -1506,7 +1504,7 @@ namespace Logic
 
         public void UpdateGamePad(float deltaTime)
         {
-            GamePadState gs = Device.GetState((PlayerIndex)inputType);
+            GamePadState gs = GamePad.GetState((PlayerIndex)inputType);
 
             inputs.direction = gs.ThumbSticks.Left;
             // The stick's Y axis points up, but the canvas Y points down.

@@ -276,15 +276,15 @@ namespace Logic
             float distance = 0;
             for (int i = 0; i < nodes.Count; i++)
             {
-                Point aux = nodes[i].Pos;
+                Point nodePos = nodes[i].Pos;
 
-                int diffX = aux.X - from.X;
-                int diffY = aux.Y - from.Y;
+                int diffX = nodePos.X - from.X;
+                int diffY = nodePos.Y - from.Y;
                 // Each segment is axis-aligned, so one difference is zero and this equals its
                 // length; e.g. from (5,5) to (5,-20) adds 25.
                 distance += Math.Abs(diffX + diffY);
 
-                from = aux;
+                from = nodePos;
             }
 
             return distance;
@@ -825,12 +825,12 @@ namespace Logic
             // touch its own segment.
             for (int i = 0; i < nodes.Count - 1 && !crosses; i++)
             {
-                Vector2 path = nodes[i].PosAsVect;
+                Vector2 nodePos = nodes[i].PosAsVect;
                 // Path segments start at the actor's float position, matching
                 // RemoveUnnecessaryNodes rather than the integer player position.
-                Segment2D thread = new Segment2D(actorPos, path);
+                Segment2D pathSegment = new Segment2D(actorPos, nodePos);
                 Vector2? intersection;
-                crosses = GeometryUtils2D.DoIntersect(seg, thread, out intersection);
+                crosses = GeometryUtils2D.DoIntersect(seg, pathSegment, out intersection);
                 if (crosses)
                 {
                     collision = intersection.Value;
@@ -840,7 +840,7 @@ namespace Logic
                     // meet themselves on the web.
                     crosses = !web.PointInWebThread(pt2);
                 }
-                actorPos = path;
+                actorPos = nodePos;
             }
 
             // Make returned position loose.
@@ -862,21 +862,21 @@ namespace Logic
             Point last = Target;
             // Threads are collected at both ends so a move along one thread, or onto a
             // neighbouring thread, is recognised without a crossing test.
-            List<Thread> ts1 = new List<Thread>();
-            List<Thread> ts2 = new List<Thread>();
-            web.FindThreads(last, ref ts1);
-            web.FindThreads(pt, ref ts2);
+            List<Thread> threadsAtLast = new List<Thread>();
+            List<Thread> threadsAtNew = new List<Thread>();
+            web.FindThreads(last, ref threadsAtLast);
+            web.FindThreads(pt, ref threadsAtNew);
             
             // Analyze if both points lie on the same line.
             bool stepping = false;
             int j;
-            for (int i = 0; i < ts1.Count && !stepping; i++)
+            for (int i = 0; i < threadsAtLast.Count && !stepping; i++)
             {
-                for (j = 0; j < ts2.Count && !stepping; j++)
+                for (j = 0; j < threadsAtNew.Count && !stepping; j++)
                 {
                     // Next and Prev accept moves that turn a corner where two connected threads
                     // meet.
-                    stepping = ts1[i] == ts2[j] || ts1[i].Next == ts2[j] || ts1[i].Prev == ts2[j];
+                    stepping = threadsAtLast[i] == threadsAtNew[j] || threadsAtLast[i].Next == threadsAtNew[j] || threadsAtLast[i].Prev == threadsAtNew[j];
                 }
             }
 
@@ -892,9 +892,9 @@ namespace Logic
             Point toNewPt = new Point(pt.X - last.X, pt.Y - last.Y);
             // Every thread at the start point must allow the move: one thread whose inside
             // direction points away is enough to reject it.
-            for (int i = 0; i < ts1.Count && sameDirection != false; i++)
+            for (int i = 0; i < threadsAtLast.Count && sameDirection != false; i++)
             {
-                Point dir = ts1[i].InsideDirNorm;
+                Point dir = threadsAtLast[i].InsideDirNorm;
                 int dprod = dir.X * toNewPt.X + dir.Y * toNewPt.Y;
 
                 // A zero dot product still counts as the same direction, so moves along a thread's
@@ -1155,8 +1155,8 @@ namespace Logic
 
             // This is a squared distance compared to MinPathStep, so anything over one pixel is
             // drawn.
-            float dist = Vector2.DistanceSquared(trueLast, cancelPos);
-            if (dist > MinPathStep)
+            float distSq = Vector2.DistanceSquared(trueLast, cancelPos);
+            if (distSq > MinPathStep)
             {
                 Vector3 v1 = new Vector3(trueLast.X, trueLast.Y, PathZ);
                 Vector3 v2 = new Vector3(cancelPos.X, cancelPos.Y, PathZ);

@@ -454,8 +454,8 @@ namespace Logic
             float fullDist = this.Length;
 
             // Get the distance from the t value
-            float distToEnd = t * fullDist;
-            return distToEnd;
+            float distToStart = t * fullDist;
+            return distToStart;
         }
 
         /// <summary>

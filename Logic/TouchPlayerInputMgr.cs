@@ -660,9 +660,9 @@ namespace Logic
             // units.
             Point tPos = player.Canvas.Web.FindClosestPointOnWeb(new Point((int)pos.X, (int)pos.Y));
             threadPos = new Vector2(tPos.X, tPos.Y);
-            float dist = Vector2.DistanceSquared(pos, threadPos);
+            float distSq = Vector2.DistanceSquared(pos, threadPos);
 
-            return dist <= MaxDistanceToConsiderCloseToThreadSq;
+            return distSq <= MaxDistanceToConsiderCloseToThreadSq;
         }
 
         private Vector2 ConvertToWorldPos(Vector2 screenPos)
@@ -812,17 +812,17 @@ namespace Logic
             ResetFingerInfo(pos);
 
             // If we are close to the player, mark the input as a new threads path
-            float maxDistance = MaxDistanceToConsiderClosePointSq;
+            float maxDistanceSq = MaxDistanceToConsiderClosePointSq;
 
             // If we're currently creating a thread, increase the distance for the input (this has demonstrated to give a very good user experience)
             if (player.CreatingThread)
             {
                 // The comparison is on squared distances, so x4 doubles the radius, from 25 to 50
                 // units.
-                maxDistance *= 4;
+                maxDistanceSq *= 4;
             }
 
-            if (Vector2.DistanceSquared(player.ActorPos, pos) < maxDistance)
+            if (Vector2.DistanceSquared(player.ActorPos, pos) < maxDistanceSq)
             {
                 Log.WriteLine("Starting a new cut-through thread at (" + pos.X + ", " + pos.Y + ").");
 

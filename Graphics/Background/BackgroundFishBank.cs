@@ -88,10 +88,10 @@ namespace Graphics.Background {
         public BackgroundFishBank(LevelBackground background, LevelBackgroundElementDesc desc)
             : base(background, desc) {
 
-            float xAngle = 2.0f * (float)rand.NextDouble() - 1.0f;
-            float zAngle = 2.0f * (float)rand.NextDouble() - 1.0f;
+            float dirX = 2.0f * (float)rand.NextDouble() - 1.0f;
+            float dirZ = 2.0f * (float)rand.NextDouble() - 1.0f;
             // This local shadows the field; Reset stores it into the field.
-            Vector3 dir = new Vector3(xAngle, 0, zAngle);
+            Vector3 dir = new Vector3(dirX, 0, dirZ);
             dir.Normalize();
 
             // update data
@@ -302,7 +302,7 @@ namespace Graphics.Background {
                 // wont be blatant (no small fishes too close to creature without been attacked)
 
                 // add random
-                Vector2 luaAngle = MathUtils.ToVector(angle);
+                Vector2 headingBeforeTurn = MathUtils.ToVector(angle);
 
                 float side;
                 // When close, the turn side is a coin flip.
@@ -319,7 +319,7 @@ namespace Graphics.Background {
                 float threshold = MathHelper.ToRadians(20.0f);
                 // The heading is kept within 20 degrees of whichever horizontal direction it faced
                 // before the turn (+X or -X), so the bank mostly swims sideways.
-                if (luaAngle.X > 0) {
+                if (headingBeforeTurn.X > 0) {
                     angle = MathHelper.Clamp(angle, -threshold, threshold);
                 }
                 else {

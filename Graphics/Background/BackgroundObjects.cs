@@ -138,8 +138,8 @@ namespace Graphics.Background
             // Uses the clamped difference, so a large turn is spread over several frames.
             angle += angleDif;
 
-            Vector2 tmp = MathUtils.ToVector(angle);
-            dir = new Vector3(tmp.X, newDirY, tmp.Y);
+            Vector2 headingXZ = MathUtils.ToVector(angle);
+            dir = new Vector3(headingXZ.X, newDirY, headingXZ.Y);
             dir.Normalize();
 
             float speed = Speed;
@@ -297,7 +297,7 @@ namespace Graphics.Background
 
         private float z;
 
-        public Vector2 WorldPos { get { Vector3 tmp = Transform.Translation; return new Vector2(tmp.X, tmp.Y); } }
+        public Vector2 WorldPos { get { Vector3 worldTranslation = Transform.Translation; return new Vector2(worldTranslation.X, worldTranslation.Y); } }
         public Matrix LocalTransform { get { return transform; } }
         /// <summary>
         /// Composed recursively up the chain, so the cost grows with the bone's depth in the chain.
@@ -543,19 +543,19 @@ namespace Graphics.Background
             {
                 // The tip is read again each pass because rotating bone i moves every bone above
                 // it.
-                Vector2 super = bones[bones.Length-1].WorldPos;
-                Vector2 sub = bones[i].WorldPos;
+                Vector2 tipPos = bones[bones.Length-1].WorldPos;
+                Vector2 bonePos = bones[i].WorldPos;
 
                 float realDirAngle = 0;
                 float guessedDirAngle = 0;
 
-                Vector2 realDir = target - sub;
+                Vector2 realDir = target - bonePos;
                 if (realDir.LengthSquared() > 0.0001f)
                 {
                     realDir.Normalize();
                     realDirAngle = (float)Math.Atan2(realDir.Y, realDir.X);
                 }
-                Vector2 guessedDir = super - sub;
+                Vector2 guessedDir = tipPos - bonePos;
                 if (guessedDir.LengthSquared() > 0.0001f)
                 {
                     guessedDir.Normalize();

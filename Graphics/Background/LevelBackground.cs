@@ -381,14 +381,14 @@ namespace Graphics.Background {
         }
 
         public static string PollutedBackgroundImagePath(string filename) {
-            string filenamee = filename;
+            string pollutedFilename = filename;
             // This strips a leading "Non", so "NonPollutedBackground_3" maps to
             // "PollutedBackground_3". Other names pass through unchanged.
             if (filename.StartsWith("Non")) {
-                filenamee = filename.Substring(3);
+                pollutedFilename = filename.Substring(3);
             }
 
-            string path = System.IO.Path.Combine(BackgroundImagesDir, filenamee);
+            string path = System.IO.Path.Combine(BackgroundImagesDir, pollutedFilename);
 
             return path;
         }

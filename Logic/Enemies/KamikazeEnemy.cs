@@ -184,17 +184,17 @@ namespace Logic.Enemies
             animationManager.SpecialStateActive = false;
 
             // check if player is close enough for explosion
-            float detectRadius = DetectionRadius * DetectionRadius;
+            float detectRadiusSq = DetectionRadius * DetectionRadius;
 
             for (int i = 0; i < manager.Canvas.PlayerManager.NumPlayers; ++i)
             {
                 Player player = manager.Canvas.PlayerManager.GetPlayer(i);
 
-                float dist = Vector2.DistanceSquared(pos, player.ActorPos);
+                float distSq = Vector2.DistanceSquared(pos, player.ActorPos);
 
                 // Any player inside the radius restarts the countdown at the full ExplosionTimer.
                 // Later players in the same loop only set the same values again.
-                if (dist <= detectRadius)
+                if (distSq <= detectRadiusSq)
                 {
                     explosionTime = ExplosionTimer;
                     kamikazeState = KamikazeState.Countdown;
@@ -209,17 +209,17 @@ namespace Logic.Enemies
             animationManager.Update(deltaTime);
 
             // check if player is in the trigger circle
-            float triggerRadius = TriggerRadius * TriggerRadius;
+            float triggerRadiusSq = TriggerRadius * TriggerRadius;
 
             for (int i = 0; i < manager.Canvas.PlayerManager.NumPlayers; ++i)
             {
                 Player player = manager.Canvas.PlayerManager.GetPlayer(i);
 
-                float dist = Vector2.DistanceSquared(pos, player.ActorPos);
+                float distSq = Vector2.DistanceSquared(pos, player.ActorPos);
 
                 // A player within TriggerRadius ends the countdown early and the explosion starts
                 // at once.
-                if (dist <= triggerRadius)
+                if (distSq <= triggerRadiusSq)
                 {
                     explosionTime = ExplosionDuration;
                     kamikazeState = KamikazeState.Exploding;
@@ -269,15 +269,15 @@ namespace Logic.Enemies
             character.Tint = setupInfo.RenderDesc.Tint;
 
             // detect player inside circle
-            float explosionRadius = ExplosionRadius * ExplosionRadius;
+            float explosionRadiusSq = ExplosionRadius * ExplosionRadius;
 
             for (int i = 0; i < manager.Canvas.PlayerManager.NumPlayers; ++i)
             {
                 Player player = manager.Canvas.PlayerManager.GetPlayer(i);
 
-                float dist = Vector2.DistanceSquared(pos, player.ActorPos);
+                float distSq = Vector2.DistanceSquared(pos, player.ActorPos);
 
-                if (dist <= explosionRadius)
+                if (distSq <= explosionRadiusSq)
                 {
                     // The player's own position is passed as the kill position, not the enemy's.
                     player.KillPlayer(Player.KillReason.EnemyHitPlayer, player.Pos, this);

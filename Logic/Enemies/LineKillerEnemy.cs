@@ -165,10 +165,8 @@ namespace Logic.Enemies
 
         public virtual Player.KillReason CheckKillPlayer(Player player)
         {
-            // This is the plain distance, not the squared one, compared with the sum of the two
-            // radii.
-            float distSq = Vector2.Distance(player.ActorPos, pos);
-            bool collision = distSq <= (this.CollisionCircleRadius + player.CollisionCircleRadius);
+            float dist = Vector2.Distance(player.ActorPos, pos);
+            bool collision = dist <= (this.CollisionCircleRadius + player.CollisionCircleRadius);
             if (collision)
             {
                 return Player.KillReason.EnemyHitPlayer;

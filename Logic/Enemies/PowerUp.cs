@@ -62,10 +62,10 @@ namespace Logic.Enemies
             this.timeDead = ((this.Dead) ? this.timeDead + deltaTime : 0.0f);
 
             // Update anim
-            Vector3 playerPos = new Vector3(this.ActorPos.X, this.ActorPos.Y, 0.0f);
-            Vector3 playerDir = new Vector3(1.0f, 0.0f, 0.0f);
-            Vector3 playerSide = new Vector3(0.0f, 1.0f, 0.0f);
-            this.character.Update(deltaTime, playerPos, playerDir, playerSide);
+            Vector3 renderPos = new Vector3(this.ActorPos.X, this.ActorPos.Y, 0.0f);
+            Vector3 renderDir = new Vector3(1.0f, 0.0f, 0.0f);
+            Vector3 renderUp = new Vector3(0.0f, 1.0f, 0.0f);
+            this.character.Update(deltaTime, renderPos, renderDir, renderUp);
         }
         
         protected override void UpdateState(float deltaTime)

@@ -128,34 +128,34 @@ namespace Logic.Enemies
 
             float dot = (float)point.threads[ 0 ].DirNorm.X * dir.X + (float)point.threads[ 0 ].DirNorm.Y * dir.Y;
             float dirSign = dot >= 0 ? 1 : -1;
-            float pt = point.threads[ 0 ].GetTFromPoint( pos );
+            float t = point.threads[ 0 ].GetTFromPoint( pos );
             float deltaT = deltaL / point.threads[0].Length;
-            float newPt = pt + dirSign * deltaT;
+            float newT = t + dirSign * deltaT;
 
-            while( newPt<0 || newPt>1 )
+            while( newT<0 || newT>1 )
             {
-                if( newPt<0 )
+                if( newT<0 )
                 {
-                    deltaL = -newPt * point.threads[ 0 ].Length;
+                    deltaL = -newT * point.threads[ 0 ].Length;
                     point.threads[ 0 ] = point.threads[ 0 ].Prev;
                     dir = new Vector2( (float)-point.threads[ 0 ].DirNorm.X, (float)-point.threads[ 0 ].DirNorm.Y );
                     deltaT = deltaL / point.threads[ 0 ].Length;
-                    newPt = 1 - deltaT;
+                    newT = 1 - deltaT;
                 }
                 else
                 {
-                    deltaL = (newPt-1) * point.threads[ 0 ].Length;
+                    deltaL = (newT-1) * point.threads[ 0 ].Length;
                     point.threads[ 0 ] = point.threads[ 0 ].Next;
                     dir = new Vector2( (float)point.threads[ 0 ].DirNorm.X, (float)point.threads[ 0 ].DirNorm.Y );
                     deltaT = deltaL / point.threads[ 0 ].Length;
-                    newPt = deltaT;
+                    newT = deltaT;
                 }
             }
 
             Vector2 startPoint = new Vector2( (float)point.threads[ 0 ].StartPoint.X, (float)point.threads[ 0 ].StartPoint.Y );
             Vector2 endPoint = new Vector2( (float)point.threads[ 0 ].EndPoint.X, (float)point.threads[ 0 ].EndPoint.Y );
 
-            pos = (1-newPt)*startPoint + newPt*endPoint;
+            pos = (1-newT)*startPoint + newT*endPoint;
             point.pos = new Microsoft.Xna.Framework.Point( (int)pos.X, (int)pos.Y );
         }
 
