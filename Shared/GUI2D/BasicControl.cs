@@ -143,12 +143,11 @@ namespace Shared.GUI2D
         protected Rectangle GetRectangle(Vector2 topLeft, Vector2 botRight)
         {
             int irectx, irecty, irectwidth, irectheight;
-            irectx = screen.WindowRect.X + (int)((double)(topLeft.X * screen.WindowRect.Width));
-            irecty = screen.WindowRect.Y + (int)((float)(topLeft.Y * screen.WindowRect.Height));
-            irectwidth = (int)((float)((botRight.X - topLeft.X) * screen.WindowRect.Width));
-            irectheight = (int)((float)((botRight.Y - topLeft.Y) * screen.WindowRect.Height));
-            Rectangle rect = new Rectangle(irectx, irecty, irectwidth, irectheight);
-            return rect;
+            irectx = screen.WindowRect.X + (int)(topLeft.X * screen.WindowRect.Width);
+            irecty = screen.WindowRect.Y + (int)(topLeft.Y * screen.WindowRect.Height);
+            irectwidth = (int)((botRight.X - topLeft.X) * screen.WindowRect.Width);
+            irectheight = (int)((botRight.Y - topLeft.Y) * screen.WindowRect.Height);
+            return new Rectangle(irectx, irecty, irectwidth, irectheight);
         }
 
         /// <summary>

@@ -195,7 +195,6 @@ namespace Shared.GUI2D
                     break;
             }
 
-            Color mask = this.mask;
             // A 200 px image at scale 1.5 becomes 300 px. At a window height of 1080 (factor 1.5)
             // it is drawn 450 px wide, truncated.
             int width = (int)Math.Round(img.Width * scale);

@@ -529,9 +529,9 @@ namespace Shared.GUI2D
 
         public void OnGamePadUpdate(object sender, GamePadEventArgs args)
 		{
-            // For gamepad input the InputType value is compared with the player index, so only the
-            // pad of the player who activated this box can change it.
-            if (!focused || !enabled || options.Count <= 0 || (int)inputType != (int)args.playerIndex)
+            // Only the pad (InputType) that activated this box can change it; args.playerIndex is
+            // also an InputType, so the two are compared directly.
+            if (!focused || !enabled || options.Count <= 0 || inputType != args.playerIndex)
 			{
 				return;
 			}

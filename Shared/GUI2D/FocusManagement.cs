@@ -120,9 +120,9 @@ namespace Shared.GUI2D
 
         public void OnGamePadUpdateEvent(object sender, GamePadEventArgs args)
         {
-            // InputType is compared to PlayerIndex by number, so InputType values are expected to
-            // line up with player indices.
-            if (restrictInputType && (int)this.inputType != (int)args.playerIndex)
+            // args.playerIndex is an InputType (Gamepad1..4), so it is compared directly with the
+            // restricted inputType.
+            if (restrictInputType && this.inputType != args.playerIndex)
             {
                 return;
             }

@@ -438,7 +438,7 @@ namespace Shared.GUI2D
 		public void OnGamePadUpdate(object sender, GamePadEventArgs args)
 		{
 			// Only the inputType is supposed to take care of input forwarding
-			if( (int)inputType != (int)args.playerIndex )
+			if( inputType != args.playerIndex )
 			{
 				return;
 			}
@@ -621,7 +621,7 @@ namespace Shared.GUI2D
 		public void OnBGamePadButtonReleased(object sender, GamePadEventArgs args)
 		{
 			// Only the inputType is supposed to take care of input forwarding
-			if( (int)inputType == (int)args.playerIndex )
+			if( inputType == args.playerIndex )
 			{
 				// Exit taking it as a No
 				switch( buttonType )

@@ -94,7 +94,7 @@ namespace Shared.GUI2D
 		/// <summary>
 		/// Duration the notification will be displayed on screen in seconds.
 		/// </summary>
-		private float duration = 5.0f;
+		private float duration = StandardDuration;
 		
 		/// <summary>
 		/// Offset in the X from the left-top edge of the screen.
@@ -161,7 +161,7 @@ namespace Shared.GUI2D
 		/// <param name="offset">Offset.</param>
 		internal Notification(NotificationsLayer layer, string iconFilename, string line1, Vector2 offset)			
 		    : this(	layer, iconFilename, line1, 
-				5.0f, new Vector2(0.0f,0.0f), offset)
+				StandardDuration, new Vector2(0.0f,0.0f), offset)
 		{
 		}
 
@@ -253,10 +253,10 @@ namespace Shared.GUI2D
 		    textHeight = separationYInPixels;
 		    float line1Height = 0.0f;
 		    // Measured at the same window-width scale that Render applies to the text.
-		    Vector2 line1FontSize = font.MeasureString(line1) * (layer.WindowRect.Width / 1280.0f);
+		    Vector2 line1FontSize = font.MeasureString(line1) * (layer.WindowRect.Width / (float)BasicControl.ReferenceScreenWidth);
 		    {
 				realSize.X = Math.Max(realSize.X, line1FontSize.X);
-				line1Height = (float)Math.Max(line1Height, line1FontSize.Y);
+				line1Height = Math.Max(line1Height, line1FontSize.Y);
 		    }
 		    // textHeight includes the padding above and below, so it can be compared directly with
 		    // the box height.
@@ -327,10 +327,9 @@ namespace Shared.GUI2D
 		    float localTextScale = textScale;
 		    float textX = rect.X + 2.0f * separationXInPixels + iconScale * icon.Width;
 		    Vector2 line1FontSize = layer.Font.MeasureString(line1);
-		    float width = layer.WindowRect.Width;
 		    // Text scales with window width against a 1280 base. At 1920 wide the scale becomes
 		    // 1.5.
-		    float relativeWidth = width / 1280;
+		    float relativeWidth = layer.WindowRect.Width / (float)BasicControl.ReferenceScreenWidth;
 		    localTextScale *= relativeWidth;
 		    line1FontSize *= localTextScale;
 		    

@@ -167,8 +167,7 @@ namespace Shared.GUI2D {
             lineHeight = font.MeasureString("S").Y; // Assumes first char is as height as letters
             lineHeight *= fontScale;
             lineHeight /= screen.WindowRect.Height;
-            float factor = GetScaleFactor();
-            lineHeight *= factor;
+            lineHeight *= GetScaleFactor();
 
             // An empty list gives a total height of zero, so the roll still wraps after size.Y.
             totalTextHeight = text.Count * lineHeight;
@@ -193,8 +192,7 @@ namespace Shared.GUI2D {
 
             // Line font scale with respect to window, and scaled up if mobile
             float scale = fontScale;
-            float factor = GetScaleFactor();
-            scale *= factor;
+            scale *= GetScaleFactor();
 
             // Draw the shadow
             if (shadowDisplacement != 0) {
@@ -223,8 +221,7 @@ namespace Shared.GUI2D {
                 float lineWidth = font.MeasureString(line).X;
                 lineWidth /= screen.WindowRect.Width;
                 float scale = fontScale;
-                float factor = GetScaleFactor();
-                scale *= factor;
+                scale *= GetScaleFactor();
                 lineWidth *= scale;
                 x = topLeft.X + 0.5f * size.X - 0.5f * lineWidth;
             }

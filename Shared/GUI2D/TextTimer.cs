@@ -90,9 +90,7 @@ namespace Shared.GUI2D
             int secondsTen = (seconds % 60) / 10;
             int minutesUnit = (seconds / 60) % 10;
             int minutesTen = (seconds / 60) / 10;
-            string newText = minutesTen + "" + minutesUnit + ":" + secondsTen + "" + secondsUnit;
-
-            Text = newText;
+            Text = minutesTen + "" + minutesUnit + ":" + secondsTen + "" + secondsUnit;
         }
     }
 }

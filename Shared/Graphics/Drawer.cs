@@ -112,8 +112,6 @@ namespace Shared.Graphics
         {
             // The bar always shows last tick time. Only the memory figure follows the selected
             // metric.
-            double time = profiler.LastTickTime;
-
             long memory = 0;
             switch (parameters.Metrics)
             {

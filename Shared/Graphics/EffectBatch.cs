@@ -48,13 +48,13 @@ namespace Shared.Graphics
             // check runs before appending, so one call larger than a threshold is still appended
             // in full.
             vertices = new StaticList<VertexPositionColorTexture>(2 * VerticesCapacity);
-            indexes = new StaticList<short>(6 * VerticesCapacity);
+            indexes = new StaticList<short>(2 * IndexesCapacity);
         }
 
         public EffectBatch(GraphicsDevice graphics, Effect effect)
         {
             vertices = new StaticList<VertexPositionColorTexture>(2 * VerticesCapacity);
-            indexes = new StaticList<short>(6 * VerticesCapacity);
+            indexes = new StaticList<short>(2 * IndexesCapacity);
             Init(graphics, effect);
         }
 

@@ -110,8 +110,7 @@ namespace Shared.Localization
 			string fullPath = "";
 			try
 			{
-				fullPath = "strings.txt";
-				fullPath = Path.Combine(LocalizationDir, fullPath);
+				fullPath = Path.Combine(LocalizationDir, LocalizationFilename + LocalizationFileExt);
 
 				FileStream fs = new FileStream(fullPath, FileMode.Open, FileAccess.Read);
 				reader = new StreamReader(fs);
@@ -186,9 +185,7 @@ namespace Shared.Localization
 
 				for (int i=0; i<itemStr.Length; ++i)
 				{
-					char eachChar = itemStr[i];
-
-					int charCode = eachChar;
+					int charCode = itemStr[i];
 
 					if ((charCode > 10000) && (charCode < 19000))
 					{
@@ -287,9 +284,7 @@ namespace Shared.Localization
 		//=============================================================================
 		private static Language FindOutLanguage()
 		{
-			Language language = Language.English;
-
-            return language;
+			return Language.English;
 		}
 
 		public static void Create()
