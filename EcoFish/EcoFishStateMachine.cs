@@ -204,8 +204,8 @@ namespace EcoFish
             setupInfo.InputManager = game.InputManager;
             // Fixed 1280x720 render target, independent of the back buffer size used for the
             // loading screen.
-            setupInfo.RenderTargetWidth = 1280;
-            setupInfo.RenderTargetHeight = 720;
+            setupInfo.RenderTargetWidth = GameConstants.NativeGameWidth;
+            setupInfo.RenderTargetHeight = GameConstants.NativeGameHeight;
             setupInfo.NumPlayers = 1;
             // Empty until a level is chosen; GoToNextLevel overwrites it.
             setupInfo.LevelName = "";

@@ -189,8 +189,8 @@ namespace EcoFishFrontend
         /// </summary>
         public void LoadContent()
         {
-        	int width = 1280;
-        	int height = 720;
+        	int width = GameConstants.NativeGameWidth;
+        	int height = GameConstants.NativeGameHeight;
 			// The scene always renders at 1280x720, whatever the back buffer size is.
 			this.renderTarget = new RenderTarget2D(graphics, width, height);
 				

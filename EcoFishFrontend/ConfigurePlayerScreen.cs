@@ -278,7 +278,7 @@ namespace EcoFishFrontend
             ownedCharacters.Clear();
 
             // Add the default character.
-            PairStringCharRenderDesc defPair = new PairStringCharRenderDesc("ID_DEFAULT", playerSetupInfo.RenderDesc);
+            PairStringCharRenderDesc defPair = new PairStringCharRenderDesc(UserCharacterConfig.DefaultSkin, playerSetupInfo.RenderDesc);
             ownedCharacters.Add(defPair);
 
             for (int i = 0; i < economy.CharactersPurchased.Count; ++i)
@@ -299,7 +299,7 @@ namespace EcoFishFrontend
         {
             // One "None" entry is shared by both lists. A null Item means nothing is drawn for it.
             ItemShoppingInfo none = new ItemShoppingInfo();
-            none.Name = "ID_NONE";
+            none.Name = UserCharacterConfig.DefaultItem;
             none.Item = null;
             ownedHats.Clear();
             ownedFaceItems.Clear();

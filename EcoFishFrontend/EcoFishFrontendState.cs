@@ -319,8 +319,8 @@ namespace EcoFishFrontend
             //Play frontend music
             PlayFrontendMusic();
             //Set up the render target to the right resolution if everything worked fine
-            setupInfo.RenderTargetWidth = 1280;
-            setupInfo.RenderTargetHeight = 720;
+            setupInfo.RenderTargetWidth = GameConstants.NativeGameWidth;
+            setupInfo.RenderTargetHeight = GameConstants.NativeGameHeight;
 
             // Always show the company logo unless the user came here from the game level select
             int startScreenIndex = forceStartScreenIndex;
@@ -353,7 +353,7 @@ namespace EcoFishFrontend
                         // The records are saved right away, so the unlocked chapter is kept even
                         // if the player quits before Deactivate saves the user data.
                         setupInfo.User.SaveLevelRecords();
-                        ChapterStoryScreen chapterStoryScreen = screens[(int)startScreenIndex] as ChapterStoryScreen;
+                        ChapterStoryScreen chapterStoryScreen = screens[startScreenIndex] as ChapterStoryScreen;
                         // After a chapter is won, its story screen leads into normal level select.
                         chapterStoryScreen.NextScreen = ScreenTypes.NormalLevelSelect;
                         break;

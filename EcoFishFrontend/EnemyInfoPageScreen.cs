@@ -197,7 +197,7 @@ namespace EcoFishFrontend
 			string imgPath = "";
 			// Only level sets 0 to 7 have an image; any other value leaves imgPath empty, so the
 			// load below fails and Render shows the red error text instead.
-			if ((currentLevelSet >= 0) && (currentLevelSet < 8))
+			if ((currentLevelSet >= 0) && (currentLevelSet < RewardsInfo.NumEnemiesInfo))
                 imgPath = EnemyInfoImageFiles[currentLevelSet];
 
 			// Localization IDs count characters from 1, so level set 0 reads ID_CHAR_1_NAME and

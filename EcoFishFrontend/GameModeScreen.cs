@@ -364,10 +364,10 @@ namespace EcoFishFrontend
             if (!this.setupInfo.User.IsChapterUnlocked(GameType.TimeTrial, 0))
             {
 
-                // The star count is hard-coded next to each mode (50, 100, 150) and is not read
-                // from the unlock rule itself. The localized text is expected to begin with its
-                // own space, so "100" followed by the string reads as one sentence.
-                unlockedLabel.Text = 100.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
+                // The star count shown is the unlock rule's own number for the mode. The localized
+                // text is expected to begin with its own space, so "100" followed by the string
+                // reads as one sentence.
+                unlockedLabel.Text = UserProgressionInfo.StarsToUnlockTimeTrial.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
                 unlockedLabel.Visible = true;
                 return;
             }
@@ -387,7 +387,7 @@ namespace EcoFishFrontend
             if (!this.setupInfo.User.IsChapterUnlocked(GameType.Survival, 0))
             {
 
-                unlockedLabel.Text = 150.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
+                unlockedLabel.Text = UserProgressionInfo.StarsToUnlockSurvival.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
                 unlockedLabel.Visible = true;
                 return;
             }
@@ -402,7 +402,7 @@ namespace EcoFishFrontend
             if (!this.setupInfo.User.IsChapterUnlocked(GameType.CoinsGame, 0))
             {
 
-                unlockedLabel.Text = 50.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
+                unlockedLabel.Text = UserProgressionInfo.StarsToUnlockCoins.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
                 unlockedLabel.Visible = true;
                 return;
             }

@@ -209,7 +209,7 @@ namespace EcoFishFrontend
             setupInfo.NumPlayers = 1;
             // Survival maps each selector entry onto the normal level list in steps of 15.
             // Selection 2 loads normal game level 30.
-            int level = levelSelector.SelectionIndex * 15;
+            int level = levelSelector.SelectionIndex * LevelManager.NumLevelsPerChapter;
             setupInfo.LevelName = LevelManager.Instance.GetNormalGameLevel(level).Name;
             setupInfo.IsTutorial = false;
             setupInfo.SurvivalInfo = new SurvivalSetupInfo();
@@ -219,7 +219,7 @@ namespace EcoFishFrontend
         {
             int chapterIndex = levelSelector.SelectionIndex;
             // Stars needed grow by 25 per chapter index. Index 0 needs 0 and index 3 needs 75.
-            int requiredStars = chapterIndex * 25;
+            int requiredStars = chapterIndex * UserProgressionInfo.StarsToUnlockChapter;
 
             levelLockedLabel.Text = requiredStars.ToString() + LocalizationManager.Instance["ID_SPACE_STARS_NEEDED_TO_UNLOCK"];
             levelLockedLabel.Enabled = true;

@@ -193,7 +193,7 @@ namespace EcoFishFrontend
 				numberOfLevels = levelManager.CoinsGameLevels.Count;
 			else
 				numberOfLevels = levelManager.NormalGameLevels.Count;
-			int numLevelsPerLevelSet = 15;
+			int numLevelsPerLevelSet = LevelManager.NumLevelsPerChapter;
 			// Rounds up so a final partial group still gets a set, e.g. 31 levels give 3 sets;
 			// zero levels give zero sets.
 			numLevelSets =
@@ -391,7 +391,7 @@ namespace EcoFishFrontend
 			// is selected by default and never checked.
 			for (int i = 1; i < numLevelSets; ++i)
 			{
-				int indexLevel = i * 15 - 1;
+				int indexLevel = i * LevelManager.NumLevelsPerChapter - 1;
 				// Levels are always read from the normal game list, whatever the given mode.
 				LevelUserRecords levelInfo = User.GetLevelInfo(LevelManager.Instance.NormalGameLevels[indexLevel].Name);
 				if (gameMode == GameType.NormalGame && levelInfo.BestScoreNormal == 0)
@@ -668,7 +668,7 @@ namespace EcoFishFrontend
 					if (SelectedLevelChangedEvent != null)
 						SelectedLevelChangedEvent(this, null);
 				}
-				timerPressingLeftRightDir += (float)args.timeElapsed;
+				timerPressingLeftRightDir += args.timeElapsed;
 				if (timerPressingLeftRightDir >= TimePressingDirToChangeFocus)
 					timerPressingLeftRightDir = 0f;
 			}
@@ -681,7 +681,7 @@ namespace EcoFishFrontend
 					if (SelectedLevelChangedEvent != null)
 						SelectedLevelChangedEvent(this, null);
 				}
-				timerPressingLeftRightDir += (float)args.timeElapsed;
+				timerPressingLeftRightDir += args.timeElapsed;
 				if (timerPressingLeftRightDir >= TimePressingDirToChangeFocus)
 					timerPressingLeftRightDir = 0f;
 			}

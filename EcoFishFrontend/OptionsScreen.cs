@@ -204,8 +204,8 @@ namespace EcoFishFrontend
         // Activate the menu screen
         public override void Activate(InputType inputType)
         {
-            float fxValue = (float)setupInfo.User.Options.FXVolume;
-            float musicValue = (float)setupInfo.User.Options.MusicVolume;
+            float fxValue = setupInfo.User.Options.FXVolume;
+            float musicValue = setupInfo.User.Options.MusicVolume;
             // Clamping to 0..100 before dividing by 25 maps onto the five entries of validOptions;
             // e.g. 60 gives 60/25 = 2, the "50" entry, so values between steps round down.
             fxVolume.SelectedIndex = (int)MathHelper.Clamp(fxValue, 0.0f, 100.0f) / 25;

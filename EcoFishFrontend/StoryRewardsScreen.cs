@@ -333,7 +333,7 @@ namespace EcoFishFrontend
             // rule than Activate, which only needs the entry for its own button. A shorter array
             // therefore blocks chapters 2 to 4 here even if their own entry is set.
             if (rewardsInfo == null || 
-                rewardsInfo.StoryPagesUnlocked.Length < 5 ||
+                rewardsInfo.StoryPagesUnlocked.Length < RewardsInfo.NumStoryPages ||
                 rewardsInfo.StoryPagesUnlocked[1] == false)
             {
                 // The hint names the previous chapter, the one to finish first; the text is set on
@@ -358,7 +358,7 @@ namespace EcoFishFrontend
         {
             RewardsInfo rewardsInfo = UserRewardsInfo;
             if (rewardsInfo == null ||
-                rewardsInfo.StoryPagesUnlocked.Length < 5 ||
+                rewardsInfo.StoryPagesUnlocked.Length < RewardsInfo.NumStoryPages ||
                 rewardsInfo.StoryPagesUnlocked[2] == false)
             {
                 needToUnlockLabel.Text = LocalizationManager.Instance["ID_FINISH_CHAPTER_2_TO_UNLOCK"];
@@ -379,7 +379,7 @@ namespace EcoFishFrontend
         {
             RewardsInfo rewardsInfo = UserRewardsInfo;
             if (rewardsInfo == null ||
-                rewardsInfo.StoryPagesUnlocked.Length < 5 ||
+                rewardsInfo.StoryPagesUnlocked.Length < RewardsInfo.NumStoryPages ||
                 rewardsInfo.StoryPagesUnlocked[3] == false)
             {
                 needToUnlockLabel.Text = LocalizationManager.Instance["ID_FINISH_CHAPTER_3_TO_UNLOCK"];
@@ -400,7 +400,7 @@ namespace EcoFishFrontend
         {
             RewardsInfo rewardsInfo = UserRewardsInfo;
             if (rewardsInfo == null ||
-                rewardsInfo.StoryPagesUnlocked.Length < 5 ||
+                rewardsInfo.StoryPagesUnlocked.Length < RewardsInfo.NumStoryPages ||
                 rewardsInfo.StoryPagesUnlocked[4] == false)
             {
                 needToUnlockLabel.Text = LocalizationManager.Instance["ID_FINISH_CHAPTER_4_TO_UNLOCK"];

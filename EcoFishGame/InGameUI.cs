@@ -1025,7 +1025,6 @@ namespace EcoFishGame
 
                 int hudTop = (int)( HUDPosY * winScreen.WindowRect.Height );
                 int textLeft = (int)( ScoreMultLeftPosX * winScreen.WindowRect.Width );
-                int listXRight = (int)( ScoreRightPosX * winScreen.WindowRect.Width );
 
                 string newMultIncMsg = scoreMultStr.ToString();
                 Vector2 measures = hudFont.MeasureString( newMultIncMsg );
@@ -1119,7 +1118,7 @@ namespace EcoFishGame
             int hudTop = (int)( HUDPosY * winScreen.WindowRect.Height );
             // The label is centred using its measured width.
             Vector2 measures = hudFont.MeasureString( timeStr ); //time must have the longest possible string
-            int textLeft = (int)( winScreen.WindowRect.Width * 0.5f - 0.5f * measures.X );
+            int textLeft = (int)( winScreen.WindowRect.Width * TimeCenterPosX - 0.5f * measures.X );
             spriteBatch.DrawString( hudFont, timeStr, new Vector2( textLeft, hudTop ), color );
         }
 
@@ -1278,7 +1277,7 @@ namespace EcoFishGame
             Rectangle targetRect = new Rectangle( 0, 0, width, height );
 
             this.spriteBatch.Begin();
-            this.spriteBatch.Draw( (Texture2D)this.hudRenderTarget, targetRect, Color.White );
+            this.spriteBatch.Draw( this.hudRenderTarget, targetRect, Color.White );
             this.spriteBatch.End();
         }
 

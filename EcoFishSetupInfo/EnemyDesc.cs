@@ -77,15 +77,15 @@ namespace EcoFishSetupInfo
             BackgroundMonsterFollowPlayer = false;
             // Defaults are given in degrees and converted to radians, because the editor shows
             // these angles in radians: 22.5 / 180 * pi is about 0.393.
-            BackgroundMonsterMinAngleOffset = 22.5f / 180.0f * (float)(MathHelper.Pi);
+            BackgroundMonsterMinAngleOffset = 22.5f / 180.0f * MathHelper.Pi;
             // 90 / 180 * pi is about 1.571 radians; keep this value at or above the minimum
             // offset.
-            BackgroundMonsterMaxAngleOffset = 90.0f / 180.0f * (float)(MathHelper.Pi);
+            BackgroundMonsterMaxAngleOffset = 90.0f / 180.0f * MathHelper.Pi;
             BackgroundMonsterFreeWanderingPlayerDistance = 200f;
             BackgroundMonsterDistToTargetToRecalc = 10f;
             BackgroundMonsterNewTargetDistance = 100f;
             // This is 90 degrees per second stored as about 1.571 radians per second.
-            BackgroundMonsterMaxAngularVelocity = 90f / 180.0f * (float)(MathHelper.Pi);
+            BackgroundMonsterMaxAngularVelocity = 90f / 180.0f * MathHelper.Pi;
 
             BackgroundFishBankNumFishes = 20;
             BackgroundFishDistBetweenFishes = 15f;

@@ -29,7 +29,7 @@ namespace EcoFishSetupInfo
         public void FillMissingRewards()
         {
             // Fixed reward count; this should match the number of RewardEnum values in use.
-            int numRewards = 16;
+            int numRewards = (int)RewardEnum.NumRewards;
             if (Rewards == null)
             {
                 Rewards = new RewardSetupInfo[numRewards];
@@ -234,8 +234,7 @@ namespace EcoFishSetupInfo
                 return false;
             }
 
-            bool unlocked = user.ProgressionInfo.IsChapterUnlocked(gameMode, chapterIndex);
-            return unlocked;
+            return user.ProgressionInfo.IsChapterUnlocked(gameMode, chapterIndex);
         }
 
 

@@ -102,8 +102,7 @@ namespace EcoFishSetupInfo
         /// <returns></returns>
         public ItemShoppingInfo GetHatItem(PlayerSetupInfo playerInfo)
         {
-            ItemShoppingInfo shoppingInfo = playerInfo.ShoppingItemsInfo.GetItemShoppingInfo(HatItem);
-            return shoppingInfo;
+            return playerInfo.ShoppingItemsInfo.GetItemShoppingInfo(HatItem);
         }
 
         /// <summary>
@@ -113,8 +112,7 @@ namespace EcoFishSetupInfo
         /// <returns></returns>
         public ItemShoppingInfo GetFaceItem(PlayerSetupInfo playerInfo)
         {
-            ItemShoppingInfo shoppingInfo = playerInfo.ShoppingItemsInfo.GetItemShoppingInfo(FaceItem);
-            return shoppingInfo;
+            return playerInfo.ShoppingItemsInfo.GetItemShoppingInfo(FaceItem);
         }
 
     }

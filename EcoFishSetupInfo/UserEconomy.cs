@@ -127,9 +127,7 @@ namespace EcoFishSetupInfo
         //--------------------------------------------------------------
         public bool IsItemPurchased(string name)
         {
-            bool isPurchased = (ItemsPurchased.Contains(name));
-
-            return isPurchased;
+            return ItemsPurchased.Contains(name);
         }
 
         #endregion
@@ -204,9 +202,7 @@ namespace EcoFishSetupInfo
         //--------------------------------------------------------------
         public bool IsCharacterPurchased(string name)
         {
-            bool isPurchased = (CharactersPurchased.Contains(name));
-
-            return isPurchased;
+            return CharactersPurchased.Contains(name);
         }
 
         #endregion

@@ -87,7 +87,7 @@ public class UserInfo
     }
 
     // Fifteen levels make one chapter, so level index 31 falls in chapter 2.
-    int chapter = (int)(index / 15);
+    int chapter = index / LevelManager.NumLevelsPerChapter;
 
     return GetSurvivalChapterInfo(chapter);
   }
@@ -243,8 +243,8 @@ public class UserInfo
     // Check Survival Records
     int numLevels = levelManager.NormalGameLevels.Count;
     // Chapter count rounds up, so 31 levels give 3 chapters.
-    int numChapters = (int)(numLevels / 15);
-    if ( (numLevels % 15) != 0 ) {
+    int numChapters = (int)(numLevels / LevelManager.NumLevelsPerChapter);
+    if ( (numLevels % LevelManager.NumLevelsPerChapter) != 0 ) {
       ++numChapters;
     }
 
@@ -358,7 +358,7 @@ public class UserInfo
 
   public void CheckUnlockAllRewards() {
     // Checks reward values 0 to 15, so this range must match the reward enum.
-    for ( int i = 0 ; i < 16 ; ++i ) {
+    for ( int i = 0 ; i < (int)RewardEnum.NumRewards ; ++i ) {
       RewardEnum reward = (RewardEnum)i;
       if ( RewardsSetupInfo.Instance.MustUnlockReward(reward, this) ) {
         UnlockReward(reward);
@@ -398,7 +398,7 @@ public class UserInfo
 
   private void UnlockEnemyInfoPage(int index) {
     // Out-of-range indices are ignored; a notification is shown only on the first unlock.
-    if ( index < 0 || index >= 8 ) {
+    if ( index < 0 || index >= RewardsInfo.NumEnemiesInfo ) {
       return;
     }
 
@@ -409,7 +409,7 @@ public class UserInfo
   }
 
   private void UnlockPostcard(int index) {
-    if ( index < 0 || index >= 5 ) {
+    if ( index < 0 || index >= RewardsInfo.NumPostcards ) {
       return;
     }
 

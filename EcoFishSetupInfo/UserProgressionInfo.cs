@@ -97,14 +97,14 @@ namespace EcoFishSetupInfo
 
     public void UnlockChapter(GameType gameMode, int chapterIndex) {
       // Chapters are blocks of 15 levels in the mode's level list; the last block may be shorter.
-      int levelIndex = chapterIndex * 15;
+      int levelIndex = chapterIndex * LevelManager.NumLevelsPerChapter;
 
       switch ( gameMode ) {
         case GameType.NormalGame:
         // Time trial uses the normal level list.
         case GameType.TimeTrial: {
             ReadOnlyCollection<LevelDesc> levels = LevelManager.Instance.NormalGameLevels;
-            for ( int i = levelIndex ; i < levels.Count && i < ( levelIndex + 15 ) ; ++i ) {
+            for ( int i = levelIndex ; i < levels.Count && i < ( levelIndex + LevelManager.NumLevelsPerChapter ) ; ++i ) {
               string name = levels[i].Name;
               // Throws if a listed level has no record, so CheckLevelInfo must have run first.
               LevelUserRecords record = GetLevelInfo(name);
@@ -114,7 +114,7 @@ namespace EcoFishSetupInfo
           break;
         case GameType.CoinsGame: {
             ReadOnlyCollection<LevelDesc> levels = LevelManager.Instance.CoinsGameLevels;
-            for ( int i = levelIndex ; i < levels.Count && i < ( levelIndex + 15 ) ; ++i ) {
+            for ( int i = levelIndex ; i < levels.Count && i < ( levelIndex + LevelManager.NumLevelsPerChapter ) ; ++i ) {
               string name = levels[i].Name;
               LevelUserRecords record = GetLevelInfo(name);
               record.Unlocked[(int)gameMode] = true;
@@ -136,7 +136,7 @@ namespace EcoFishSetupInfo
     }
 
     public bool IsChapterUnlocked(GameType gameMode, int chapterIndex) {
-      int levelIndex = chapterIndex * 15;
+      int levelIndex = chapterIndex * LevelManager.NumLevelsPerChapter;
       bool unlocked;
       switch ( gameMode ) {
         case GameType.NormalGame:
@@ -210,7 +210,7 @@ namespace EcoFishSetupInfo
       int totalStars = TotalStarsGameMode(GameType.NormalGame);
       // Chapter 0 is always unlocked, and unlocks are never revoked when stars drop.
       UnlockChapter(GameType.NormalGame, 0);
-      int numChapters = (int)System.Math.Ceiling(LevelManager.Instance.NormalGameLevels.Count / 15f);
+      int numChapters = (int)System.Math.Ceiling(LevelManager.Instance.NormalGameLevels.Count / (float)LevelManager.NumLevelsPerChapter);
       for ( int i = 1 ; i < numChapters ; ++i ) {
         if ( totalStars >= i * StarsToUnlockChapter ) {
           // Notifies only for a chapter that was not already unlocked, so repeated calls do not
@@ -238,7 +238,7 @@ namespace EcoFishSetupInfo
         UnlockChapter(GameType.TimeTrial, 0);
       }
 
-      int numChapters = (int)System.Math.Ceiling(LevelManager.Instance.NormalGameLevels.Count / 15f);
+      int numChapters = (int)System.Math.Ceiling(LevelManager.Instance.NormalGameLevels.Count / (float)LevelManager.NumLevelsPerChapter);
       for ( int i = 1 ; i < numChapters ; ++i ) {
         if ( trialStars >= i * StarsToUnlockChapter ) {
           if ( notifyNewUnlocks && !IsChapterUnlocked(GameType.TimeTrial, i) ) {
@@ -264,7 +264,7 @@ namespace EcoFishSetupInfo
         UnlockChapter(GameType.CoinsGame, 0);
       }
 
-      int numChapters = (int)System.Math.Ceiling(LevelManager.Instance.CoinsGameLevels.Count / 15f);
+      int numChapters = (int)System.Math.Ceiling(LevelManager.Instance.CoinsGameLevels.Count / (float)LevelManager.NumLevelsPerChapter);
       for ( int i = 1 ; i < numChapters ; ++i ) {
         if ( coinsStars >= i * StarsToUnlockChapter ) {
           if ( notifyNewUnlocks && !IsChapterUnlocked(GameType.CoinsGame, i) ) {

@@ -58,7 +58,7 @@ namespace EcoFish.Achievements
             LevelManager levelMgr = LevelManager.Instance;
             // Chapter one is taken as the first 15 normal levels; fewer than 15 loaded levels
             // would index past the end of the list.
-            for (int i = 0; i < 15 && allLevelsCompleted != false; ++i)
+            for (int i = 0; i < LevelManager.NumLevelsPerChapter && allLevelsCompleted != false; ++i)
             {
                 LevelUserRecords record = userInfo.GetLevelInfo(levelMgr.NormalGameLevels[i].Name);
                 // Any recorded best score above zero counts the level as finished.

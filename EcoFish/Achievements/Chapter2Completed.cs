@@ -43,7 +43,7 @@ namespace EcoFish.Achievements
             LevelManager lm = LevelManager.Instance;
             // Stops at the first level with no positive normal best score; a level scored 0 counts
             // as unfinished.
-            for (int i = 15; i < 30 && secondChapterCompleted != false; i++)
+            for (int i = LevelManager.NumLevelsPerChapter; i < 2 * LevelManager.NumLevelsPerChapter && secondChapterCompleted != false; i++)
             {
                 LevelUserRecords lur = userInfo.GetLevelInfo(lm.NormalGameLevels[i].Name);
                 secondChapterCompleted = lur.BestScoreNormal > 0;

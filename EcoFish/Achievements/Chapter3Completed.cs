@@ -43,7 +43,7 @@ namespace EcoFish.Achievements
             LevelManager lm = LevelManager.Instance;
             // Indexes 30 to 44 are taken as chapter three; NormalGameLevels needs at least 45
             // entries.
-            for (int i = 30; i < 45 && thirdChapterCompleted != false; i++)
+            for (int i = 2 * LevelManager.NumLevelsPerChapter; i < 3 * LevelManager.NumLevelsPerChapter && thirdChapterCompleted != false; i++)
             {
                 LevelUserRecords lur = userInfo.GetLevelInfo(lm.NormalGameLevels[i].Name);
                 thirdChapterCompleted = lur.BestScoreNormal > 0;

@@ -61,9 +61,9 @@ namespace EcoFish.Achievements
             {
                 // Any one change is enough: a skin other than the default, or any face or hat item
                 // set.
-                dressedUp = config.CurrentSkin != "ID_DEFAULT" ||
-                    config.FaceItem != "ID_NONE" ||
-                    config.HatItem != "ID_NONE";
+                dressedUp = config.CurrentSkin != UserCharacterConfig.DefaultSkin ||
+                    config.FaceItem != UserCharacterConfig.DefaultItem ||
+                    config.HatItem != UserCharacterConfig.DefaultItem;
             }
 
             if (dressedUp)

@@ -37,7 +37,6 @@ namespace EcoFish.Achievements
                 return;
             }
 
-            GameFinishedInfo gi = manager.Game.SetupInfo.GameFinishedInfo;
             if (manager.Game.SetupInfo.IsTutorial)
             {
                 Achieved();
