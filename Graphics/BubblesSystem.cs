@@ -219,10 +219,9 @@ namespace Graphics
         /// </summary>
         private void CreateCachedBubbles()
         {
-            float growingTime = (float)this.desc.BubbleGrowingTime;
-            float totalLifeTime = growingTime;
+            float growingTime = this.desc.BubbleGrowingTime;
             // Calculate how many bubbles we need
-            float numBubblesToCache = totalLifeTime / desc.BubbleCreationPeriod;
+            float numBubblesToCache = growingTime / desc.BubbleCreationPeriod;
             numBubblesToCache *= SafetyMarginFactor;
             // A zero BubbleCreationPeriod makes this division infinite or NaN. The cast to int
             // then gives an undefined size.

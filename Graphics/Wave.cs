@@ -99,11 +99,10 @@ namespace Graphics
 
         private void InitGraphics()
         {
-            // Indices 0–31 are the inner ring and 32–63 the outer ring. The literal 64 in the loop
-            // below must stay equal to NumDivisions * 2.
+            // Indices 0–31 are the inner ring and 32–63 the outer ring.
             this.vertices = new VertexPositionColorTexture[NumDivisions * 2];
             this.indexes = new short[NumDivisions * 2 * 3];
-            for (int i = 0; i < 64; i++)
+            for (int i = 0; i < this.vertices.Length; i++)
             {
                 this.vertices[i] = new VertexPositionColorTexture();
             }

@@ -834,8 +834,7 @@ namespace Logic
                 if (crosses)
                 {
                     collision = intersection.Value;
-                    Vector2 aux = collision;
-                    Point pt2 = new Point((int)Math.Round(aux.X), (int)Math.Round(aux.Y));
+                    Point pt2 = new Point((int)Math.Round(collision.X), (int)Math.Round(collision.Y));
                     // Touching the path where it lies on a web thread does not count, so paths may
                     // meet themselves on the web.
                     crosses = !web.PointInWebThread(pt2);

@@ -354,13 +354,13 @@ namespace Logic
             {
                 if (pos.X < minPos.X) ret = Vector2.Distance(minPos, pos);
                 else if (pos.X > maxPos.X) ret = Vector2.Distance(maxPos, pos);
-                else ret = (float)Math.Abs(pos.Y - minPos.Y);
+                else ret = Math.Abs(pos.Y - minPos.Y);
             }
             else
             {
                 if (pos.Y < minPos.Y) ret = Vector2.Distance(minPos, pos);
                 else if (pos.Y > maxPos.Y) ret = Vector2.Distance(maxPos, pos);
-                else ret = (float)Math.Abs(pos.X - minPos.X);
+                else ret = Math.Abs(pos.X - minPos.X);
             }
             return ret;
         }
@@ -386,7 +386,7 @@ namespace Logic
                 }
                 else
                 {
-                    ret = (float)Math.Abs(pos.Y - minPos.Y);
+                    ret = Math.Abs(pos.Y - minPos.Y);
                     nearestPos = new Vector2(pos.X, minPos.Y);
                 }
             }
@@ -404,7 +404,7 @@ namespace Logic
                 }
                 else
                 {
-                    ret = (float)Math.Abs(pos.X - minPos.X);
+                    ret = Math.Abs(pos.X - minPos.X);
                     nearestPos = new Vector2(minPos.X, pos.Y);
                 }
             }

@@ -39,9 +39,9 @@ namespace Logic
         /// <summary>
         /// Squared, so it can be compared with DistanceSquared and avoid a square root.
         /// </summary>
-        private float MaxDistanceToConsiderClosePointSq = 25.0f * 25.0f;
-        private float MaxDistanceToConsiderCloseToThread = 50.0f;
-        private float MaxDistanceToConsiderCloseToThreadSq = 50.0f * 50.0f;
+        private float MaxDistanceToConsiderClosePointSq = MaxDistanceInUnitsToConsiderClosePoint * MaxDistanceInUnitsToConsiderClosePoint;
+        private float MaxDistanceToConsiderCloseToThread = MaxDistanceInUnitsToConsiderCloseToThread;
+        private float MaxDistanceToConsiderCloseToThreadSq = MaxDistanceInUnitsToConsiderCloseToThread * MaxDistanceInUnitsToConsiderCloseToThread;
 
         private LightFishCamera camera;
         private InputManager inputManager;
@@ -772,7 +772,7 @@ namespace Logic
 
             // Always divides by all five slots. After ResetFingerInfo, slots not yet filled still
             // hold zero and pull the average down.
-            avgSpeed *= 1.0f / 5.0f;
+            avgSpeed *= 1.0f / NumTrackedFingerSpeeds;
 
             Vector2 offset = TimeToSimulateLastTouch * avgSpeed;
 

@@ -275,9 +275,8 @@ namespace Graphics.Background {
             float angle = MathUtils.ToAngle(new Vector2(dir.X, dir.Z));
             angle = MathUtils.ClampAngleToOneLoop(angle);
 
-            Vector3 plr = attractionPoint;
-            Vector3 plrDir = plr - pos;
-            float dist = plrDir.Length();
+            Vector3 toAttraction = attractionPoint - pos;
+            float dist = toAttraction.Length();
 
             // pick from minInterval angles random by one between minAngle and maxAngle
             float randomDelta = MinAngleOffset + (float)rand.NextDouble() * (MaxAngleOffset - MinAngleOffset);
@@ -287,8 +286,8 @@ namespace Graphics.Background {
             // it.
             if (dist > FreeWanderingPlayerDistance) {
                 // way further from the player, just aim directly at it , and add the random angle
-                plrDir.Normalize();
-                float angleToPlayer = MathUtils.ToAngle(new Vector2(plrDir.X, plrDir.Z));
+                toAttraction.Normalize();
+                float angleToPlayer = MathUtils.ToAngle(new Vector2(toAttraction.X, toAttraction.Z));
                 angleToPlayer = MathUtils.ClampAngleToOneLoop(angleToPlayer);
                 float angleDist = MathUtils.AngleDist(angleToPlayer, angle);
                 // A zero angle distance counts as the negative side.

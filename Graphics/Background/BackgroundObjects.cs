@@ -169,7 +169,7 @@ namespace Graphics.Background
 
             // Vertical rate is a fraction of the angular velocity divided by pi/2, e.g. pi per
             // second becomes 0.25 * 2 = 0.5 per second of dir.Y change.
-            float yMaxAngularVel = UpwardsAngularVelFactor * (bank.Desc.FishBankMaxAngularVelocity / (float)MathHelper.PiOver2); // express in percent of pi/2 - which is the max for the y dir
+            float yMaxAngularVel = UpwardsAngularVelFactor * (bank.Desc.FishBankMaxAngularVelocity / MathHelper.PiOver2); // express in percent of pi/2 - which is the max for the y dir
 
             float yMaxAngle = yMaxAngularVel * deltaTime;
             
@@ -573,7 +573,7 @@ namespace Graphics.Background
             // Wrapped to the period so theta stays small and sin keeps float precision.
             time = (time + dt) % desc.AlgaeSinForcePeriod;
 
-            float theta = time * ((float)MathHelper.TwoPi / desc.AlgaeSinForcePeriod);
+            float theta = time * (MathHelper.TwoPi / desc.AlgaeSinForcePeriod);
             float sinVal = (float)Math.Sin(theta);  // between [-1, 1]
 
             // this is now between [0, 1]
@@ -583,9 +583,7 @@ namespace Graphics.Background
             // midpoint.
             Vector2 sinForce = (1f - sinVal01) * desc.AlgaeMaxNegativeSinForce + sinVal01 * desc.AlgaeMaxPositiveSinForce;
 
-            Vector2 force = sinForce;
-
-            targetVel += force * dt;
+            targetVel += sinForce * dt;
             target += targetVel * dt;
 
             // Target is clamped inside the margin box and outward velocity is reversed, scaled by

@@ -72,7 +72,7 @@ namespace Graphics.Background {
         // render target (same as Game1)
         private static RenderTarget2D pollutedRenderTarget;
         public Texture2D PollutedRenderTarget {
-            get { return useSimplifiedRender ? (Texture2D)pollutedTexture : (Texture2D)pollutedRenderTarget; }
+            get { return useSimplifiedRender ? pollutedTexture : pollutedRenderTarget; }
         }
 
         internal List<BackgroundElemBase> Elements {
@@ -94,13 +94,12 @@ namespace Graphics.Background {
 
             // init canvas camera
             canvasCamera = new OrthographicCamera();
-            LightFishCamera lightCamera = camera;
             canvasCamera.SetCamera(Vector3.Zero, canvasInfo.Width, canvasInfo.Height);
 
             // destructivly update canvas camera
-            canvasCamera.Direction = lightCamera.Direction;
-            canvasCamera.Distance = lightCamera.Distance;
-            canvasCamera.Up = lightCamera.Up;
+            canvasCamera.Direction = camera.Direction;
+            canvasCamera.Distance = camera.Distance;
+            canvasCamera.Up = camera.Up;
 
             // use a separate content manager with the same root
             this.content = new ContentManager(content.ServiceProvider, content.RootDirectory);
@@ -129,7 +128,7 @@ namespace Graphics.Background {
             // dont load it once again, only once per level
             if (pollutedRenderTarget == null) {
                 // just to avoid creating more render targets
-                pollutedRenderTarget = new RenderTarget2D(graphics, 1280, 720, false, SurfaceFormat.Color, DepthFormat.Depth24);
+                pollutedRenderTarget = new RenderTarget2D(graphics, GameConstants.NativeGameWidth, GameConstants.NativeGameHeight, false, SurfaceFormat.Color, DepthFormat.Depth24);
             }
 
             // Elements add their images to the mega textures while they are created, so their

@@ -305,8 +305,8 @@ namespace Logic.Enemies
             Vector3 drawPos = new Vector3(pos.X, pos.Y, 0.0f);
             // The ring is 2 units wide around the radius. Its inner edge is clamped at 0 so it
             // never inverts when the radius is below 1.
-            MineEnemy.GenerateCircleVertices(circleVertices, 0, 32, drawPos, radius + 1.0f, Math.Max(0.0f, radius - 1.0f));
-            MineEnemy.GenerateBlackHoleVertices(circleVertices, 64, 32, drawPos, radius, 1.0f);
+            MineEnemy.GenerateCircleVertices(circleVertices, 0, MineEnemy.NumCircleDivisions, drawPos, radius + MineEnemy.CircleWidth, Math.Max(0.0f, radius - MineEnemy.CircleWidth));
+            MineEnemy.GenerateBlackHoleVertices(circleVertices, 2 * MineEnemy.NumCircleDivisions, MineEnemy.NumCircleDivisions, drawPos, radius, 1.0f);
 
             // setup the graphics
             GraphicsDevice device = manager.Graphics;
@@ -322,7 +322,7 @@ namespace Logic.Enemies
             device.DepthStencilState = DepthStencilState.None;
 
             // apply
-            BasicEffect effect = (character.BatchRender as EffectBatch).Effect as BasicEffect;
+            BasicEffect effect = character.BatchRender.Effect as BasicEffect;
             manager.Camera.SetBasicEffect(effect);
             effect.World = Matrix.Identity;
             effect.TextureEnabled = false;
@@ -331,7 +331,7 @@ namespace Logic.Enemies
 
             // Draws 62 triangles from a 64-vertex strip starting at index 0, which covers only the
             // first block. The disc vertices at offset 64 are filled but not drawn by this call.
-            device.DrawUserPrimitives(PrimitiveType.TriangleStrip, circleVertices, 0, 62);
+            device.DrawUserPrimitives(PrimitiveType.TriangleStrip, circleVertices, 0, 2 * MineEnemy.NumCircleDivisions - 2);
 
             // restore graphics
             device.BlendState = oldBlend;

@@ -114,7 +114,7 @@ namespace Logic.Enemies
                         character.Visible = true;
                         character.Scale = 1.0f;
                         timeSpawning += deltaTime;
-                        if (timeSpawning >= 0.5f)
+                        if (timeSpawning >= TotalTimeSpawning)
                         {
                             state = State.Playing;
                         }
@@ -127,12 +127,11 @@ namespace Logic.Enemies
         {
             // Uses the enemy's scaled delta, so the slow-down and the creation freeze also slow or
             // stop it.
-            float speed = setupInfo.Speed * BaseEnemy.SpeedFactor * deltaTime;
+            float moveAmount = setupInfo.Speed * BaseEnemy.SpeedFactor * deltaTime;
             if (point.threads.Count < 1)
             {
                 return;
             }
-            float moveAmount = speed;
 
             Thread thread = point.threads[0];
 
