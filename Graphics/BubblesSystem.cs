@@ -314,7 +314,7 @@ namespace Graphics
             {
                 Bubble candidate = this.cachedBubbles[this.nextCachedBubble];
                 this.nextCachedBubble = (this.nextCachedBubble + 1) % this.cachedBubbles.Length;
-                if (!this.bubbles.Contains(candidate))
+                if (candidate.Finished)
                     return candidate;
             }
             Bubble res = new Bubble(Vector3.Zero, this);
