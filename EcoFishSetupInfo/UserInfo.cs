@@ -243,7 +243,7 @@ public class UserInfo
     // Check Survival Records
     int numLevels = levelManager.NormalGameLevels.Count;
     // Chapter count rounds up, so 31 levels give 3 chapters.
-    int numChapters = (int)(numLevels / LevelManager.NumLevelsPerChapter);
+    int numChapters = numLevels / LevelManager.NumLevelsPerChapter;
     if ( (numLevels % LevelManager.NumLevelsPerChapter) != 0 ) {
       ++numChapters;
     }
