@@ -213,21 +213,21 @@ namespace EcoFishFrontend
             // Relies on the TipsShowingOptions values lining up with the order of tipOptions:
             // never, while relevant, always.
             tipsOptions.SelectedIndex = (int)setupInfo.User.Options.TipsShowing;
-            // Every combo box is given focus and both buttons lose it, so the screen always starts
-            // from the same focus state.
+            // Only the first combo box is given focus, so the screen always starts from the same
+            // focus state.
             fxVolume.GainFocus();
-            musicVolume.GainFocus();
-            tipsOptions.GainFocus();
+            musicVolume.LoseFocus();
+            tipsOptions.LoseFocus();
             resetProgressButton.LoseFocus();
             backButton.LoseFocus();
 
             // IndexOf returns -1 when the current resolution is not one of the listed entries.
             screenResolution.SelectedIndex = GetResolutionIndex(GraphicsSettings.ScreenResolutionX, GraphicsSettings.ScreenResolutionY);
-            screenResolution.GainFocus();
+            screenResolution.LoseFocus();
             // Index 0 is the fullscreen entry and 1 the windowed one, matching the order of
             // scrFullscreenOptions.
             useFullscreen.SelectedIndex = GraphicsSettings.Fullscreen ? 0 : 1;
-            useFullscreen.GainFocus();
+            useFullscreen.LoseFocus();
 
             // Cleared on every activation, so the restart notice only follows changes made during
             // this visit.

@@ -49,6 +49,9 @@ namespace EcoFish.Tests
             {
                 game.GoToMainMenu();
                 OpenOptions(game);
+                // Only the first row has the focus, so a pad's left or right changes one option.
+                Assert.Single(new[] { "fxVolume", "musicVolume", "tipsOptions", "screenResolution", "useFullscreen" },
+                    name => ((ComboBox)typeof(OptionsScreen).GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(game.Screen)).Focus);
                 // Defaults: music 50, effects 100.
                 game.Click(RightArrow, MusicRow);
                 game.Click(LeftArrow, FxRow);
