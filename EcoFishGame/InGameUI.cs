@@ -120,6 +120,7 @@ namespace EcoFishGame
         public LoseGameScreen LoseScreen { get { return loseScreen; } }
         public WaitingToStartScreen StartScreen { get { return startScreen; } }
         public HelpScreen HelpScreen { get { return helpScreen; } }
+        public TutorialManager TutorialManager { get { return tutorialManager; } }
         
 
         /// <summary>

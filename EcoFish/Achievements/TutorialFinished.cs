@@ -1,5 +1,6 @@
 using System;
 using EcoFishSetupInfo;
+using EcoFishGame.Tutorial;
 using Shared.Localization;
 
 namespace EcoFish.Achievements
@@ -31,13 +32,14 @@ namespace EcoFish.Achievements
 
         public void OnGameFinished()
         {
-            // Any tutorial end raises this, win or loss, because only IsTutorial is checked.
             if (IsAchieved || manager.Game == null)
             {
                 return;
             }
 
-            if (manager.Game.SetupInfo.IsTutorial)
+            // Only a tutorial played through its last stage counts, not one quit or lost.
+            if (manager.Game.SetupInfo.IsTutorial &&
+                manager.Game.InGameUI.TutorialManager.CurrentStage == TutorialStage.TutorialFinished)
             {
                 Achieved();
             }

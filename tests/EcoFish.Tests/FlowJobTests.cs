@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -149,6 +150,13 @@ namespace EcoFish.Tests
                 Tap(game);
                 game.RunUntilScreen(Screens.NormalLevelSelect);
                 Assert.Equal(GameFinishReason.QuitThroughMenu, game.StateMachine.GameSetupInfo.GameFinishedInfo.FinishReason);
+
+                // Its achievement is earned, shown and kept.
+                Assert.True(global::EcoFish.AchievementsManager.AchievementsMgrInstance[global::EcoFish.AchievementType.TutorialFinished].IsAchieved);
+                IList shown = (IList)typeof(Shared.GUI2D.NotificationsLayer).GetField("notifications", BindingFlags.Instance | BindingFlags.NonPublic)
+                    .GetValue(Shared.GUI2D.NotificationsLayer.Instance);
+                Assert.NotEmpty(shown);
+                Assert.True(game.ConfigHome.WaitForSavedAchievements(list => list.Contains(global::EcoFish.AchievementType.TutorialFinished)));
 
                 // Back in the main menu, Play goes straight to the game modes.
                 game.PressKey(Keys.Escape);

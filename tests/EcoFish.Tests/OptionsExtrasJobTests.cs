@@ -1,4 +1,3 @@
-using System.Collections;
 using System.Reflection;
 using Microsoft.Xna.Framework.Input;
 using EcoFishFrontend;
@@ -12,8 +11,8 @@ using Screens = EcoFishFrontend.EcoFishFrontendState.ScreenTypes;
 namespace EcoFish.Tests
 {
     /// <summary>
-    /// Played in the running game: options, reset progress, the Extras pages and an
-    /// achievement earned in play. Clicks are at the controls' places in the 1280x720 window.
+    /// Played in the running game: options, reset progress, the Extras pages and a tutorial
+    /// quit that earns no achievement. Clicks are at the controls' places in the 1280x720 window.
     /// </summary>
     public class OptionsExtrasJobTests
     {
@@ -204,13 +203,13 @@ namespace EcoFish.Tests
         }
 
         [Fact]
-        public void AchievementEarnedInTheTutorialShowsItsNotificationAndIsKept()
+        public void QuittingTheTutorialFromThePauseScreenEarnsNoAchievement()
         {
             using (GameHarness game = new GameHarness())
             {
                 game.GoToMainMenu();
                 global::EcoFish.AchievementsManager achievements = global::EcoFish.AchievementsManager.AchievementsMgrInstance;
-                achievements[global::EcoFish.AchievementType.TutorialFinished].IsAchieved = false;
+                Assert.False(achievements[global::EcoFish.AchievementType.TutorialFinished].IsAchieved);
 
                 // Play (0.5, 0.475) offers the tutorial to a new player: Yes (0.3, 0.6) starts it.
                 Open(game, 640, 342, Screens.StartTutorialScreen);
@@ -225,11 +224,7 @@ namespace EcoFish.Tests
                 game.Click(256, 360);
                 game.RunUntil(() => game.Frontend != null, 3000, "menu loaded");
 
-                Assert.True(achievements[global::EcoFish.AchievementType.TutorialFinished].IsAchieved);
-                IList shown = (IList)typeof(NotificationsLayer).GetField("notifications", BindingFlags.Instance | BindingFlags.NonPublic)
-                    .GetValue(NotificationsLayer.Instance);
-                Assert.NotEmpty(shown);
-                Assert.True(game.ConfigHome.WaitForSavedAchievements(list => list.Contains(global::EcoFish.AchievementType.TutorialFinished)));
+                Assert.False(achievements[global::EcoFish.AchievementType.TutorialFinished].IsAchieved);
             }
         }
     }
