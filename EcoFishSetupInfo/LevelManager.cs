@@ -122,9 +122,8 @@ namespace EcoFishSetupInfo
                     (level.Enemies == null) ||
                     ((level.Enemies.Count == 0) && (level.Background.Elements.Count == 0)))
                 {
-                    // If the per-level file fails to load, this is null and level.Name below
-                    // throws.
-                    level = LoadIndividualLevel(level);
+                    // If the per-level file fails to load, the index entry is kept.
+                    level = LoadIndividualLevel(level) ?? level;
                     levels[idx] = level;
                     int normalIndex = GetNormalGameLevelIndex(level.Name);
                     if (normalIndex >= 0)
@@ -319,7 +318,7 @@ namespace EcoFishSetupInfo
             for (int i = 0; i < levels.Count; i++)
             {
                 // Only the full list is replaced; the mode lists keep the old index entries.
-                levels[i] = LoadIndividualLevel(levels[i]);
+                levels[i] = LoadIndividualLevel(levels[i]) ?? levels[i];
             }
         }
 

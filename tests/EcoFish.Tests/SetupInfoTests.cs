@@ -83,6 +83,8 @@ namespace EcoFish.Tests
             Assert.Equal(16, manager.TotalNormalGameLevels);
             Assert.Equal(2, manager.TotalCoinsGameLevels);
             Assert.Equal(3, manager.GetNormalGameLevelIndex("Level3"));
+            // With no file of its own, a level is played from its index entry.
+            Assert.Equal("Level3", manager.GetFullLevel("Level3").Name);
             Assert.Equal(-1, manager.GetNormalGameLevelIndex("Level16"));
             Assert.Equal(1, manager.GetCoinsGameLevelIndex("Level17"));
             Assert.Null(manager.GetNormalGameLevel(16));
