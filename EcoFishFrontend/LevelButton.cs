@@ -261,12 +261,11 @@ namespace EcoFishFrontend
             int width = (int)(DefaultWidth * factor);
             int height = (int)(DefaultHeight * factor);
 
-            // Unlike Render, this path uses the unscaled DefaultWidth/DefaultHeight for the fitted
-            // side, and it measures images[0] rather than the texture actually drawn.
+            // Unlike Render, this path measures images[0] rather than the texture actually drawn.
             if (images[0].Width >= images[0].Height)
-                height = DefaultHeight * images[0].Height / images[0].Width;
+                height = height * images[0].Height / images[0].Width;
             else
-                width = DefaultWidth * images[0].Width / images[0].Height;
+                width = width * images[0].Width / images[0].Height;
 
             width = (int)(width * currSize);
             height = (int)(height * currSize);
