@@ -237,13 +237,12 @@ namespace Graphics
 			} }
 		public float CurrentRadius { get
 			{
-				// k runs from 0 to 1, so the radius starts at finalRadius and ends at
-				// initialRadius, the reverse of the names; with 50 and 100, it goes from 100 at
-				// t=0 to 50 at the end.
+				// k runs from 0 to 1, so the radius starts at initialRadius and ends at
+				// finalRadius; with 50 and 100, it goes from 50 at t=0 to 100 at the end.
 				float k = this.timer / this.duration;
 				k = MathHelper.Clamp(k, 0.0f, 1.0f);
 
-				return k * this.initialRadius + (1.0f - k) * this.finalRadius;
+				return (1.0f - k) * this.initialRadius + k * this.finalRadius;
 			} }
 
 		public TimedCanvasForce()
