@@ -43,7 +43,7 @@ namespace Shared.GUI2D
         public TextTimer(Screen screen, string fontName, float totalTime, Color col, Vector2 pos)
             : base(screen, fontName, "00:00", col, pos)
         {
-            // InitialTime is not set here, so Reset brings back 0 unless InitialTime is assigned.
+            initialTime = totalTime;
             timeRemaining = totalTime;
             UpdateTimerText();
         }
