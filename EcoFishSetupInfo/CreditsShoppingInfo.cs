@@ -19,8 +19,7 @@ namespace EcoFishSetupInfo
 
     public ShopItemType ShopItemType
     {
-      // Reports the Characters item type, not a credits type.
-      get { return ShopItemType.Characters; }
+      get { return ShopItemType.Credits; }
     }
 
     public string Name
