@@ -75,8 +75,7 @@ namespace EcoFish.Tests
 
         private static TutorialStage Stage(GameHarness game)
         {
-            object manager = typeof(InGameUI).GetField("tutorialManager", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(UI(game));
-            return ((TutorialManager)manager).CurrentStage;
+            return UI(game).TutorialManager.CurrentStage;
         }
 
         /// <summary>
